@@ -1,0 +1,26 @@
+using UnityEngine;
+using System;
+
+/// <summary>
+/// Closes and calls onClose on "close". Other tags are ignored.
+/// </summary>
+public class NoMoreTasksPopup : Popup {
+
+    public Action onClose;
+
+    public override void OnPopupPanelButtonClick(string _buttonTag) {
+        if(_buttonTag == "close") {
+            PopupManager.Instance.Done(this,() => {
+                onClose.SafeInvoke();
+            });
+        }
+    }
+
+    public static void Show(Action _onClose = null) {
+        var popup = PopupManager.CreatePopupFromName("Map/NoMoreTasksPopup").GetComponent<NoMoreTasksPopup>();
+        popup.onClose = _onClose;
+
+        PopupManager.Instance.Show(popup);
+    }
+
+}

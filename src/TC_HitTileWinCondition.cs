@@ -1,0 +1,5 @@
+using Pelmelio.Core.Data.Condition;
+
+public class TC_HitTileWinCondition : HitWinCondition
+{
+}

@@ -1,0 +1,13 @@
+using Pelmelio.Core.Data.Condition;
+
+public class TC_TimeLoseCondition : TimeLoseCondition
+{
+
+    public TC_TimeLoseCondition()
+    {
+
+
+
+    }
+
+}
