@@ -1,0 +1,196 @@
+// The stand-in's host interface: what the Unity player does around the game. The start registers
+// its scene builders and assets here, boots the first scene, runs frames, and passes on a player's
+// input (clicks, drags, keys, typed text, screen size) as the EventSystem and Input would.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine
+{
+    public static partial class Host
+    {
+        internal static bool quitRequested;
+        internal static bool pointerOverUI;
+        internal static GameObject pointerTarget;
+
+        public static bool QuitRequested => quitRequested;
+        public static float FrameLength => Time.FrameLength;
+
+        public static void Configure(string dataFolder, int seed, bool debugBuild)
+        {
+            Application.dataFolder = dataFolder;
+            PlayerPrefs.Reset();
+            Random.InitState(seed);
+            Debug.isDebugBuild = debugBuild;
+        }
+
+        public static void SetResourcesFolder(string folder) => Resources.folder = folder;
+        public static void SetLogOutput(Action<string> output) => Debug.output = output;
+        public static void RegisterScene(string name, Action build) => Engine.sceneBuilders.Add((name, build));
+        public static void RegisterResource(string path, Func<Object> factory) => Resources.Register(path, factory);
+        /// <summary>Called once a frame after LateUpdate, where the player would draw OnGUI.</summary>
+        public static event Action OnGUI { add => Engine.OnGUIPhase += value; remove => Engine.OnGUIPhase -= value; }
+
+        /// <summary>Runs the [RuntimeInitializeOnLoadMethod] methods around the first scene's load, as the player does.</summary>
+        public static void Boot(string firstScene)
+        {
+            RunInitializers(RuntimeInitializeLoadType.BeforeSceneLoad);
+            Engine.LoadSceneNow(firstScene, LoadSceneMode.Single, null);
+            RunInitializers(RuntimeInitializeLoadType.AfterSceneLoad);
+        }
+
+        static void RunInitializers(RuntimeInitializeLoadType when)
+        {
+            var game = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a => a.GetName().Name == "Assembly-CSharp");
+            if (game == null) return;
+            foreach (var t in game.GetTypes())
+                foreach (var m in t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                {
+                    var a = m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>();
+                    bool after = a != null && a.loadType != RuntimeInitializeLoadType.BeforeSceneLoad && a.loadType != RuntimeInitializeLoadType.SubsystemRegistration && a.loadType != RuntimeInitializeLoadType.AfterAssembliesLoaded && a.loadType != RuntimeInitializeLoadType.BeforeSplashScreen;
+                    if (a != null && after == (when == RuntimeInitializeLoadType.AfterSceneLoad)) m.Invoke(null, null);
+                }
+        }
+
+        public static void Frame() => Engine.RunFrame();
+        public static void Wait(float seconds)
+        {
+            int frames = Math.Max(1, (int)Math.Round(seconds / Time.FrameLength));
+            for (int i = 0; i < frames && !quitRequested; i++) Engine.RunFrame();
+        }
+
+        public static void Quit()
+        {
+            foreach (var mb in Object.FindObjectsOfType<MonoBehaviour>(true)) Engine.CallMessage(mb, "OnApplicationQuit", null, false);
+            Application.RaiseQuitting();
+            Engine.quitting = true;
+            PlayerPrefs.Save();
+        }
+
+        /// <summary>The active object with that name or path ending; the newest one where several match.</summary>
+        public static GameObject FindActive(string nameOrPath)
+        {
+            GameObject found = null;
+            foreach (var go in Engine.AllObjects())
+                if (go.activeInHierarchy && (go.name == nameOrPath || (nameOrPath.Contains("/") && Engine.PathEndsWith(go.transform, nameOrPath))))
+                    found = go;
+            return found;
+        }
+
+        static string Blocked(GameObject go)
+        {
+            if (EventSystem.current == null) return "no EventSystem in the scene";
+            for (var t = go.transform; t != null; t = t.parent)
+            {
+                var g = t.GetComponent<CanvasGroup>();
+                if (g != null && g.enabled && !g.blocksRaycasts) return "its CanvasGroup blocks no raycasts";
+                if (g != null && g.ignoreParentGroups) break;
+            }
+            return null;
+        }
+
+        public static Vector2 ScreenPositionOf(GameObject go)
+        {
+            if (go.transform is RectTransform) return go.transform.position;
+            var cam = Camera.main;
+            return cam != null ? (Vector2)cam.WorldToScreenPoint(go.transform.position) : (Vector2)go.transform.position;
+        }
+
+        static PointerEventData Press(GameObject go, out string error)
+        {
+            error = Blocked(go);
+            if (error != null) return null;
+            pointerTarget = go; pointerOverUI = go.transform is RectTransform;
+            var pos = ScreenPositionOf(go);
+            var data = new PointerEventData(EventSystem.current)
+            {
+                position = pos, pressPosition = pos, eligibleForClick = true, clickCount = 1, clickTime = Time.unscaledTime,
+                pointerCurrentRaycast = new RaycastResult { gameObject = go, screenPosition = pos, worldPosition = go.transform.position },
+            };
+            data.pointerPressRaycast = data.pointerCurrentRaycast;
+            data.rawPointerPress = go;
+            var press = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
+            data.pointerPress = press ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
+            data.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(go);
+            return data;
+        }
+
+        static void Release(GameObject go, PointerEventData data)
+        {
+            ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerUpHandler);
+            var clickHandler = ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
+            if (data.pointerPress != null && data.pointerPress == clickHandler && data.eligibleForClick)
+                ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerClickHandler);
+            if (data.dragging && data.pointerDrag != null) ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.endDragHandler);
+            pointerTarget = null; pointerOverUI = false;
+        }
+
+        /// <summary>A finger press and release on the active object, through the EventSystem. Returns an error, or null.</summary>
+        public static string Click(string name) => PressFor(name, 0f);
+        public static string LongPress(string name, float seconds = 1f) => PressFor(name, seconds);
+
+        static string PressFor(string name, float seconds)
+        {
+            var go = FindActive(name);
+            if (go == null) return $"no active object named {name}";
+            var data = Press(go, out var error);
+            if (data == null) return error;
+            Wait(Math.Max(seconds, Time.FrameLength));
+            Release(go, data);
+            return null;
+        }
+
+        /// <summary>A press on the object, a drag by (dx, dy) screen pixels over several frames, and a release.</summary>
+        public static string Drag(string name, float dx, float dy)
+        {
+            var go = FindActive(name);
+            if (go == null) return $"no active object named {name}";
+            var data = Press(go, out var error);
+            if (data == null) return error;
+            const int steps = 10;
+            var step = new Vector2(dx / steps, dy / steps);
+            for (int i = 0; i < steps; i++)
+            {
+                Engine.RunFrame();
+                data.delta = step;
+                data.position += step;
+                if (!data.dragging)
+                {
+                    data.dragging = true;
+                    data.eligibleForClick = false;
+                    if (data.pointerDrag != null) ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.beginDragHandler);
+                }
+                if (data.pointerDrag != null) ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.dragHandler);
+            }
+            Engine.RunFrame();
+            Release(go, data);
+            return null;
+        }
+
+        public static void Key(KeyCode key) => Input.PressKey(key);
+        public static void SetMousePosition(Vector2 p) => Input.mousePosition = p;
+
+        public static void Resize(int width, int height)
+        {
+            Screen.width = width; Screen.height = height;
+            Screen.orientation = width > height ? ScreenOrientation.LandscapeLeft : ScreenOrientation.Portrait;
+        }
+
+        public static string Type(string name, string text)
+        {
+            var go = FindActive(name);
+            if (go == null) return $"no active object named {name}";
+            var field = go.GetComponentInChildren<UI.InputField>();
+            if (field == null) return $"{name} has no InputField";
+            field.Type(text);
+            return null;
+        }
+
+        /// <summary>The path of an object from its root, as "Root/Child/Leaf".</summary>
+        public static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+    }
+
+}
