@@ -153,13 +153,14 @@ namespace UnityEngine
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
         public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
+        /// <summary>The object itself is always searched; its children only where active, unless includeInactive.</summary>
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
-            if (!includeInactive && !activeInHierarchy) return null;
             var c = GetComponent(type);
             if (c != null) return c;
             foreach (Transform child in transform)
             {
+                if (!includeInactive && !child.gameObject.activeSelf) continue;
                 var r = child.gameObject.GetComponentInChildren(type, includeInactive);
                 if (r != null) return r;
             }
@@ -177,9 +178,9 @@ namespace UnityEngine
         }
         void CollectChildren(Type type, bool includeInactive, List<Component> list)
         {
-            if (!includeInactive && !activeInHierarchy) return;
             list.AddRange(GetComponents(type));
-            foreach (Transform child in transform) child.gameObject.CollectChildren(type, includeInactive, list);
+            foreach (Transform child in transform)
+                if (includeInactive || child.gameObject.activeSelf) child.gameObject.CollectChildren(type, includeInactive, list);
         }
         public T GetComponentInParent<T>() => (T)(object)GetComponentInParent(typeof(T));
         public T GetComponentInParent<T>(bool includeInactive) => (T)(object)GetComponentInParent(typeof(T));

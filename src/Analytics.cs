@@ -1,0 +1,53 @@
+using System.Collections.Generic;
+using System.Linq;
+using Pelmelio.Core.Utils;
+using UnityEngine;
+
+/// <summary>
+/// The game's analytics front. The analytics service itself is not part of this build: each event
+/// is written as one line with its fields.
+/// </summary>
+public class Analytics : PersistentSingleton<Analytics>
+{
+    public void Log(string eventName, Dictionary<string, object> parameters)
+    {
+        string fields = parameters == null ? string.Empty : string.Join(", ", parameters.Select(p => p.Key + "=" + p.Value));
+        Debug.Log("[Analytics] " + eventName + " {" + fields + "}");
+    }
+}
+
+/// <summary>
+/// Logs every button press of the UI.
+/// </summary>
+public class AnalyticsUIEventsListener : MonoBehaviour
+{
+    void OnEnable()
+    {
+        UIButtonClick.onAnyButtonClick += OnAnyButtonClick;
+    }
+
+    void OnDisable()
+    {
+        UIButtonClick.onAnyButtonClick -= OnAnyButtonClick;
+    }
+
+    private void OnAnyButtonClick(string id, UIButtonClick button)
+    {
+        Analytics.Instance.Log("uiButtonClick", new Dictionary<string, object>
+        {
+            { "button", id },
+            { "scene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name },
+        });
+    }
+}
+
+/// <summary>
+/// First-time user experience steps, sent to analytics.
+/// </summary>
+public static class FTUELogger
+{
+    public static void LogFTUEAnalytic(string step)
+    {
+        Analytics.Instance.Log("ftue", new Dictionary<string, object> { { "step", step } });
+    }
+}

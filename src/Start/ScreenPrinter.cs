@@ -1,0 +1,26 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Start
+{
+    /// <summary>
+    /// What the player would see: the active scene, every active text and the buttons on screen.
+    /// </summary>
+    public static class ScreenPrinter
+    {
+        public static void Print(TextWriter output)
+        {
+            output.WriteLine("scene: " + SceneManager.GetActiveScene().name);
+            output.WriteLine("texts:");
+            foreach (var text in Object.FindObjectsOfType<Text>().Where(t => !string.IsNullOrEmpty(t.text)))
+            {
+                output.WriteLine("  " + Host.PathOf(text.transform) + ": " + text.text.Replace("\n", " / "));
+            }
+            var buttons = Object.FindObjectsOfType<UIButtonClick>().Select(b => b.name).Distinct();
+            output.WriteLine("buttons: " + string.Join(", ", buttons));
+        }
+    }
+}
