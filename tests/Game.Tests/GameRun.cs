@@ -1,0 +1,57 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Runs the built game as a player would: the start's command line, commands on standard input,
+    /// and what it prints. Each run has its own data folder unless one is given.
+    /// </summary>
+    public static class GameRun
+    {
+        static readonly string GameDll = Path.Combine(AppContext.BaseDirectory, "Assembly-CSharp.dll");
+
+        public static string NewDataFolder()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        public static string Play(string commands, string data = null, params string[] options)
+        {
+            var psi = new ProcessStartInfo("dotnet")
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                UseShellExecute = false,
+                WorkingDirectory = AppContext.BaseDirectory,
+            };
+            psi.ArgumentList.Add("exec");
+            psi.ArgumentList.Add(GameDll);
+            psi.ArgumentList.Add("--data");
+            psi.ArgumentList.Add(data ?? NewDataFolder());
+            foreach (var o in options) psi.ArgumentList.Add(o);
+            using var process = Process.Start(psi);
+            var stderr = process.StandardError.ReadToEndAsync();
+            process.StandardInput.Write(commands.Replace(";", "\n") + "\n");
+            process.StandardInput.Close();
+            var output = process.StandardOutput.ReadToEnd();
+            if (!process.WaitForExit(120000)) { process.Kill(); throw new TimeoutException(output); }
+            return output + stderr.Result;
+        }
+
+        /// <summary>The lines that a `screen` command printed last, from "scene:" on.</summary>
+        public static string LastScreen(string output)
+        {
+            int i = output.LastIndexOf("scene: ", StringComparison.Ordinal);
+            return i < 0 ? string.Empty : output.Substring(i);
+        }
+
+        public static int Count(string output, string text) =>
+            output.Split('\n').Count(l => l.Contains(text));
+    }
+}
