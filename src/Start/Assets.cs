@@ -6,7 +6,7 @@ namespace Start
     /// The prefabs and ScriptableObjects the game loads from Resources, registered under the paths
     /// the code asks for. Each factory builds the asset as its prefab file would hold it.
     /// </summary>
-    public static class Assets
+    public static partial class Assets
     {
         public static void Register()
         {

@@ -5,7 +5,7 @@ namespace Start
     /// <summary>
     /// The scenes of the build, in build order, each built as its scene file would hold it.
     /// </summary>
-    public static class Scenes
+    public static partial class Scenes
     {
         public static void Register()
         {
