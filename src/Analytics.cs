@@ -14,6 +14,17 @@ public class Analytics : PersistentSingleton<Analytics>
         string fields = parameters == null ? string.Empty : string.Join(", ", parameters.Select(p => p.Key + "=" + p.Value));
         Debug.Log("[Analytics] " + eventName + " {" + fields + "}");
     }
+
+    /// <summary>A purchase with the soft currency: what was bought, what it gave and what it cost.</summary>
+    public void LogVCTransaction(string transactionName, Reward[] rewards, int cost)
+    {
+        var parameters = new Dictionary<string, object> { { "transaction", transactionName }, { "cost", cost } };
+        foreach (var info in Reward.GetAnalyticsInfo(rewards))
+        {
+            parameters[info.Key] = info.Value;
+        }
+        Log("vcTransaction", parameters);
+    }
 }
 
 /// <summary>

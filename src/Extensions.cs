@@ -72,6 +72,11 @@ public static class Extensions
         behaviour.DoAfterSeconds(state.length / Mathf.Abs(speed), onDone);
     }
 
+    public static DG.Tweening.Tweener MoveTweenActionWithPath(this Transform objectToMove, Vector3 finalPosition, float animDuration, float curveOffset = 1.5f, float middlePointPos = 0.5f, Action onDone = null)
+    {
+        return ToscanaTools.MoveTweenActionWithPath(objectToMove, finalPosition, animDuration, curveOffset, middlePointPos, onDone);
+    }
+
     public static T GetOrAddComponent<T>(this GameObject gameObject) where T : Component
     {
         T component = gameObject.GetComponent<T>();

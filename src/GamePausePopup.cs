@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using Pelmelio.Core.Utils;
 
 /// <summary>
 /// Pause dialog with sound and music toggles; any button tag other than the toggles and "close"

@@ -53,6 +53,12 @@ public class Savegame
     };
     public Dictionary<PowerupType, PowerUpInfo> powerUps = new Dictionary<PowerupType, PowerUpInfo>();
     public Dictionary<string, CharacterInfo> charactersInfo = new Dictionary<string, CharacterInfo>();
+    public int lives = 5;
+    /// <summary>When the next life is delivered (local ticks), while lives are below the maximum.</summary>
+    public long nextLifeTicks;
+    public long infiniteLivesEndTicks;
+    /// <summary>The skin chosen for each customizable item of the map, by item name.</summary>
+    public Dictionary<string, int> itemSkins = new Dictionary<string, int>();
 
     private static string FilePath
     {

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using Pelmelio.Core.Utils;
+using Pelmelio.Sounds;
 using UnityEngine;
 
 /// <summary>
@@ -9,6 +11,8 @@ public class SoundManager : PersistentSingleton<SoundManager>
 {
     private const string SFX_ENABLED_KEY = "SoundManager_SFXEnabled";
     private const string MUSIC_ENABLED_KEY = "SoundManager_MusicEnabled";
+
+    protected Dictionary<string, SoundEffect> registeredSounds = new Dictionary<string, SoundEffect>();
 
     public bool sfxEnabled = true;
     public bool musicEnabled = true;
@@ -32,6 +36,17 @@ public class SoundManager : PersistentSingleton<SoundManager>
     {
         musicEnabled = enable;
         PlayerPrefs.SetInt(MUSIC_ENABLED_KEY, enable ? 1 : 0);
+    }
+
+    /// <summary>
+    /// Makes a sound effect known by its id; an id already known is replaced only when asked to.
+    /// </summary>
+    public virtual void RegisterSound(SoundEffect sound, bool replace)
+    {
+        if (replace || !registeredSounds.ContainsKey(sound.id))
+        {
+            registeredSounds[sound.id] = sound;
+        }
     }
 
     public virtual void PlaySound(string soundId) { }

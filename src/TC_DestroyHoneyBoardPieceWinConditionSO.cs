@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq.Expressions;
 using UnityEngine;
+using PropertyData = Pelmelio.Serialization.PropertyData;
 
 [System.Serializable]
 [CustomSerializer(typeof(TC_DestroyHoneyBoardPieceWinCondition))]

@@ -28,6 +28,14 @@ public class TweaksSystem
         return intValues.TryGetValue(key, out value) ? value : defaultValue;
     }
 
+    /// <summary>
+    /// A value for the level being played: the key "Level{N}_{key}" for the player's next level.
+    /// </summary>
+    public int GetLoadedLevelIntValue(string key, int defaultValue)
+    {
+        return TryGetIntValue(string.Format("Level{0}_{1}", ToscanaBlackboard.Instance.savegame.GetNextLevel(), key), defaultValue);
+    }
+
     public string TryGetStringValue(string key, string defaultValue)
     {
         string value;

@@ -16,7 +16,7 @@ public class UICurtain : MonoBehaviour
     /// Shows, waits the given number of seconds, then hides. _onFinish runs before the object is
     /// deactivated.
     /// </summary>
-    public void Show(string textId, float _duration, Action _onFinish)
+    public void Show(string textId, float _duration, Action _onFinish = null)
     {
         gameObject.SetActive(true);
 

@@ -7,19 +7,23 @@ using UnityEngine.UI;
 namespace Start
 {
     /// <summary>
-    /// What the player would see: the active scene, every active text and the buttons on screen.
+    /// What the player would see: the active scene, the open popups, every active text and the buttons
+    /// on screen.
     /// </summary>
     public static class ScreenPrinter
     {
         public static void Print(TextWriter output)
         {
             output.WriteLine("scene: " + SceneManager.GetActiveScene().name);
+            var popups = Object.FindObjectsOfType<Popup>().Select(p => p.name);
+            output.WriteLine("popups: " + string.Join(", ", popups));
             output.WriteLine("texts:");
             foreach (var text in Object.FindObjectsOfType<Text>().Where(t => !string.IsNullOrEmpty(t.text)))
             {
                 output.WriteLine("  " + Host.PathOf(text.transform) + ": " + text.text.Replace("\n", " / "));
             }
-            var buttons = Object.FindObjectsOfType<UIButtonClick>().Select(b => b.name).Distinct();
+            var buttons = Object.FindObjectsOfType<UIButtonClick>().Select(b => b.name)
+                .Concat(Object.FindObjectsOfType<PopupButton>().Select(b => b.name)).Distinct();
             output.WriteLine("buttons: " + string.Join(", ", buttons));
         }
     }

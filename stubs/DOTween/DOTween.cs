@@ -90,7 +90,7 @@ namespace DG.Tweening
         internal AnimationCurve easeCurve;
         internal bool playing = true, started, complete, killed, autoKill = true, independentUpdate, speedBased;
         internal Sequence parent;
-        internal TweenCallback onStart, onPlay, onUpdate, onComplete, onKill, onStepComplete, onPause, onRewind;
+        public TweenCallback onStart, onPlay, onUpdate, onComplete, onKill, onStepComplete, onPause, onRewind;
         public bool active => !killed;
 
         internal float FullDuration => loops < 0 ? float.PositiveInfinity : duration * loops;

@@ -1,6 +1,7 @@
 // Stand-in for Unity's built-in components and assets: renderers, colliders and raycasts, cameras,
 // canvases, animation (clips with a length and events that fire by name after their time), and
-// placeholder art assets (sprites, textures, materials, fonts, audio).
+// placeholder art assets (sprites, textures, materials, fonts, audio); Gizmos, GL and
+// UnityEngine.Rendering's SortingGroup draw nothing.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -10,13 +11,34 @@ namespace UnityEngine
 {
     // ---- assets (blank placeholders) ----
     public partial class Texture : Object { public int width { get; set; } = 1; public int height { get; set; } = 1; }
+    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+    /// <summary>A texture whose pixels are kept as plain colours (white until set).</summary>
     public partial class Texture2D : Texture
     {
+        Color[] pixels;
         public Texture2D() { }
         public Texture2D(int w, int h) { width = w; height = h; }
+        public Texture2D(int w, int h, TextureFormat format, bool mipChain) : this(w, h) { this.format = format; mipmapCount = mipChain ? 2 : 1; }
         public static Texture2D whiteTexture => new Texture2D(1, 1);
-        public void SetPixel(int x, int y, Color c) { }
-        public Color GetPixel(int x, int y) => Color.white;
+        public TextureFormat format { get; private set; } = TextureFormat.RGBA32;
+        public int mipmapCount { get; private set; } = 1;
+        Color[] Pixels { get { if (pixels == null || pixels.Length != width * height) pixels = Enumerable.Repeat(Color.white, width * height).ToArray(); return pixels; } }
+        public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) Pixels[y * width + x] = c; }
+        public Color GetPixel(int x, int y) => Pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
+        public Color[] GetPixels() => (Color[])Pixels.Clone();
+        public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
+        {
+            var r = new Color[blockWidth * blockHeight];
+            for (int j = 0; j < blockHeight; j++) for (int i = 0; i < blockWidth; i++) r[j * blockWidth + i] = GetPixel(x + i, y + j);
+            return r;
+        }
+        public void SetPixels(Color[] colors) { if (colors.Length != width * height) throw new ArgumentException("Array size must be at least width*height"); pixels = (Color[])colors.Clone(); }
+        public byte[] GetRawTextureData() => Pixels.SelectMany(c => { Color32 k = c; return new[] { k.r, k.g, k.b, k.a }; }).ToArray();
+        public void LoadRawTextureData(byte[] data)
+        {
+            var p = Pixels;
+            for (int i = 0; i < p.Length && i * 4 + 3 < data.Length; i++) p[i] = new Color32(data[i * 4], data[i * 4 + 1], data[i * 4 + 2], data[i * 4 + 3]);
+        }
         public void Apply() { }
     }
     public partial class RenderTexture : Texture
@@ -25,11 +47,13 @@ namespace UnityEngine
         public static RenderTexture active { get; set; }
         public void Release() { }
         public bool Create() => true;
+        public void DiscardContents(bool discardColor, bool discardDepth) { }
     }
     public partial class Sprite : Object
     {
         public Texture2D texture { get; set; } = new Texture2D();
         public Rect rect { get; set; } = new Rect(0, 0, 100, 100);
+        public Rect textureRect => rect;
         public Bounds bounds { get; set; } = new Bounds(Vector3.zero, Vector3.one);
         public Vector2 pivot { get; set; }
         public float pixelsPerUnit { get; set; } = 100;
@@ -120,6 +144,22 @@ namespace UnityEngine
         public override Bounds bounds => new Bounds(transform.TransformPoint(center), Vector3.Scale(transform.lossyScale, size) + new Vector3(0, 0, size.z == 0 ? 0.001f : 0));
     }
     public partial class SphereCollider : Collider { public float radius { get; set; } = 0.5f; public Vector3 center { get; set; } public override Bounds bounds => new Bounds(transform.TransformPoint(center), Vector3.one * radius * 2 * transform.lossyScale.x); }
+    public partial class CapsuleCollider : Collider
+    {
+        public float radius { get; set; } = 0.5f;
+        public float height { get; set; } = 2f;
+        public Vector3 center { get; set; }
+        public int direction { get; set; } = 1;
+        public override Bounds bounds
+        {
+            get
+            {
+                var size = new Vector3(radius * 2, radius * 2, radius * 2);
+                size[direction] = Mathf.Max(height, radius * 2);
+                return new Bounds(transform.TransformPoint(center), Vector3.Scale(transform.lossyScale, size));
+            }
+        }
+    }
     public partial class MeshCollider : Collider { }
     public partial class Collider2D : Component { public bool enabled { get; set; } = true; }
     public partial class BoxCollider2D : Collider2D { public Vector2 size { get; set; } = Vector2.one; public Vector2 offset { get; set; } }
@@ -227,8 +267,10 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public bool loop { get; set; }
         public bool mute { get; set; }
+        public float pitch { get; set; } = 1f;
         public bool isPlaying { get; private set; }
         public void Play() => isPlaying = true;
+        public void PlayDelayed(float delay) => isPlaying = true;
         public void Stop() => isPlaying = false;
         public void PlayOneShot(AudioClip c) { }
     }
@@ -340,6 +382,8 @@ namespace UnityEngine
     public partial struct AnimatorStateInfo
     {
         internal string stateName; internal float time, clipLength;
+        /// <summary>The state's own speed; states play at their normal speed.</summary>
+        public float speed => 1f;
         public bool IsName(string name) => stateName == name || (stateName != null && stateName.EndsWith("." + name));
         public float normalizedTime => clipLength > 0 ? time / clipLength : 1f;
         public float length => clipLength;
@@ -393,6 +437,10 @@ namespace UnityEngine
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layer) => player.clip == null ? new AnimatorClipInfo[0] : new[] { new AnimatorClipInfo { clip = player.clip, weight = 1 } };
         public bool IsInTransition(int layer) => false;
         public int layerCount => 1;
+        readonly Dictionary<int, float> layerWeights = new Dictionary<int, float>();
+        /// <summary>Controllers here have the one base layer.</summary>
+        public int GetLayerIndex(string layerName) => layerName == "Base Layer" ? 0 : -1;
+        public void SetLayerWeight(int layerIndex, float weight) => layerWeights[layerIndex] = weight;
         internal void Tick() { if (isActiveAndEnabled) player.Advance(gameObject, Time.deltaTime); }
     }
 
@@ -485,4 +533,18 @@ namespace UnityEngine
         public partial struct MinMaxCurve { public float constant; public MinMaxCurve(float c) { constant = c; } public static implicit operator MinMaxCurve(float c) => new MinMaxCurve(c); }
         public partial struct MinMaxGradient { public Color color; public MinMaxGradient(Color c) { color = c; } public static implicit operator MinMaxGradient(Color c) => new MinMaxGradient(c); }
     }
+
+    public static partial class Gizmos
+    {
+        public static void DrawWireCube(Vector3 center, Vector3 size) { }
+    }
+    public static partial class GL
+    {
+        public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor) { }
+    }
+}
+
+namespace UnityEngine.Rendering
+{
+    public partial class SortingGroup : Behaviour { }
 }

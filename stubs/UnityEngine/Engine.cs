@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's player loop: lifecycle messages, the frame loop on a simulated
 // clock (one frame = 1/30 s), coroutines, Invoke, Destroy at the end of the frame, Instantiate as a
-// deep clone, and the scene list.
+// deep clone, and the scene list. Animators, Animations and NavMeshAgents are ticked once a frame.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -240,11 +240,15 @@ namespace UnityEngine
                 if (b.destroyed) continue;
                 if (b is Animator a) a.Tick();
                 else if (b is Animation an) an.Tick();
+                else if (b is AI.NavMeshAgent agent) agent.Tick();
             }
             StepCoroutines(false);
             RunStarts();
             CallAll("LateUpdate");
+            GUIPass.Begin();
+            CallAll("OnGUI");
             OnGUIPhase?.Invoke();
+            GUIPass.End();
             StepCoroutines(true);
             EndOfFrame();
         }

@@ -1,6 +1,7 @@
 // The stand-in's host interface: what the Unity player does around the game. The start registers
 // its scene builders and assets here, boots the first scene, runs frames, and passes on a player's
-// input (clicks, drags, keys, typed text, screen size) as the EventSystem and Input would.
+// input (clicks, drags, keys, typed text, screen size) as the EventSystem and Input would, and
+// clicks on OnGUI buttons.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -169,6 +170,16 @@ namespace UnityEngine
             Release(go, data);
             return null;
         }
+
+        /// <summary>A click on the OnGUI button (or toggle) with that label, answered in the next OnGUI pass. Returns an error, or null.</summary>
+        public static string ClickGUI(string label)
+        {
+            if (!GUIPass.last.Contains(label)) return $"no OnGUI control labelled {label}";
+            GUIPass.queuedClicks.Add(label);
+            return null;
+        }
+        /// <summary>The text of every OnGUI label, box and button drawn in the last frame, in drawing order.</summary>
+        public static IReadOnlyList<string> GUILabelsDrawn => GUIPass.last;
 
         public static void Key(KeyCode key) => Input.PressKey(key);
         public static void SetMousePosition(Vector2 p) => Input.mousePosition = p;

@@ -324,6 +324,7 @@ namespace UnityEngine
                 if (gameObject != null && !gameObject.isAsset && gameObject.activeInHierarchy && awoken)
                     Engine.CallMessage(this, value ? "OnEnable" : "OnDisable", null, false);
                 if (value && gameObject != null && gameObject.activeInHierarchy && !awoken && !gameObject.isAsset) Engine.Awaken(this);
+                else if (value && gameObject != null && gameObject.activeInHierarchy && awoken) Engine.QueueStart(this);
             }
         }
         public bool isActiveAndEnabled => enabledFlag && gameObject != null && gameObject.activeInHierarchy;

@@ -1,6 +1,7 @@
 // Stand-in for Unity's runtime services: Time (a simulated clock), Debug (standard output), Random
 // (seeded), Application, PlayerPrefs (a file in the data folder), Resources (assets registered by
-// the host and TextAssets from the Resources folder), Screen, Input, layers and tags, attributes.
+// the host and TextAssets from the Resources folder), JsonUtility, Screen, Input, the on-screen
+// keyboard, layers and tags, attributes, and UnityEngine.Assertions.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -59,10 +60,11 @@ namespace UnityEngine
         public static void Assert(bool condition) { if (!condition) LogError("Assertion failed"); }
         public static void Assert(bool condition, object message) { if (!condition) LogError("Assertion failed: " + message); }
         public static void DrawLine(Vector3 a, Vector3 b) { }
-        public static void DrawLine(Vector3 a, Vector3 b, Color c, float d = 0) { }
+        public static void DrawLine(Vector3 a, Vector3 b, Color c, float d = 0, bool depthTest = true) { }
         public static void DrawRay(Vector3 a, Vector3 b) { }
-        public static void DrawRay(Vector3 a, Vector3 b, Color c, float d = 0) { }
+        public static void DrawRay(Vector3 a, Vector3 b, Color c, float d = 0, bool depthTest = true) { }
         public static void Break() { }
+        public static void DebugBreak() { }
     }
 
     public interface ILogger { bool logEnabled { get; set; } void Log(object message); }
@@ -226,6 +228,16 @@ namespace UnityEngine
         public static ResourceRequest LoadAsync(string path, Type type) { var r = new ResourceRequest { loaded = Load(path, type) }; r.isDone = true; return r; }
         public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.isDone = true; return op; }
         public static void UnloadAsset(Object asset) { }
+        /// <summary>Every loaded object of the type: the assets loaded so far and the scenes' objects, inactive ones too.</summary>
+        public static T[] FindObjectsOfTypeAll<T>() where T : Object => loaded.Values.OfType<T>().Concat(Object.FindObjectsOfTypeAll<T>()).Distinct().ToArray();
+    }
+
+    /// <summary>Serializes an object's public fields to JSON and back, as JsonUtility does.</summary>
+    public static partial class JsonUtility
+    {
+        static readonly JsonSerializerOptions options = new JsonSerializerOptions { IncludeFields = true };
+        public static string ToJson(object obj) => obj == null ? "" : JsonSerializer.Serialize(obj, obj.GetType(), options);
+        public static T FromJson<T>(string json) => JsonSerializer.Deserialize<T>(json, options);
     }
 
     public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, Landscape = 3, LandscapeRight = 4, AutoRotation = 5 }
@@ -252,8 +264,12 @@ namespace UnityEngine
 
     public static partial class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
 
-    public static partial class LayerMask
+    public partial struct LayerMask
     {
+        int mask;
+        public int value { get => mask; set => mask = value; }
+        public static implicit operator int(LayerMask m) => m.mask;
+        public static implicit operator LayerMask(int m) => new LayerMask { mask = m };
         // The project's layer and tag settings: Unity's built-in ones and the names the game's code uses.
         static readonly string[] layers = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Board", "BoardPiece", "BoardTile", "Tile", "Character" };
         static readonly HashSet<string> tags = new HashSet<string> { "Untagged", "Respawn", "Finish", "EditorOnly", "MainCamera", "Player", "GameController", "border", "DragableCamera", "GameCamera" };
@@ -285,10 +301,10 @@ namespace UnityEngine
         internal static void PressKey(KeyCode k) => queued.Add(k);
         internal static void BeginFrame()
         {
+            // A pressed key is down in its frame and released (up) in the next one.
+            up.Clear();
             foreach (var k in down) up.Add(k);
             down.Clear(); held.Clear();
-            if (queued.Count == 0) { up.Clear(); return; }
-            up.Clear();
             foreach (var k in queued) { down.Add(k); held.Add(k); }
             queued.Clear();
         }
@@ -315,9 +331,15 @@ namespace UnityEngine
         public static DeviceOrientation deviceOrientation => Screen.width > Screen.height ? DeviceOrientation.LandscapeLeft : DeviceOrientation.Portrait;
     }
 
+    /// <summary>The on-screen keyboard: it is up while an InputField is being edited.</summary>
+    public partial class TouchScreenKeyboard
+    {
+        public static bool visible => Object.FindObjectsOfType<UI.InputField>().Any(f => f.isFocused);
+    }
+
     // ---- attributes ----
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
+    public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
     [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
     [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteAlways : Attribute { }
@@ -351,6 +373,11 @@ namespace UnityEngine
         public RuntimeInitializeOnLoadMethodAttribute() { loadType = RuntimeInitializeLoadType.AfterSceneLoad; }
         public RuntimeInitializeOnLoadMethodAttribute(RuntimeInitializeLoadType t) { loadType = t; }
     }
+}
+
+namespace UnityEngine.Assertions
+{
+    public static partial class Assert { }
 }
 
 namespace UnityEngine.Serialization

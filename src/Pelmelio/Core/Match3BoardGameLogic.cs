@@ -556,7 +556,7 @@ namespace Pelmelio.Core
             this.isPaused = _pause;
         }
 
-        public void UpdateConditions(int extraMoves, int extraTime)
+        public void UpdateConditions(int extraMoves, int extraTime = 0)
         {
             // Only moves or time are added, depending on the type of the lose condition. Any other
             // type receives 0.

@@ -409,7 +409,7 @@ namespace Pelmelio.Serialization
 			return spawnRuleInfo;
 		}
 
-		private PropertiesDataSO ConvertPropertiesDataToPropertiesDataSO(PropertiesData propertiesData)
+		private PropertiesDataSO ConvertPropertiesDataToPropertiesDataSO(Pelmelio.Core.Data.PropertiesData propertiesData)
 		{
 			if (propertiesData == null || propertiesData.properties == null || propertiesData.properties.Count == 0)
 			{
@@ -510,14 +510,14 @@ namespace Pelmelio.Serialization
 			return spawnRule;
 		}
 
-		private PropertiesData ConvertPropertiesDataSOToPropertiesData(PropertiesDataSO propertiesDataSO)
+		private Pelmelio.Core.Data.PropertiesData ConvertPropertiesDataSOToPropertiesData(PropertiesDataSO propertiesDataSO)
 		{
 			if (propertiesDataSO == null || propertiesDataSO.properties == null || propertiesDataSO.properties.Count == 0)
 			{
 				return null;
 			}
 
-			var propertiesData = new PropertiesData();
+			var propertiesData = new Pelmelio.Core.Data.PropertiesData();
 
 			// Convert each PropertyDataSO to PropertyData
 			var proeprties = propertiesDataSO.properties.Select(prop => ConvertPropertyDataSOToPropertyData(prop));

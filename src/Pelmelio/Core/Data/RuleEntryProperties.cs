@@ -35,7 +35,7 @@ namespace Pelmelio.Core.Data
             List<Type> declaringTypesToIgnore = GetDeclaringTypesToIgnore();
 
             //We create a dinamic object, which is a dictionary filled with params from sourceTile object.
-            Dictionary<string, object> dinamicObj = GameObjectMerger.GetDictionaryOfParams(sourceTile, declaringTypesToIgnore, propertyFiltersToIgnore: null, filterPropertiesWithTypeAttribute: true);
+            Dictionary<string, object> dinamicObj = GameObjectMerger.GetDictionaryOfParams(sourceTile, declaringTypesToIgnore, typesToIgnore: null, enumsWithType: true);
 
             //We obtain the List of PropertyData objects to be set into the Inspector Tooling.
             List<PropertyData> propertyDatas = RuleEntryPropertiesProvider.GetPropertiesFromDictionaryOfParams(dinamicObj);

@@ -84,7 +84,7 @@ namespace Pelmelio.Core.Data
             else //The original properties will be the ones in "last" when the propety is set for the first time
             {
                 //we obtain all original properties from the prefab object
-                lastPropsDictionary = GameObjectMerger.GetDictionaryOfParams(tile, tileTypes, propertyFiltersToIgnore: null, filterPropertiesWithTypeAttribute: false);
+                lastPropsDictionary = GameObjectMerger.GetDictionaryOfParams(tile, tileTypes, typesToIgnore: null, enumsWithType: false);
                 originalPropertiesByTileName.Add(tileName, lastPropsDictionary);
             }
 
@@ -97,8 +97,8 @@ namespace Pelmelio.Core.Data
                 return;
             }
 
-            // removeSameValues is false, so the diff is not reduced to only the changed entries.
-            var diff = GameObjectMerger.GetDiffOfDictionaries(lastPropsDictionary, dictionary, removeSameValues: false);
+            // requiredSameParams is false: snapshot keys the properties do not name are skipped.
+            var diff = GameObjectMerger.GetDiffOfDictionaries(lastPropsDictionary, dictionary, requiredSameParams: false);
 
             if (diff == null || diff.Count == 0)
             {
@@ -205,7 +205,7 @@ namespace Pelmelio.Core.Data
                 }
             }
 
-            return GameObjectMerger.SanitizeDictionary(dictionary, shouldProcessEnums: true);
+            return GameObjectMerger.SanitizeDictionary(dictionary, sanitizeEnumType: true);
         }
 
         /// <summary>

@@ -5,6 +5,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Pelmelio.Core.BoardElement;
+using Pelmelio.Core.Utils;
 
 namespace Pelmelio.Core.Data
 {

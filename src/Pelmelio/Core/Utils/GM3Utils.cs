@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
 using Pelmelio.Core.BoardElement;
+using Pelmelio.Core.Data;
 using Pelmelio.Core.Types;
 using DG.Tweening;
 using Pelmelio.Serialization;
@@ -450,7 +451,7 @@ namespace Pelmelio.Core.Utils {
             }
         }
 
-        public static bool IsCollection (Type objectType) {
+        public static bool IsCollection (this Type objectType) {
             // The interface is looked up by its simple name, which matches the non-generic
             // System.Collections.ICollection.
             return objectType.IsArray || objectType.GetInterface ("ICollection") != null;
@@ -460,7 +461,7 @@ namespace Pelmelio.Core.Utils {
         /// Accepts arrays and single-argument generic collections whose element type is T or a
         /// subclass of it; types that implement an interface T are not accepted.
         /// </summary>
-        public static bool IsCollection<T> (Type objectType) {
+        public static bool IsCollection<T> (this Type objectType) {
 
             bool type1 = IsCollection (objectType);
             if (!type1)
@@ -494,7 +495,7 @@ namespace Pelmelio.Core.Utils {
         /// Returns null for non-collections and for collections that have no single generic
         /// argument.
         /// </summary>
-        public static Type GetCollectionType (Type objectType) {
+        public static Type GetCollectionType (this Type objectType) {
             bool type1 = IsCollection (objectType);
             if (!type1)
                 return null;

@@ -1,4 +1,3 @@
-using Pelmelio.Core.BoardElement.View;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -7,7 +6,7 @@ using System;
 
 namespace Pelmelio.Core.BoardElement.Effect
 {
-    public class BaseDestroyElementEffect : AbstractDestroyElementEffect
+    public abstract class BaseDestroyElementEffect : AbstractDestroyElementEffect
     {
         [HideInInspector] public bool isRunning;
         public bool blockAffectedBoardPiecesUntilFinish;

@@ -1,0 +1,47 @@
+using UnityEngine;
+
+/// <summary>
+/// Helpers on the object hierarchy that the game's scripts call as extension methods.
+/// </summary>
+public static class HierarchyExtensions
+{
+    /// <summary>A copy of the object made a child of the parent, keeping its local layout.</summary>
+    public static GameObject InstantiateOnParent(this GameObject prefab, Transform parent)
+    {
+        return Object.Instantiate(prefab, parent, false);
+    }
+
+    /// <summary>The first descendant with that name, searched depth first; null when there is none.</summary>
+    public static Transform FindRecursively(this Transform root, string name)
+    {
+        foreach (Transform child in root)
+        {
+            if (child.name == name) return child;
+            var found = child.FindRecursively(name);
+            if (found != null) return found;
+        }
+        return null;
+    }
+
+    /// <summary>The nearest ancestor with that name; null when there is none.</summary>
+    public static Transform FindParentRecursively(this Transform transform, string name)
+    {
+        for (var t = transform.parent; t != null; t = t.parent)
+        {
+            if (t.name == name) return t;
+        }
+        return null;
+    }
+
+    /// <summary>Shuffles the array in place with the game's random numbers.</summary>
+    public static void Shuffle<T>(this T[] array)
+    {
+        for (int i = array.Length - 1; i > 0; i--)
+        {
+            int j = Random.Range(0, i + 1);
+            var tmp = array[i];
+            array[i] = array[j];
+            array[j] = tmp;
+        }
+    }
+}
