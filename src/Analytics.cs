@@ -9,6 +9,18 @@ using UnityEngine;
 /// </summary>
 public class Analytics : PersistentSingleton<Analytics>
 {
+    /// <summary>The next level as the player counts it in the current context.</summary>
+    public static string NextLevelAnalyticsName
+    {
+        get { return "Level_" + ToscanaBlackboard.Instance.savegame.GetNextLevel(); }
+    }
+
+    /// <summary>The level file the next level plays.</summary>
+    public static string NextRealLevelAnalyticsName
+    {
+        get { return "Level_" + ToscanaBlackboard.Instance.NextLevelRealIndex; }
+    }
+
     public void Log(string eventName, Dictionary<string, object> parameters)
     {
         string fields = parameters == null ? string.Empty : string.Join(", ", parameters.Select(p => p.Key + "=" + p.Value));

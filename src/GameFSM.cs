@@ -1,8 +1,12 @@
+using Pelmelio.Core;
 using UnityEngine;
+
+/// <summary>Where the Game scene goes when the level is left.</summary>
+public enum GameFSMStateQuitExitType { Map, Retry }
 
 /// <summary>
 /// The Game scene's controller: its state machine and the panels the states show. The level
-/// starts running as the scene starts.
+/// starts running as the scene starts, and the HUD's goal display follows the level's goal.
 /// </summary>
 public class GameFSM : SceneSingleton<GameFSM>
 {
@@ -27,6 +31,17 @@ public class GameFSM : SceneSingleton<GameFSM>
     void Awake()
     {
         fsm = gameObject.AddComponent<FSM>();
+        Match3BoardGameLogic.OnStartGame += HandleOnStartGame;
+    }
+
+    void OnDestroy()
+    {
+        Match3BoardGameLogic.OnStartGame -= HandleOnStartGame;
+    }
+
+    private void HandleOnStartGame()
+    {
+        gameUI.GetComponentInChildren<ObjectiveDisplayer>(true).winCondition = Match3BoardGameLogic.Instance.CurrentWinCondition;
     }
 
     void Start()

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using TweaksSystemInternal;
-using FSM;
+using static FSM;
 using Pelmelio.Core.Input;
 using Pelmelio.Core.Utils;
 using Pelmelio.Core.Localization;

@@ -1,4 +1,4 @@
-using FSM;
+using static FSM;
 using Pelmelio.Core.Utils;
 using Pelmelio.Core;
 using UnityEngine.SceneManagement;

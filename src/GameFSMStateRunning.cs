@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using FSM;
+using static FSM;
 using Pelmelio.Core.Utils;
 using Pelmelio.Core.Input;
 using Pelmelio.Core.Finder;
@@ -228,7 +228,7 @@ public class GameFSMStateRunning : State
 		// is scaled away so it cannot be reopened.
 		if(PopupManager.Instance.frontPopup is GamePausePopup)
 		{
-			PopupManager.Instance.Done(PopupManager.Instance.frontPopup);
+			PopupManager.Instance.Done(PopupManager.Instance.frontPopup, null);
 		}
 		var scaleTransform = SceneSingleton<GameFSM>.Instance.gameUI.transform.Find("BtnPause").transform;
 

@@ -1,5 +1,5 @@
 using System;
-using FSM;
+using static FSM;
 using Pelmelio.Core.PowerUps;
 using Pelmelio.Core.Utils;
 using UnityEngine;

@@ -33,6 +33,26 @@ public static class HierarchyExtensions
         return null;
     }
 
+    /// <summary>Puts the object and all its descendants on the layer.</summary>
+    public static void ChangeLayerRecursively(this GameObject go, int layer)
+    {
+        go.layer = layer;
+        foreach (Transform child in go.transform) child.gameObject.ChangeLayerRecursively(layer);
+    }
+
+    /// <summary>
+    /// The box around the object's renderers (with recursive, its descendants' too); an object
+    /// without renderers gives a box of no size at its position.
+    /// </summary>
+    public static Bounds GetBounds(this GameObject go, bool recursive)
+    {
+        var renderers = recursive ? go.GetComponentsInChildren<Renderer>() : go.GetComponents<Renderer>();
+        if (renderers.Length == 0) return new Bounds(go.transform.position, Vector3.zero);
+        var bounds = renderers[0].bounds;
+        foreach (var renderer in renderers) bounds.Encapsulate(renderer.bounds);
+        return bounds;
+    }
+
     /// <summary>Shuffles the array in place with the game's random numbers.</summary>
     public static void Shuffle<T>(this T[] array)
     {

@@ -7,6 +7,7 @@ using Pelmelio.Core.Data;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
+using Pelmelio.Core.Utils;
 
 public class LevelInfoPopup : Popup {
     public Text titleLabel;

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Pelmelio.Core.PowerUps;
+using Pelmelio.Core.Utils;
 
 public class PowerupPurchasePopup : Popup
 {

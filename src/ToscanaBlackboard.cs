@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Pelmelio.Core.Utils;
 using UnityEngine;
 
@@ -62,6 +63,39 @@ public class ToscanaBlackboard : PersistentSingleton<ToscanaBlackboard>
     private static string LevelPath(int level)
     {
         return "Levels/Level_" + level;
+    }
+
+    /// <summary>
+    /// Moves to a day with the given steps of its graph open, as node indices separated by ','
+    /// ("3,5"); with none given the day starts from its beginning.
+    /// </summary>
+    public void SetCurrentDayAndNodes(int day, string nodes)
+    {
+        savegame.CurrentDay = day;
+        savegame.OpenNodesIDs = null;
+        if (nodes != null)
+        {
+            var graph = Resources.Load<DayGraph>(DayPath(day));
+            savegame.OpenNodesIDs = nodes.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)
+                .Select(idx => ((SequenceBaseNode)graph.nodes[int.Parse(idx)]).NodeGuid)
+                .ToList();
+        }
+        savegame.Save();
+    }
+
+    /// <summary>The day and the indices of its open steps, as SetCurrentDayAndNodes takes them: "1_0,2".</summary>
+    public string GetDayAndCurrentNodes()
+    {
+        var graph = Resources.Load<DayGraph>(DayPath(savegame.CurrentDay));
+        var nodes = graph == null || savegame.OpenNodesIDs == null
+            ? Enumerable.Empty<string>()
+            : savegame.OpenNodesIDs.Select(id => graph.nodes.FindIndex(node => ((SequenceBaseNode)node).NodeGuid == id).ToString());
+        return savegame.CurrentDay + "_" + string.Join(",", nodes);
+    }
+
+    private static string DayPath(int day)
+    {
+        return "Day_" + day.ToString().PadLeft(4, '0');
     }
 
     void Awake()

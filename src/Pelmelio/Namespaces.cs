@@ -10,6 +10,7 @@ namespace PRIDAZO.USECASES { }
 namespace PRIDAZO.USECASES.CORE { }
 namespace PelmeLio.Core.Utils { }
 namespace ToscanaCore.CommercialConfiguration { }
+namespace TweaksSystemInternal { }
 namespace Pelmelio.Core.Animation { }
 namespace Pelmelio.Core.AssetLocator { }
 namespace Pelmelio.Core.Board.Actions { }
@@ -22,6 +23,7 @@ namespace Pelmelio.Core.Game { }
 namespace Pelmelio.Core.Intefaces { }
 namespace Pelmelio.Core.Interface { }
 namespace Pelmelio.Core.Interfaces { }
+namespace Pelmelio.Core.Localization { }
 namespace Pelmelio.Core.Manager { }
 namespace Pelmelio.Core.Managers { }
 namespace Pelmelio.Core.Providers { }
@@ -30,6 +32,7 @@ namespace Pelmelio.Core.UI { }
 namespace Pelmelio.Core.VFX { }
 namespace Pelmelio.Events { }
 namespace Pelmelio.LevelEditor.Managers { }
+namespace Pelmelio.MAgent { }
 namespace Pelmelio.Managers { }
 namespace Pelmelio.Menu.Managers { }
 namespace Pelmelio.Menu.Services { }

@@ -67,6 +67,7 @@ namespace Start
                     case "click": error = Host.Click(Rest(1)); break;
                     case "longpress": error = Host.LongPress(words[1]); break;
                     case "drag": error = Host.Drag(words[1], F(2), F(3)); break;
+                    case "tap": error = Tap(int.Parse(words[1]), int.Parse(words[2])); break;
                     case "key": Host.Key((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true)); break;
                     case "resize": Host.Resize(int.Parse(words[1]), int.Parse(words[2])); break;
                     case "type": error = Host.Type(words[1], words.Length > 2 ? Rest(2) : string.Empty); break;
@@ -82,6 +83,16 @@ namespace Start
             if (error != null) Console.Out.WriteLine("! " + error);
             Host.Frame();
             return !Host.QuitRequested;
+        }
+
+        /// <summary>A tap on the board cell at row, col: at the cell's place on the screen, through the gesture recognizers.</summary>
+        static string Tap(int row, int col)
+        {
+            var board = Pelmelio.Core.Match3BoardGameLogic.IsInstanceValid ? Pelmelio.Core.Match3BoardGameLogic.Instance.CurrentBoardData : null;
+            if (board == null) return "no board on screen";
+            if (row < 0 || col < 0 || row >= board.NumRows || col >= board.NumColumns || board[row, col] == null) return $"no cell {row} {col}";
+            FingerGestures.SimulateTap(Camera.main.WorldToScreenPoint(board[row, col].transform.position));
+            return null;
         }
     }
 }

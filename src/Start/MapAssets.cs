@@ -31,7 +31,7 @@ namespace Start
             Host.RegisterResource("Popups/Map/StorePopup", () => Popup<StorePopup>("StorePopup", "STORE", "close").gameObject);
             Host.RegisterResource("Popups/Map/AlbumPopup", AlbumPopup);
             Host.RegisterResource("Popups/Map/LivesPopup", LivesPopup);
-            Host.RegisterResource("Popups/Map/PausePopup", PausePopup);
+            Host.RegisterResource("Popups/Map/PausePopup", MapPause);
             Host.RegisterResource("Popups/Map/DailyRewardPopup", () => RewardPopup("DailyRewardPopup", "DAILY_REWARD"));
             Host.RegisterResource("Popups/Map/RewardPopup", () => RewardPopup("RewardPopup", "REWARD"));
             Host.RegisterResource("Popups/Map/EndContentChallengePopup", EndContentChallengePopup);
@@ -159,7 +159,7 @@ namespace Start
             return popup.gameObject;
         }
 
-        static GameObject PausePopup()
+        static GameObject MapPause()
         {
             var popup = Popup<MapPausePopup>("PausePopup", "PAUSE", "exit", "close");
             popup.sfxButton = PopupButton(popup.transform, "toggleFX", "BUTTON_SFX").GetComponent<PopupButton>();

@@ -365,7 +365,8 @@ namespace UnityEngine
                 foreach (var mb in go.GetComponents<MonoBehaviour>())
                     Engine.CallMessage(mb, e.functionName, arg, true);
             }
-            if (clip != null && time >= clip.length)
+            if (speed < 0 && time <= 0) { time = 0; playing = false; }
+            if (clip != null && speed >= 0 && time >= clip.length)
             {
                 if (clip.isLooping || clip.wrapMode == WrapMode.Loop) { time -= Math.Max(clip.length, 1e-3f); nextEvent = 0; }
                 else if (clip.wrapMode != WrapMode.ClampForever) playing = false;
@@ -477,7 +478,7 @@ namespace UnityEngine
         {
             var s = this[name];
             if (s == null) { if (clip != null && clip.name == name) { player.Play(clip); return true; } return false; }
-            player.Play(s.clip); player.speed = s.speed; return true;
+            player.Play(s.clip, s.speed < 0 ? 1f : 0f); player.speed = s.speed; return true;
         }
         public bool Play(PlayMode mode) => Play();
         public bool Play(string name, PlayMode mode) => Play(name);

@@ -19,6 +19,12 @@ namespace Pelmelio.Core.BoardElement
 			public const TileType NONE = TileType.NONE;
 		}
 
+		/// <summary>Names the tutorials compare TileType with.</summary>
+		public static class TileTypes
+		{
+			public const TileType regular = TileType.NORMAL;
+		}
+
 		public static event Action<DefaultTile> OnTileMovingStopped;
 		public static event Action<DefaultTile> OnAnyTileAttachedToBoard;
 		public static event Action<DefaultTile> OnTileTap;

@@ -128,7 +128,7 @@ namespace Pelmelio.Core.Finder
 
         public override void DestroyAllMatches(bool avoidSpecials = false)
         {
-            base.DestroyAllMatches(avoidSpecials);
+            matchAdvancedData.Clear();
 
             Debug.Log($"[ColorIslandMatchesFinder] DestroyAllMatches -> Destroy nothing");
         }

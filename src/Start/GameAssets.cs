@@ -1,0 +1,209 @@
+using System.Linq;
+using Pelmelio.Core.BoardComponent;
+using Pelmelio.Core.BoardElement;
+using Pelmelio.Core.Controller;
+using Pelmelio.Core.Data;
+using Pelmelio.Core.Data.Condition;
+using Pelmelio.Core.PowerUps;
+using Pelmelio.Core.Types;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Start
+{
+    /// <summary>
+    /// The Game scene's assets: the match-3 framework's configuration (move definition, sets of
+    /// tiles, board pieces, goals and move limits, the board template) and the Game popups.
+    /// </summary>
+    public static partial class Assets
+    {
+        const string Sets = "GM3Framework/Configuration/Sets/";
+
+        static readonly TileColorType[] colors = { TileColorType.Red, TileColorType.Blue, TileColorType.Green, TileColorType.Yellow, TileColorType.Purple };
+
+        static void RegisterGame()
+        {
+            Host.RegisterResource("GM3Framework/Configuration/DefaultMoveDefinition", () =>
+            {
+                var move = ScriptableObject.CreateInstance<MoveDefinition>();
+                move.fallCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+                move.accelerationFallTime = 0.3f;
+                return move;
+            });
+            Host.RegisterResource(Sets + "Tiles", () => Set<TileSet>("Tiles", colors.Select(PlainTile)
+                .Concat(new[] { LineTile("TileRow", TileType.SPECIAL_ROW), LineTile("TileColumn", TileType.SPECIAL_COLUMN), BombTile() }).ToArray()));
+            Host.RegisterResource(Sets + "BoardPieces", () => Set<BoardPieceSet>("BoardPieces", BoardPiece()));
+            Host.RegisterResource(Sets + "WinConditions", () => Set<WinConditionSet>("WinConditions",
+                new GameObject("TC_DestroyTileWinCondition", typeof(TC_DestroyTileWinCondition)).transform));
+            Host.RegisterResource(Sets + "LoseConditions", () => Set<LoseConditionSet>("LoseConditions",
+                new GameObject("TC_MoveLoseCondition", typeof(TC_MoveLoseCondition)).transform));
+            Host.RegisterResource(Sets + "Borders", () => Set<BorderSet>("Borders"));
+            Host.RegisterResource(Sets + "PowerUps", () => Set<PowerUpSet>("PowerUps"));
+            Host.RegisterResource("GM3Framework/Configuration/BoardTemplates/DefaultBoardTemplate", BoardTemplate);
+            Host.RegisterResource("Game/ObjectiveDisplayerItem", ObjectiveDisplayerItem);
+            Host.RegisterResource("Game/ReshuffleEffect", () => new GameObject("ReshuffleEffect", typeof(ParticleSystem)));
+            Host.RegisterResource("Game/HintEffect", () => new GameObject("HintEffect", typeof(SpriteRenderer)));
+            Host.RegisterResource("Game/FinalPartyWinExtraAction", () => new GameObject("FinalPartyWinExtraAction", typeof(FinalPartyWinExtraAction)));
+            Host.RegisterResource("Game/FinalPartyTraveller", () => new GameObject("FinalPartyTraveller", typeof(SpriteRenderer), typeof(FinalPartySpawnComboTraveller)));
+            Host.RegisterResource("Game/CoinEffect", () =>
+            {
+                var go = new GameObject("CoinEffect");
+                new GameObject("Amount", typeof(TextMesh)).transform.SetParent(go.transform, false);
+                return go;
+            });
+            Host.RegisterResource("Game/FlyingCoin", () => new GameObject("FlyingCoin", typeof(RectTransform), typeof(Image), typeof(FlyingObject)));
+            Host.RegisterResource("Game/StarEffect", () => new GameObject("StarEffect", typeof(RectTransform)));
+            Host.RegisterResource("Popups/Game/PausePopup", PausePopup);
+            Host.RegisterResource("Popups/Game/LevelExitConfirmPopup", LevelExitConfirmPopup);
+        }
+
+        static T Set<T>(string name, params Transform[] prefabs) where T : BaseSet
+        {
+            var set = ScriptableObject.CreateInstance<T>();
+            set.name = name;
+            set.prefabs = prefabs;
+            return set;
+        }
+
+        /// <summary>A tile: the tile component, its collider on the BoardTile layer, its movement and its view.</summary>
+        static T Tile<T>(string name) where T : DefaultTile
+        {
+            var go = new GameObject(name);
+            go.layer = LayerMask.NameToLayer("BoardTile");
+            go.AddComponent<BoxCollider>();
+            var tile = go.AddComponent<T>();
+            go.AddComponent<Move>();
+            var view = new GameObject("View");
+            view.transform.SetParent(go.transform, false);
+            view.AddComponent<SpriteRenderer>();
+            view.AddComponent<TC_TileView>();
+            return tile;
+        }
+
+        static Transform PlainTile(TileColorType color)
+        {
+            var tile = Tile<TC_DefaultTile>("Tile" + color);
+            tile.TileColor = color;
+            return tile.transform;
+        }
+
+        /// <summary>The row or column blaster with its two line effects.</summary>
+        static Transform LineTile(string name, TileType type)
+        {
+            var tile = Tile<TC_DirectionalDestroyTile>(name);
+            tile.TileType = type;
+            tile.RowEffectPrefab = LineEffect("RowEffect", true);
+            tile.ColumnEffectPrefab = LineEffect("ColumnEffect", false);
+            tile.destroyEffectPrefab = tile.RowEffectPrefab;
+            return tile.transform;
+        }
+
+        static GameObject LineEffect(string name, bool row)
+        {
+            var go = new GameObject(name);
+            var effect = go.AddComponent<TC_DirectionalDestroyElementEffect>();
+            effect.destroyRow = row;
+            effect.delayBetweenDestroyAffectedElements = 0.05f;
+            effect.timeToStartDestroyAffectedElements = 0.1f;
+            return go;
+        }
+
+        static Transform BombTile()
+        {
+            var tile = Tile<TC_BombTile>("TileBomb");
+            tile.TileType = TileType.SPECIAL_BOMB;
+            tile.expansiveRadiusArea = 1;
+            var effect = new GameObject("BombEffect").AddComponent<TC_BombDestoyEffect>();
+            effect.timeToStartDestroyAffectedElements = 0.1f;
+            tile.destroyEffectPrefab = effect.gameObject;
+            return tile.transform;
+        }
+
+        static Transform BoardPiece()
+        {
+            var go = new GameObject("Piece");
+            go.layer = LayerMask.NameToLayer("BoardPiece");
+            go.AddComponent<BoxCollider>();
+            go.AddComponent<TC_DefaultBoardPiece>();
+            return go.transform;
+        }
+
+        static Object BoardTemplate()
+        {
+            var go = new GameObject("DefaultBoardTemplate", typeof(BoardData), typeof(Match3BoardRenderer), typeof(BoardDataProvider), typeof(PowerUpProvider));
+            var board = go.GetComponent<BoardData>();
+            board.TileSet = DataController.GetConfigSet<TileSet>("Tiles");
+            board.BoardPieceSet = DataController.GetConfigSet<BoardPieceSet>("BoardPieces");
+            board.WinConditionsSet = DataController.GetConfigSet<WinConditionSet>("WinConditions");
+            board.LoseConditionsSet = DataController.GetConfigSet<LoseConditionSet>("LoseConditions");
+            board.BorderSet = DataController.GetConfigSet<BorderSet>("Borders");
+            board.PowerUpSet = DataController.GetConfigSet<PowerUpSet>("PowerUps");
+            return go;
+        }
+
+        /// <summary>A Game popup: a panel with its show and hide clips, a title and its buttons.</summary>
+        static T GamePopup<T>(string name, string titleKey, params string[] buttons) where T : Popup
+        {
+            var go = new GameObject(name);
+            go.AddComponent<RectTransform>();
+            var popup = go.AddComponent<T>();
+            popup.showAnimation = new AnimationClip { length = 0.3f };
+            popup.hideAnimation = new AnimationClip { length = 0.3f };
+            if (titleKey != null) Build.Label(go.transform, "Title", null, titleKey);
+            foreach (var id in buttons) GamePopupButton(go.transform, id);
+            return popup;
+        }
+
+        static PopupButton GamePopupButton(Transform parent, string id, string labelKey = null)
+        {
+            var go = Build.Child(parent, id);
+            go.AddComponent<Image>();
+            go.AddComponent<Button>();
+            var button = go.AddComponent<PopupButton>();
+            Build.Label(go.transform, "Label", null, labelKey ?? "BUTTON_" + id.ToUpperInvariant());
+            return button;
+        }
+
+        static GameObject PausePopup()
+        {
+            var popup = GamePopup<GamePausePopup>("PausePopup", "PAUSE", "retry", "exit", "close");
+            popup.sfxButton = GamePopupButton(popup.transform, "toggleFX", "BUTTON_SFX");
+            Build.Label(Build.Child(popup.sfxButton.transform, "Check").transform, "Text", null, "SOUND_OFF");
+            popup.musicButton = GamePopupButton(popup.transform, "toggleMusic", "BUTTON_MUSIC");
+            Build.Label(Build.Child(popup.musicButton.transform, "Check").transform, "Text", null, "SOUND_OFF");
+            return popup.gameObject;
+        }
+
+        static GameObject LevelExitConfirmPopup()
+        {
+            var popup = GamePopup<LevelExitConfirmPopup>("LevelExitConfirmPopup", null, "continue", "exit");
+            popup.titleLabel = Build.Label(popup.transform, "Title", null);
+            Objectives(popup.transform, false);
+            return popup.gameObject;
+        }
+
+        /// <summary>An ObjectiveDisplayer with one slot (the levels have one goal each).</summary>
+        public static ObjectiveDisplayer Objectives(Transform parent, bool hud)
+        {
+            var go = Build.Child(parent, "Objectives");
+            Build.Child(go.transform, "Slot0");
+            var displayer = go.AddComponent<ObjectiveDisplayer>();
+            displayer.subscribeToTileDestruction = hud;
+            displayer.flyCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+            displayer.objectiveDisplayerItemPrefab = Resources.Load<GameObject>("Game/ObjectiveDisplayerItem");
+            return displayer;
+        }
+
+        /// <summary>A goal's slot content: its icon, check mark and count.</summary>
+        static GameObject ObjectiveDisplayerItem()
+        {
+            var item = new GameObject("ObjectiveDisplayerItem");
+            item.AddComponent<RectTransform>();
+            item.AddComponent<ObjectiveDisplayerItem>();
+            Build.Child(item.transform, "Icon").AddComponent<Image>();
+            Build.Child(item.transform, "Check").AddComponent<Image>();
+            Build.Label(item.transform, "Count", null);
+            return item;
+        }
+    }
+}
