@@ -16,6 +16,8 @@ namespace Start
                 go.AddComponent<WWiseSoundManager>().defaultSoundBank = "Init";
                 return go;
             });
+            RegisterGame();
+            RegisterMap();
         }
     }
 }

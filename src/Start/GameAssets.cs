@@ -3,7 +3,6 @@ using Pelmelio.Core.BoardComponent;
 using Pelmelio.Core.BoardElement;
 using Pelmelio.Core.Controller;
 using Pelmelio.Core.Data;
-using Pelmelio.Core.Data.Condition;
 using Pelmelio.Core.PowerUps;
 using Pelmelio.Core.Types;
 using UnityEngine;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using Pelmelio.Core;
-using Pelmelio.Core.BoardComponent;
 using Pelmelio.Core.BoardElement.Effect;
 using Pelmelio.Core.Controller;
 using Pelmelio.Core.Data;

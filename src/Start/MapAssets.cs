@@ -24,6 +24,7 @@ namespace Start
                 ("table", "Area_Garden", 2, "Garden_Table", null),
                 ("gate", "Area_Garden", 1, "Garden_Gate", null)));
 
+            Host.RegisterResource("Popups/Map/LevelInfoPopup", LevelInfoPopup);
             Host.RegisterResource("Popups/Map/TasksPopup", TasksPopup);
             Host.RegisterResource("Popups/Map/NoMoreTasksPopup", () => Popup<NoMoreTasksPopup>("NoMoreTasksPopup", "NO_MORE_TASKS", "close").gameObject);
             Host.RegisterResource("Popups/Map/NoMoreLevelsPopup", () => Popup<NoMoreLevelsPopup>("NoMoreLevelsPopup", "NO_MORE_LEVELS", "play", "close").gameObject);
@@ -127,6 +128,17 @@ namespace Start
             view.taskCost = Build.Label(view.btnWithCost.transform, "Cost", null);
             view.btnWithOutCost = PopupButton(view.transform, "BtnWithOutCost", "TASK_FREE");
             popup.taskViewTemplate = view;
+            return popup.gameObject;
+        }
+
+        /// <summary>The level's title (the popup's first text), its goals, play and close.</summary>
+        static GameObject LevelInfoPopup()
+        {
+            var popup = Popup<LevelInfoPopup>("LevelInfoPopup", null);
+            popup.titleLabel = Build.Label(popup.transform, "Title", null);
+            Objectives(popup.transform, false);
+            PopupButton(popup.transform, "ButtonPlay", "BUTTON_PLAY").GetComponent<PopupButton>().id = "play";
+            PopupButton(popup.transform, "close", "BUTTON_CLOSE");
             return popup.gameObject;
         }
 

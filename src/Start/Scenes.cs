@@ -12,6 +12,7 @@ namespace Start
             Host.RegisterScene("Launch", Launch);
             Host.RegisterScene("Home", Home);
             Host.RegisterScene("Map", Map);
+            Host.RegisterScene("Game", Game);
         }
 
         static void Launch()
@@ -47,13 +48,6 @@ namespace Start
             home.stateEnter = new HomeFSMStateEnter();
             home.stateIdle = new HomeFSMStateIdle { cheatsUI = cheatsUI };
             home.stateExit = new HomeFSMStateExit();
-            Build.ActivateRoots();
-        }
-
-        static void Map()
-        {
-            Build.Camera();
-            Build.EventSystem();
             Build.ActivateRoots();
         }
     }

@@ -22,6 +22,7 @@ namespace Start
             {
                 output.WriteLine("  " + Host.PathOf(text.transform) + ": " + text.text.Replace("\n", " / "));
             }
+            Scenes.PrintBoard(output);
             var buttons = Object.FindObjectsOfType<UIButtonClick>().Select(b => b.name)
                 .Concat(Object.FindObjectsOfType<PopupButton>().Select(b => b.name)).Distinct();
             output.WriteLine("buttons: " + string.Join(", ", buttons));

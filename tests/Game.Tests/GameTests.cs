@@ -101,12 +101,16 @@ namespace Game.Tests
             return islands.OrderByDescending(i => i.Count).ToList();
         }
 
-        /// <summary>Taps the largest island of two or more (of the colour, when given); the screen after it settles.</summary>
+        /// <summary>
+        /// Taps the largest island of two or more (of the colour, when there is one), after any
+        /// shuffle the board needs; the screen after it settles.
+        /// </summary>
         public string TapIsland(string screen, char color = '\0')
         {
+            for (int n = 0; n < 10 && !Islands(Board(screen)).Any(i => i.Count > 1); n++) screen = Do("wait 1");
             var board = Board(screen);
-            var island = Islands(board).Where(i => i.Count > 1 && (color == '\0' || board[i[0].r][i[0].c] == color))
-                .DefaultIfEmpty(Islands(board).First(i => i.Count > 1)).First();
+            var islands = Islands(board).Where(i => i.Count > 1).ToList();
+            var island = islands.FirstOrDefault(i => board[i[0].r][i[0].c] == color) ?? islands[0];
             return Do($"tap {island[0].r} {island[0].c};wait 2");
         }
 
@@ -149,8 +153,15 @@ namespace Game.Tests
             screen = game.Do($"tap {red[0].r} {red[0].c};wait 2");
             Assert.Equal(19, GameSession.Number(screen, "Moves"));
             Assert.Equal(15 - red.Count, GameSession.Number(screen, "Count"));
-            // Tiles fell into the gap and the spawners filled the board again.
-            Assert.All(GameSession.Board(screen), row => Assert.DoesNotContain(".", row));
+            // In each column the tiles above the group fell into its place, and the spawners filled the top.
+            var after = GameSession.Board(screen);
+            for (int c = 0; c < 8; c++)
+            {
+                var kept = string.Concat(Enumerable.Range(0, 8).Where(r => !red.Contains((r, c))).Select(r => board[r][c]));
+                var column = string.Concat(after.Select(row => row[c]));
+                Assert.EndsWith(kept, column);
+                Assert.DoesNotContain(".", column);
+            }
         }
 
         [Fact]
@@ -259,8 +270,8 @@ namespace Game.Tests
             using var game = new GameSession(Level2);
             var screen = game.Do("wait 6");
             for (int i = 0; i < 5; i++) screen = game.TapIsland(screen);
-            var board = GameSession.Board(screen);
-            var island = GameSession.Islands(board).First(i => i.Count > 1);
+            for (int n = 0; n < 10 && !GameSession.Islands(GameSession.Board(screen)).Any(i => i.Count > 1); n++) screen = game.Do("wait 1");
+            var island = GameSession.Islands(GameSession.Board(screen))[0];
             screen = game.Do($"tap {island[0].r} {island[0].c}");
             Assert.Equal(0, GameSession.Number(screen, "Moves"));
             Assert.DoesNotContain("LosePanel", screen);

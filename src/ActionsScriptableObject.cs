@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The rows the cheats popup shows, in order.
+/// </summary>
+public class ActionsScriptableObject : ScriptableObject
+{
+    public List<ActionCheat> actionCheat = new List<ActionCheat>();
+}
