@@ -2,7 +2,7 @@ using System;
 
 /// <summary>
 /// A row of the cheats popup: its label, the tag the cheat actions know it by, and the kind of
-/// value its field takes.
+/// value its field takes (typed in, or picked in the node or language selector).
 /// </summary>
 [Serializable]
 public class ActionCheat
@@ -11,6 +11,8 @@ public class ActionCheat
     {
         Number,
         Text,
+        NodeSelector,
+        LanguageSelector,
     }
 
     public string nameAction;

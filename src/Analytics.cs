@@ -23,8 +23,14 @@ public class Analytics : PersistentSingleton<Analytics>
 
     public void Log(string eventName, Dictionary<string, object> parameters)
     {
-        string fields = parameters == null ? string.Empty : string.Join(", ", parameters.Select(p => p.Key + "=" + p.Value));
-        Debug.Log("[Analytics] " + eventName + " {" + fields + "}");
+        Debug.Log("[Analytics] " + eventName + " " + Fields(parameters));
+    }
+
+    /// <summary>The fields as "{name=value, ...}"; a field that holds fields is written the same way.</summary>
+    public static string Fields(IDictionary<string, object> parameters)
+    {
+        string fields = parameters == null ? string.Empty : string.Join(", ", parameters.Select(p => p.Key + "=" + (p.Value is IDictionary<string, object> inner ? Fields(inner) : p.Value)));
+        return "{" + fields + "}";
     }
 
     /// <summary>A purchase with the soft currency: what was bought, what it gave and what it cost.</summary>

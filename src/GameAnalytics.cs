@@ -92,8 +92,7 @@ public class GameAnalytics : MonoBehaviour
         Singleton<Analytics>.Instance.Log("missionStarted", baseGameEventParams);
 
         initialSpecialTilesCount = gameLogic.CurrentBoardData.Provider.GetAvailableCombos().Count;
-        // The cast assumes a move-based lose condition; any other lose condition type throws here.
-        userMaxMoves = ((Pelmelio.Core.Data.Condition.MoveLoseCondition)gameLogic.CurrentLoseCondition).MovesLeft;
+        userMaxMoves = gameLogic.CurrentLoseCondition.GetLoseCondLeft();
 
         gameLogic.CurrentLoseCondition.OnNewMove += GameLogic_loseConditions_OnNewMove; //un-sub in OnDestroy
         Pelmelio.Core.Match3BoardGameLogic.OnWinBoard += Match3BoardGameLogicOnOnWinBoard; //un-sub in OnDestroy

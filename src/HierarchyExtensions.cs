@@ -11,6 +11,18 @@ public static class HierarchyExtensions
         return Object.Instantiate(prefab, parent, false);
     }
 
+    /// <summary>Makes the object a child of the parent, at its origin; with reset, unrotated and unscaled too.</summary>
+    public static void PositionOnParent(this Transform transform, Transform parent, bool reset)
+    {
+        transform.SetParent(parent, false);
+        transform.localPosition = Vector3.zero;
+        if (reset)
+        {
+            transform.localRotation = Quaternion.identity;
+            transform.localScale = Vector3.one;
+        }
+    }
+
     /// <summary>The first descendant with that name, searched depth first; null when there is none.</summary>
     public static Transform FindRecursively(this Transform root, string name)
     {

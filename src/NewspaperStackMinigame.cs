@@ -41,6 +41,8 @@ public class NewspaperStackMinigame : DragAndDropMinigame
 		EnableNextNewsPaper();
 	}
 
+	protected override void OnAllImagesDragged (System.Action _onDone) { _onDone(); }
+
 	public override Transform ItemTransformToHighlight ()
 	{
 		return currentNewspaper.transform;

@@ -3,7 +3,8 @@ using Pelmelio.Core.Types;
 
 /// <summary>
 /// A tile that collects one colour: while active, every destroyed tile of that colour takes one
-/// of its hits, and with none left it is destroyed (which its goal counts).
+/// of its hits, and with none left it is destroyed (which its goal counts). Like the colour
+/// blocker, it collects the colour it was given, or else one of the board's colours at random.
 /// </summary>
 public class TC_ColorAccumulatorTile : TC_DefaultTile
 {
@@ -17,6 +18,11 @@ public class TC_ColorAccumulatorTile : TC_DefaultTile
 
     public override void InitComponent(bool forceInit = false)
     {
+        if (currentColor == TileColorType.None)
+        {
+            var colors = Pelmelio.Core.Match3BoardGameLogic.Instance.CurrentBoardData.Provider.GetColorsWithProbabilityInBoard();
+            currentColor = colors[UnityEngine.Random.Range(0, colors.Count)];
+        }
         base.InitComponent(forceInit);
         OnInitColorAccumulator.SafeInvoke(this);
     }

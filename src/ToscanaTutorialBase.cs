@@ -180,14 +180,19 @@ public class ToscanaTutorialDobleTap : ToscanaTutorialBase
 
 public abstract class ToscanaTutorialBase : MonoBehaviour
 {
+    /// <summary>
+    /// BoardPiece and Component both name a board piece by its position; a Component item is the
+    /// piece whose component a step works on (the hammer's target).
+    /// </summary>
+    public enum HighlightItemType
+    {
+        BoardPiece, SceneComponentRef, Component
+    }
+
     [System.Serializable]
     public class HighlightItem
     {
-        public enum HighlightType
-        {
-            BoardPiece, SceneComponentRef
-        }
-        public HighlightType type;
+        public HighlightItemType type;
         public BoardPieceRef boardPiece;
         [SceneComponentRef]
         public string sceneRef;
@@ -196,9 +201,10 @@ public abstract class ToscanaTutorialBase : MonoBehaviour
         {
             switch (type)
             {
-                case HighlightType.BoardPiece:
+                case HighlightItemType.BoardPiece:
+                case HighlightItemType.Component:
                     return boardPiece.gameObject;
-                case HighlightType.SceneComponentRef:
+                case HighlightItemType.SceneComponentRef:
                     // Throws if no object is registered under sceneRef.
                     return UniqueIdManager.Instance[sceneRef].gameObject;
                 default:

@@ -15,11 +15,42 @@ public class TweaksSystem
     public Dictionary<string, int> intValues = new Dictionary<string, int>();
     public Dictionary<string, string> stringValues = new Dictionary<string, string>();
 
+    private static float secondsBetweenTweaksSync = 3600f;
+
+    /// <summary>The tweaks file the values were read from.</summary>
+    public string CurrentConfigName { get; private set; }
+
+    /// <summary>How long the tweaks are kept before they are synced again.</summary>
+    public float SecondsBetweenTweaksSync
+    {
+        get { return secondsBetweenTweaksSync; }
+        set { secondsBetweenTweaksSync = value; }
+    }
+
     public static void Load()
     {
-        var asset = Resources.Load<TextAsset>(TWEAKS_RESOURCE);
+        Load(TWEAKS_RESOURCE);
+    }
+
+    private static void Load(string file)
+    {
+        var asset = Resources.Load<TextAsset>(file);
         Instance = asset != null ? JsonConvert.DeserializeObject<TweaksSystem>(asset.text) : new TweaksSystem();
-        Debug.Log("[TweaksSystem] Loaded " + (Instance.intValues.Count + Instance.stringValues.Count) + " tweaks");
+        Instance.CurrentConfigName = file;
+        Debug.Log("[TweaksSystem] Loaded " + (Instance.intValues.Count + Instance.stringValues.Count) + " tweaks from " + file);
+    }
+
+    /// <summary>Reads the tweaks again from their file.</summary>
+    public void Sync(System.Action onDone)
+    {
+        Load(CurrentConfigName);
+        onDone.SafeInvoke();
+    }
+
+    /// <summary>Reads the tweaks from the named file instead ("None": the usual file).</summary>
+    public void DebugSync(string forcedFile)
+    {
+        Load(forcedFile == "None" ? TWEAKS_RESOURCE : forcedFile);
     }
 
     public int TryGetIntValue(string key, int defaultValue)

@@ -28,6 +28,7 @@ namespace Pelmelio.Core.Manager { }
 namespace Pelmelio.Core.Managers { }
 namespace Pelmelio.Core.Providers { }
 namespace Pelmelio.Core.Services { }
+namespace Pelmelio.Core.TimerEffect { }
 namespace Pelmelio.Core.UI { }
 namespace Pelmelio.Core.VFX { }
 namespace Pelmelio.Events { }

@@ -18,6 +18,12 @@ namespace Start
             });
             RegisterGame();
             RegisterMap();
+            RegisterStory();
+            RegisterElements();
+            RegisterCheats();
+            RegisterDebug();
+            RegisterPopups();
+            RegisterPowerUps();
         }
     }
 }

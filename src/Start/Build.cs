@@ -46,11 +46,12 @@ namespace Start
             cam.transform.position = new Vector3(0, 0, -10);
         }
 
-        public static void EventSystem()
+        public static GameObject EventSystem()
         {
             var es = Root("EventSystem");
             es.AddComponent<EventSystem>();
             es.AddComponent<StandaloneInputModule>();
+            return es;
         }
 
         public static GameObject Canvas(Transform parent, string name)

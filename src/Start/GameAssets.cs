@@ -30,14 +30,14 @@ namespace Start
                 return move;
             });
             Host.RegisterResource(Sets + "Tiles", () => Set<TileSet>("Tiles", colors.Select(PlainTile)
-                .Concat(new[] { LineTile("TileRow", TileType.SPECIAL_ROW), LineTile("TileColumn", TileType.SPECIAL_COLUMN), BombTile() }).ToArray()));
-            Host.RegisterResource(Sets + "BoardPieces", () => Set<BoardPieceSet>("BoardPieces", BoardPiece()));
+                .Concat(new[] { LineTile("TileRow", TileType.SPECIAL_ROW), LineTile("TileColumn", TileType.SPECIAL_COLUMN), BombTile() }).Concat(ElementTiles()).ToArray()));
+            Host.RegisterResource(Sets + "BoardPieces", () => Set<BoardPieceSet>("BoardPieces", new[] { BoardPiece() }.Concat(ElementPieces()).ToArray()));
             Host.RegisterResource(Sets + "WinConditions", () => Set<WinConditionSet>("WinConditions",
-                new GameObject("TC_DestroyTileWinCondition", typeof(TC_DestroyTileWinCondition)).transform));
+                new[] { new GameObject("TC_DestroyTileWinCondition", typeof(TC_DestroyTileWinCondition)).transform }.Concat(ElementWinConditions()).ToArray()));
             Host.RegisterResource(Sets + "LoseConditions", () => Set<LoseConditionSet>("LoseConditions",
-                new GameObject("TC_MoveLoseCondition", typeof(TC_MoveLoseCondition)).transform));
-            Host.RegisterResource(Sets + "Borders", () => Set<BorderSet>("Borders"));
-            Host.RegisterResource(Sets + "PowerUps", () => Set<PowerUpSet>("PowerUps"));
+                new[] { new GameObject("TC_MoveLoseCondition", typeof(TC_MoveLoseCondition)).transform }.Concat(ElementLoseConditions()).ToArray()));
+            Host.RegisterResource(Sets + "Borders", () => Set<BorderSet>("Borders", BorderPrefabs()));
+            Host.RegisterResource(Sets + "PowerUps", () => Set<PowerUpSet>("PowerUps", LegacyPowerUps()));
             Host.RegisterResource("GM3Framework/Configuration/BoardTemplates/DefaultBoardTemplate", BoardTemplate);
             Host.RegisterResource("Game/ObjectiveDisplayerItem", ObjectiveDisplayerItem);
             Host.RegisterResource("Game/ReshuffleEffect", () => new GameObject("ReshuffleEffect", typeof(ParticleSystem)));
@@ -137,6 +137,7 @@ namespace Start
             board.LoseConditionsSet = DataController.GetConfigSet<LoseConditionSet>("LoseConditions");
             board.BorderSet = DataController.GetConfigSet<BorderSet>("Borders");
             board.PowerUpSet = DataController.GetConfigSet<PowerUpSet>("PowerUps");
+            go.GetComponent<PowerUpProvider>().PowerUpsAvailables = board.PowerUpSet.prefabs.Select(p => p.GetComponent<BasicPowerUp>()).ToList();
             return go;
         }
 
@@ -181,11 +182,11 @@ namespace Start
             return popup.gameObject;
         }
 
-        /// <summary>An ObjectiveDisplayer with one slot (the levels have one goal each).</summary>
+        /// <summary>An ObjectiveDisplayer with a slot for each goal of a combined goal (three at most).</summary>
         public static ObjectiveDisplayer Objectives(Transform parent, bool hud)
         {
             var go = Build.Child(parent, "Objectives");
-            Build.Child(go.transform, "Slot0");
+            for (int i = 0; i < 3; i++) Build.Child(go.transform, "Slot" + i);
             var displayer = go.AddComponent<ObjectiveDisplayer>();
             displayer.subscribeToTileDestruction = hud;
             displayer.flyCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);

@@ -30,8 +30,23 @@ namespace Start
             boardCamera.cullingMask = ~(1 << LayerMask.NameToLayer("UI"));
             camera.transform.position = new Vector3(0f, 0f, -10f);
             var cameraSize = camera.AddComponent<CameraSize>();
-            cameraSize.cameraCached = cameraSize.cameraFX = cameraSize.cameraBoardMask = boardCamera;
-            Build.EventSystem();
+            cameraSize.cameraCached = cameraSize.cameraBoardMask = boardCamera;
+            // The effects camera goes with the board camera; the cheat panel and the tutorials find it by its tag.
+            var fxCamera = Build.Child(camera.transform, "GameCamera");
+            fxCamera.tag = "GameCamera";
+            cameraSize.cameraFX = fxCamera.AddComponent<Camera>();
+            cameraSize.cameraFX.orthographicSize = boardCamera.orthographicSize;
+            cameraSize.cameraFX.cullingMask = 0;
+            var orientation = camera.AddComponent<GM3GameCameraOrientationListener>();
+            orientation.PortraitConfig = new GM3GameCameraConfig();
+            orientation.LandscapeConfig = new GM3GameCameraConfig { margin = 2f, focusOffset = new Vector3(0f, -1f, 0f) };
+            var background = Build.Root("BackgroundCamera");
+            var backgroundCamera = background.AddComponent<Camera>();
+            backgroundCamera.targetTexture = new RenderTexture(Screen.width, Screen.height, 0);
+            backgroundCamera.cullingMask = 1 << LayerMask.NameToLayer("Default");
+            orientation.BGCamera = background.AddComponent<GM3BackgroundCamera>();
+            orientation.BGCamera.gameCamera = boardCamera;
+            Build.EventSystem().AddComponent<DragCorrector>();
 
             var controllers = Build.Root("ControllerManager");
             var manager = controllers.AddComponent<ControllerManager>();
@@ -51,6 +66,7 @@ namespace Start
             hints.timeToShowHint = 10f;
             hints.hintEffectPrefab = Resources.Load<GameObject>("Game/HintEffect");
             manager.GetController<TC_BoardShuffleController>().prefabEffectReshuffle = Resources.Load<GameObject>("Game/ReshuffleEffect");
+            manager.GetController<PowerUpsController>().PowerUpsSet = PowerUpsSet.Instance;
             var finalParty = manager.GetController<TC_FinalPartyController>();
             finalParty.traveller = Resources.Load<GameObject>("Game/FinalPartyTraveller");
             finalParty.comboInitPos = Build.Child(controllers.transform, "ComboInitPos").transform;
@@ -65,6 +81,7 @@ namespace Start
             line.specialTileForRow = TileType.SPECIAL_ROW;
             line.specialTileForColumn = TileType.SPECIAL_COLUMN;
             Rule<MatchRuleBase>(finder, "MatchRuleBlast", 2);
+            Assets.AddElements(finder, manager);
             // Islands are the game's matches: the board starts with them, none is undone.
             Build.Root("MatchesUndoer").AddComponent<MatchesUndoer>().active = false;
 
@@ -73,6 +90,7 @@ namespace Start
             input.AddComponent<DragRecognizer>();
             input.AddComponent<ScreenRaycaster>().IgnoreLayerMask = 1 << LayerMask.NameToLayer("BoardPiece");
             input.AddComponent<TileTapInput>();
+            input.AddComponent<DragCorrector>();
 
             var logicGo = Build.Root("Match3BoardGameLogic");
             logicGo.AddComponent<TC_BoardAnimations>();
@@ -83,11 +101,16 @@ namespace Start
 
             var coins = Build.Root("Match3CoinsSystem").AddComponent<Match3CoinsSystem>();
             coins.coinEffect = Resources.Load<GameObject>("Game/CoinEffect");
-            Build.Root("GameAnalytics").AddComponent<GameAnalytics>();
+            var analytics = Build.Root("GameAnalytics");
+            analytics.AddComponent<GameAnalytics>();
+            analytics.AddComponent<GameFtueLogger>();
+            // The core's sound events are played by the game's sound manager.
+            Build.Root("SoundEventDispatcher").AddComponent<Pelmelio.Sounds.SoundEventDispatcher>().OnPostEvent = SoundManager.Instance.PlaySound;
 
             var ui = Build.Canvas(null, "GameUI-Canvas");
             Build.Child(ui.transform, "UICamera").AddComponent<Camera>().cullingMask = 1 << LayerMask.NameToLayer("UI");
-            var gameUI = Build.Child(ui.transform, "GameUI");
+            // The HUD shows when the game runs (GameFSMStateRunning), once the game's systems are up.
+            var gameUI = Build.Child(ui.transform, "GameUI", false);
             var moves = Build.Label(gameUI.transform, "Moves", null).gameObject;
             Build.Child(moves.transform, "AddMovesParticles", false).AddComponent<ParticleSystem>();
             moves.AddComponent<GameMovesLabel>();
@@ -98,6 +121,7 @@ namespace Start
             freeFallCoins.objectiveCoins = Build.Child(objective.transform, "Coins");
             freeFallCoins.coinsText = Build.Label(freeFallCoins.objectiveCoins.transform, "Amount", null);
             var pause = Build.Button(gameUI.transform, "BtnPause");
+            Assets.PowerUpButton(gameUI.transform, PowerupType.Hammer);
 
             var losePanel = LosePanel(ui.transform, out var stateLose);
             var congratulations = CongratulationPanel(ui.transform);
@@ -129,6 +153,7 @@ namespace Start
             game.tutorialsHighlight = highlight;
             game.livesDestroyer = fsmGo.AddComponent<LivesDestroyer>();
 
+            Tutorial(camera, ui, gameUI, highlight);
             // GameManager loads and starts the level in its Start, after the others have started.
             Build.Root("GameManager").AddComponent<GameManager>();
             Build.ActivateRoots();
@@ -229,11 +254,14 @@ namespace Start
                 }
                 output.WriteLine(line.ToString());
             }
+            var borders = Object.FindObjectsOfType<Pelmelio.Core.BoardElement.Match3ElementBorder>();
+            if (borders.Length > 0) output.WriteLine("borders: " + borders.Length);
         }
 
         /// <summary>
         /// A plain tile by its colour's initial (R, B, G, Y, P, O, W); the row and column blasters
-        /// "-" and "|", the bomb "*", the colour bomb "@", any other tile "X"; an empty cell "."; a
+        /// "-" and "|", the bomb "*", the colour bomb "@", the objective destroyer "^", the drop tile "!",
+        /// the bottle "%", the crate "=", the accumulator "$", a blocker its layers left; an empty cell "."; a
         /// hole "#". A tile the hint is pointing at is in lower case.
         /// </summary>
         static string CellCode(Pelmelio.Core.BoardElement.Match3BoardPiece piece)
@@ -250,7 +278,12 @@ namespace Start
                 case TileType.SPECIAL_COLUMN: return "|";
                 case TileType.SPECIAL_BOMB: return "*";
                 case TileType.SPECIAL_BOMB_COLOR: return "@";
-                default: return "X";
+                case TileType.SPECIAL_AIRPLANE: return "^";
+                case TileType.RESCUE_1: return "!";
+                case TileType.WINE_BOTTLE: return "%";
+                case TileType.WINE_BOX: return "=";
+                case TileType.COLOR_ACCUMULATOR: return "$";
+                default: return tile.Health.ToString();
             }
         }
     }

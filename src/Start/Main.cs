@@ -64,7 +64,7 @@ namespace Start
                 {
                     case "quit": return false;
                     case "wait": Host.Wait(F(1)); return !Host.QuitRequested;
-                    case "click": error = Host.Click(Rest(1)); break;
+                    case "click": error = Host.Click(Rest(1)); if (error != null && Host.ClickGUI(Rest(1)) == null) error = null; break;
                     case "longpress": error = Host.LongPress(words[1]); break;
                     case "drag": error = Host.Drag(words[1], F(2), F(3)); break;
                     case "tap": error = Tap(int.Parse(words[1]), int.Parse(words[2])); break;
@@ -91,7 +91,9 @@ namespace Start
             var board = Pelmelio.Core.Match3BoardGameLogic.IsInstanceValid ? Pelmelio.Core.Match3BoardGameLogic.Instance.CurrentBoardData : null;
             if (board == null) return "no board on screen";
             if (row < 0 || col < 0 || row >= board.NumRows || col >= board.NumColumns || board[row, col] == null) return $"no cell {row} {col}";
-            FingerGestures.SimulateTap(Camera.main.WorldToScreenPoint(board[row, col].transform.position));
+            var point = Camera.main.WorldToScreenPoint(board[row, col].transform.position);
+            FingerGestures.SimulateTap(point);
+            Host.ClickGUIAt(point);
             return null;
         }
     }

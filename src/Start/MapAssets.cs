@@ -65,6 +65,7 @@ namespace Start
                     previous.GetOutputPort("exit").Connect(taskNode.GetInputPort("enter"));
                 }
             }
+            AddStory(day, graph);
             var guids = string.Join(",", graph.nodes.Select(n => ((SequenceBaseNode)n).NodeGuid));
             graph.fileMd5 = Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(guids))).ToLowerInvariant();
             return graph;
@@ -137,6 +138,7 @@ namespace Start
             var popup = Popup<LevelInfoPopup>("LevelInfoPopup", null);
             popup.titleLabel = Build.Label(popup.transform, "Title", null);
             Objectives(popup.transform, false);
+            popup.boostersDisplayer = Boosters(popup.transform);
             PopupButton(popup.transform, "ButtonPlay", "BUTTON_PLAY").GetComponent<PopupButton>().id = "play";
             PopupButton(popup.transform, "close", "BUTTON_CLOSE");
             return popup.gameObject;

@@ -68,6 +68,7 @@ namespace Start
             Build.Label(curtain.transform, "Text", null);
             var dialogOptionsUI = Build.Child(ui.transform, "DialogOptionsUI");
             var minigamesUI = Build.Child(ui.transform, "MinigamesUI");
+            Story(ui.transform, ids, laura, dialogOptionsUI, minigamesUI);
             var popups = Build.Child(ui.transform, "Popups");
             var bg = Build.Child(popups.transform, "PopupBG", false);
             bg.AddComponent<Image>();

@@ -13,6 +13,7 @@ namespace Start
             Host.RegisterScene("Home", Home);
             Host.RegisterScene("Map", Map);
             Host.RegisterScene("Game", Game);
+            Host.RegisterScene("Automation", Automation);
         }
 
         static void Launch()
@@ -34,6 +35,7 @@ namespace Start
             var canvas = Build.Canvas(ui.transform, "HomeUI-Canvas");
             Build.Label(canvas.transform, "Title", null, "HOME_TITLE");
             var cheatsUI = Build.Child(canvas.transform, "CheatsUI");
+            cheatsUI.AddComponent<UICheatsHome>().btnCheats = Build.Button(cheatsUI.transform, "OpenHomeCheats");
 
             var intro = Build.Child(canvas.transform, "IntroUI");
             intro.AddComponent<UIAnimations>();
@@ -43,6 +45,8 @@ namespace Start
             video.AddComponent<UnityEngine.UI.Image>();
             video.AddComponent<UIButtonClick>();
             video.AddComponent<VideoComponentListener>();
+
+            Popups(canvas.transform);
 
             var home = Build.Root("HomeFSM").AddComponent<HomeFSM>();
             home.stateEnter = new HomeFSMStateEnter();

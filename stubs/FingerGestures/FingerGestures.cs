@@ -87,6 +87,8 @@ public static partial class FingerGestures
     /// <summary>The stand-in's host entry: a tap at a screen position, delivered to every active tap recognizer.</summary>
     public static void SimulateTap(Vector2 screenPos)
     {
+        // The finger down is also the mouse button's, as Unity simulates a mouse with touches.
+        Host.Key(KeyCode.Mouse0);
         foreach (var r in Object.FindObjectsOfType<TapRecognizer>())
         {
             var g = new TapGesture { StartPosition = screenPos };

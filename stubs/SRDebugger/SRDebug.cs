@@ -27,7 +27,8 @@ public static class SRDebug
     }
 
     static Service service;
-    public static IDebugService Instance => service;
+    /// <summary>The debug service, set up on first use if Init has not run yet.</summary>
+    public static IDebugService Instance { get { Init(); return service; } }
     public static bool IsInitialized => service != null;
 
     public static void Init()
@@ -61,7 +62,7 @@ public static class SRDebug
             {
                 if (value != null)
                 {
-                    if (!p.CanWrite) return $"{name} is read-only";
+                    if (p.GetSetMethod() == null) return $"{name} is read-only";
                     var t = p.PropertyType;
                     object v = t.IsEnum ? Enum.Parse(t, value, true) : Convert.ChangeType(value, t, System.Globalization.CultureInfo.InvariantCulture);
                     p.SetValue(c, v);

@@ -105,6 +105,8 @@ namespace UnityEngine
             error = Blocked(go);
             if (error != null) return null;
             pointerTarget = go; pointerOverUI = go.transform is RectTransform;
+            // The finger down is also the mouse button's, as Unity simulates a mouse with touches.
+            Input.PressKey(KeyCode.Mouse0);
             var pos = ScreenPositionOf(go);
             var data = new PointerEventData(EventSystem.current)
             {

@@ -1,6 +1,7 @@
 // Stand-in for Unity's immediate-mode GUI (GUI, GUILayout, GUIStyle, GUIContent, GUISkin) and the
 // old GUIText component: nothing is drawn; the text of every control of an OnGUI pass is recorded
-// for the host, and a button whose label the host clicked returns true in the next pass.
+// for the host, and a button whose label the host clicked, or a placed button under a point the
+// host touched, returns true in the next pass.
 using System;
 using System.Collections.Generic;
 
@@ -11,9 +12,10 @@ namespace UnityEngine
     {
         internal static List<string> drawn = new List<string>(), last = new List<string>();
         internal static List<string> queuedClicks = new List<string>(), clicks = new List<string>();
+        internal static List<Vector2> queuedPoints = new List<Vector2>(), points = new List<Vector2>();
 
-        internal static void Begin() { drawn = new List<string>(); clicks = queuedClicks; queuedClicks = new List<string>(); }
-        internal static void End() { last = drawn; clicks.Clear(); }
+        internal static void Begin() { drawn = new List<string>(); clicks = queuedClicks; queuedClicks = new List<string>(); points = queuedPoints; queuedPoints = new List<Vector2>(); }
+        internal static void End() { last = drawn; clicks.Clear(); points.Clear(); }
 
         internal static void Draw(string label) { if (!string.IsNullOrEmpty(label)) drawn.Add(label); }
 
@@ -23,6 +25,22 @@ namespace UnityEngine
             Draw(label);
             return clicks.Remove(label);
         }
+
+        /// <summary>A button placed on the screen: clicked by its label, or by a touch inside it (GUI rects run from the top-left).</summary>
+        internal static bool Clicked(string label, Rect position)
+        {
+            if (Clicked(label)) return true;
+            int i = points.FindIndex(p => position.Contains(new Vector2(p.x, Screen.height - p.y)));
+            if (i < 0) return false;
+            points.RemoveAt(i);
+            return true;
+        }
+    }
+
+    public static partial class Host
+    {
+        /// <summary>A touch at a screen point, answered in the next OnGUI pass by the placed button under it.</summary>
+        public static void ClickGUIAt(Vector2 screenPoint) => GUIPass.queuedPoints.Add(screenPoint);
     }
 
     public partial class GUIContent
@@ -75,8 +93,8 @@ namespace UnityEngine
         public static void Box(Rect position, string text) => GUIPass.Draw(text);
         public static void Box(Rect position, string text, GUIStyle style) => GUIPass.Draw(text);
         public static void Box(Rect position, Texture image, GUIStyle style) { }
-        public static bool Button(Rect position, string text) => GUIPass.Clicked(text);
-        public static bool Button(Rect position, string text, GUIStyle style) => GUIPass.Clicked(text);
+        public static bool Button(Rect position, string text) => GUIPass.Clicked(text, position);
+        public static bool Button(Rect position, string text, GUIStyle style) => GUIPass.Clicked(text, position);
     }
 
     /// <summary>Layout groups only nest; each control is recorded in the order it is laid out.</summary>

@@ -157,7 +157,7 @@ namespace Game.Tests
         [Fact]
         public void PastTheLastLevelTheChallengeOpens()
         {
-            var data = Data("{\"progression\":{\"NormalProgression\":{\"nextLevel\":3}}}");
+            var data = Data("{\"progression\":{\"NormalProgression\":{\"nextLevel\":11}}}");
             var output = Map("wait 1;click close;wait 1;click BtnPlay;wait 1;screen;click close;wait 1.5;screen", data);
             var screens = Screens(output);
             Assert.Contains("popups: NoMoreLevelsPopup", screens[0]);

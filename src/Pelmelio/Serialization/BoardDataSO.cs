@@ -253,8 +253,7 @@ namespace Pelmelio.Serialization
                 configLevel.SideMoves = this.configLevel.enableSideMoves;
                 configLevel.Reshuffle = this.configLevel.enableReshuffle;
                 configLevel.SpawnersEnabled = this.configLevel.enableSpawners;
-                // The border flag is not copied onto ConfigLevel. It only decides below whether a
-                // BorderManager is added.
+                configLevel.EnableBorders = this.configLevel.enableBorderManager;
                 configLevel.EnableFinalParty = this.configLevel.enableFinalParty;
             }
 

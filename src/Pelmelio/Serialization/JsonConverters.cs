@@ -7,9 +7,9 @@ using UnityEngine;
 namespace Pelmelio.Serialization
 {
 	/// <summary>
-	/// Engine types in params: a value type (Vector3, Color...) is written as its public fields; a
-	/// reference to an engine object (a prefab, a sprite, a set) cannot be written, so it is
-	/// written as null and reading leaves the member's reference as it is.
+	/// Engine types in params: a value type (Vector3, Color...) is written as its public fields, an
+	/// array of them as a list; a reference to an engine object (a prefab, a sprite, a set) cannot
+	/// be written, so it is written as null and reading leaves the member's reference as it is.
 	/// </summary>
 	public class UnityEngineJsonConverter : JsonConverter
 	{
@@ -25,6 +25,14 @@ namespace Pelmelio.Serialization
 				writer.WriteNull();
 				return;
 			}
+			if (value is Array array)
+			{
+				writer.WriteStartArray();
+				foreach (object item in array)
+					serializer.Serialize(writer, item);
+				writer.WriteEndArray();
+				return;
+			}
 			writer.WriteStartObject();
 			foreach (FieldInfo field in value.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
 			{
@@ -37,7 +45,15 @@ namespace Pelmelio.Serialization
 		public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
 		{
 			JToken token = JToken.Load(reader);
-			if (typeof(UnityEngine.Object).IsAssignableFrom(objectType) || token.Type != JTokenType.Object)
+			Type elementType = objectType.GetElementType();
+			if (objectType.IsArray && token.Type == JTokenType.Array && !typeof(UnityEngine.Object).IsAssignableFrom(elementType))
+			{
+				Array array = Array.CreateInstance(elementType, ((JArray)token).Count);
+				for (int i = 0; i < array.Length; i++)
+					array.SetValue(token[i].ToObject(elementType, serializer), i);
+				return array;
+			}
+			if (objectType.IsArray || typeof(UnityEngine.Object).IsAssignableFrom(objectType) || token.Type != JTokenType.Object)
 				return existingValue ?? (objectType.IsValueType ? Activator.CreateInstance(objectType) : null);
 
 			object target = existingValue ?? Activator.CreateInstance(objectType);

@@ -41,8 +41,11 @@ namespace Pelmelio.Core.BoardElement
 		public bool canBeMatched = true;
 		public bool canBeMovedToEmptyTileBoardPiece;
 
-		/// <summary>Index of this tile's entry in the board's tilesData; -1 when it has none.</summary>
-		[NonSerialized]
+		/// <summary>
+		/// Index of this tile's entry in the board's tilesData; -1 when it has none. The provider
+		/// writes it on the prefabs, so a copy of a prefab carries it.
+		/// </summary>
+		[HideInInspector]
 		public int typeID = -1;
 		[NonSerialized]
 		public bool movedByInput;

@@ -154,6 +154,8 @@ namespace Pelmelio.Core.Data
 			ProbabilisticBoardController probabilistic = ProbabilisticBoardController;
 			if (probabilistic != null)
 				probabilistic.InitComponent();
+			if (PowerUpProvider != null)
+				PowerUpProvider.InitComponent();
 			if (WinCondition != null)
 				WinCondition.InitComponent();
 			if (LoseCondition != null)

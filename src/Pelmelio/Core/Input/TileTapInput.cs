@@ -2,8 +2,8 @@
  * Turns taps on board tiles into tile-tap attempts, while drags are ignored. A tap whose hit
  * object is on the board-tile layer looks for a DefaultTile on that object or its parent,
  * announces the gesture, fires the tile's own tap event and asks the game logic to apply it. A
- * refused tap makes the tile play its failure response. Taps anywhere else are passed on through
- * OnTapGestureRecognized.
+ * refused tap makes the tile play its failure response. A tap the input filter (a tutorial's)
+ * refuses does nothing. Taps anywhere else are passed on through OnTapGestureRecognized.
  */
 #region INCLUDES
 
@@ -39,7 +39,7 @@ namespace Pelmelio.Core.Input
                     // Covers colliders placed on a child of the tile object.
                     this.tapSelectedTile = eventData.StartSelection.transform.parent.GetComponent<DefaultTile>();
                 }
-                if (this.tapSelectedTile != null)
+                if (this.tapSelectedTile != null && (InputFilter == null || InputFilter(this.tapSelectedTile, null, Types.TileMoveDirection.Count)))
                 {
                     RaiseOnGestureRecognized(this);
                     this.tapSelectedTile.RaiseEventTileTap();

@@ -59,8 +59,8 @@ namespace Pelmelio.Core.PowerUps
                 HighlightTargets(true);
                 // Taps now hit the Board layer instead of tiles, so the handler receives board
                 // pieces.
-                Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(LayerMask.NameToLayer("Tile"), false);
-                Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(LayerMask.NameToLayer("Board"), true);
+                Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(LayerMask.NameToLayer("BoardTile"), false);
+                Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(LayerMask.NameToLayer("BoardPiece"), true);
                 AbstractTileInput.OnTapGestureRecognized += HandleOnTapGestureRecognized;
             }
         }
@@ -238,8 +238,8 @@ namespace Pelmelio.Core.PowerUps
                 HighlightTargets(false);
 
                 AbstractTileInput.OnTapGestureRecognized -= HandleOnTapGestureRecognized;
-                Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(LayerMask.NameToLayer("Tile"), true);
-                Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(LayerMask.NameToLayer("Board"), false);
+                Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(LayerMask.NameToLayer("BoardTile"), true);
+                Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(LayerMask.NameToLayer("BoardPiece"), false);
                 StartPowerUpEffects();
             }
         }

@@ -49,10 +49,10 @@ namespace Pelmelio.Core.PowerUps
             base.StartUsingPowerUP();
             //Cambiar layers de los tiles a Tile y activa el inputmanager para boards
             Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(
-                LayerMask.NameToLayer("Tile"), 
+                LayerMask.NameToLayer("BoardTile"), 
                 false);
             Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(
-                LayerMask.NameToLayer("Board"),
+                LayerMask.NameToLayer("BoardPiece"),
                 true);
 
             // Stays subscribed until a valid piece is tapped or the power-up is cancelled; each of
@@ -123,10 +123,10 @@ namespace Pelmelio.Core.PowerUps
 
                 //Regresar layers a lo original y deshabilita el inputmanager del board
                 Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(
-                    LayerMask.NameToLayer("Tile"),
+                    LayerMask.NameToLayer("BoardTile"),
                     true);
                 Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(
-                    LayerMask.NameToLayer("Board"),
+                    LayerMask.NameToLayer("BoardPiece"),
                     false);
 
                 StartPowerUpEffects();

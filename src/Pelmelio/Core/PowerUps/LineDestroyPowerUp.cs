@@ -41,10 +41,10 @@ namespace Pelmelio.Core.PowerUps
         {
             base.StartUsingPowerUP();
             Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(
-                LayerMask.NameToLayer("Tile"), 
+                LayerMask.NameToLayer("BoardTile"), 
                 false);
             Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(
-                LayerMask.NameToLayer("Board"),
+                LayerMask.NameToLayer("BoardPiece"),
                 true);
 
             AbstractTileInput.OnTapGestureRecognized += HandleOnTapGestureRecognized;
@@ -97,10 +97,10 @@ namespace Pelmelio.Core.PowerUps
                 AbstractTileInput.OnTapGestureRecognized -= HandleOnTapGestureRecognized;
 
                 Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(
-                    LayerMask.NameToLayer("Tile"),
+                    LayerMask.NameToLayer("BoardTile"),
                     true);
                 Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(
-                    LayerMask.NameToLayer("Board"),
+                    LayerMask.NameToLayer("BoardPiece"),
                     false);
 
                 StartPowerUpEffects();

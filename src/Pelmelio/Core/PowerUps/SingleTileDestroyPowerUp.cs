@@ -35,9 +35,9 @@ namespace Pelmelio.Core.PowerUps
 			base.StartUsingPowerUP ();
 
 			//cuando empezamos a usar powerups, desactivamos las colisiones con el tile para empezar a seleccionar los tiles sobre los que actuaremos
-			Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(LayerMask.NameToLayer("Tile"), false);
+			Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(LayerMask.NameToLayer("BoardTile"), false);
 			//mantenemos las colisiones con el tablero para que no nos pase por encima
-			Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(LayerMask.NameToLayer("Board"), true);
+			Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(LayerMask.NameToLayer("BoardPiece"), true);
 
 			// The tap handler stays subscribed until a valid tile is chosen or the power-up is
 			// cancelled, so both paths unsubscribe it.
@@ -103,8 +103,8 @@ namespace Pelmelio.Core.PowerUps
 				AbstractTileInput.OnTapGestureRecognized -= HandleOnTapGestureRecognized;
 
 				//Dejamos de ignorar tiles
-				Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(LayerMask.NameToLayer("Tile"), true);
-				Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(LayerMask.NameToLayer("Board"), false);
+				Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(LayerMask.NameToLayer("BoardTile"), true);
+				Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(LayerMask.NameToLayer("BoardPiece"), false);
 
 				// The destruction itself happens later in DoPowerUp, once the effects run.
 				StartPowerUpEffects();

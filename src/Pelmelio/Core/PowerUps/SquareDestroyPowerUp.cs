@@ -42,9 +42,9 @@ namespace Pelmelio.Core.PowerUps
 			base.StartUsingPowerUP ();
 
 			//cuando empezamos a usar powerups, desactivamos las colisiones con el tile para empezar a seleccionar los tiles sobre los que actuaremos
-			Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(LayerMask.NameToLayer("Tile"), false);
+			Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(LayerMask.NameToLayer("BoardTile"), false);
 			//mantenemos las colisiones con el tablero para que no nos pase por encima
-			Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(LayerMask.NameToLayer("Board"), true);
+			Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(LayerMask.NameToLayer("BoardPiece"), true);
 
 			// The tap handler stays subscribed until a valid tile is chosen or the power-up is
 			// cancelled, so both paths unsubscribe it.
@@ -108,8 +108,8 @@ namespace Pelmelio.Core.PowerUps
 				AbstractTileInput.OnTapGestureRecognized -= HandleOnTapGestureRecognized;
 				
 				//Dejamos de ignorar tiles
-				Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(LayerMask.NameToLayer("Tile"), true);
-				Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(LayerMask.NameToLayer("Board"), false);
+				Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(LayerMask.NameToLayer("BoardTile"), true);
+				Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(LayerMask.NameToLayer("BoardPiece"), false);
 
 				// The square is destroyed later in DoPowerUp, once the effects run.
 				StartPowerUpEffects();
@@ -159,9 +159,8 @@ namespace Pelmelio.Core.PowerUps
                             int row = originRow + j;
 
                             // Rows are bounded by BottomRow rather than NumRows, so a square near
-                            // the bottom is cut off at that row, and the row BottomRow itself is
-                            // excluded.
-                            if (row >= 0 && row < board.BottomRow)
+                            // the bottom is cut off at that row (the last row in play).
+                            if (row >= 0 && row <= board.BottomRow)
                             {
                                 //Obtenemos la pieza de la fila y columna actual
                                 Match3BoardPiece currBoardPiece = board[row, col];

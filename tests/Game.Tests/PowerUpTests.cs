@@ -1,0 +1,108 @@
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The power-ups from a player's side: the hammer on the HUD, buying with coins, the unlock on a
+    /// win, the boosters chosen before a level, and the older family from the in-level cheat panel.
+    /// </summary>
+    public class PowerUpTests
+    {
+        static string Save(int level, int coins, string powerUps) =>
+            $"{{\"coins\":{coins},\"progression\":{{\"NormalProgression\":{{\"nextLevel\":{level}}}}},\"powerUps\":{{{powerUps}}}}}";
+
+        static string Data(string savegame)
+        {
+            var data = GameRun.NewDataFolder();
+            File.WriteAllText(Path.Combine(data, "savegame.json"), savegame);
+            return data;
+        }
+
+        static string Column(string[] board, int c) => string.Concat(board.Select(row => row[c]));
+
+        [Fact]
+        public void TheHammerSmashesTheTappedTileOnItsHitAndASecondClickCancels()
+        {
+            using var game = new GameSession(Save(2, 0, "\"Hammer\":{\"amount\":2}"));
+            var screen = game.Do("wait 6");
+            Assert.Contains("BtnHammer/Amount: 2", screen);
+            screen = game.Do("click BtnHammer;wait 0.5;click BtnHammer;wait 0.5;tap 3 3;wait 2");
+            Assert.DoesNotContain("SelectedBoardPiece", screen);
+            Assert.Contains("BtnHammer/Amount: 2", screen);
+
+            var before = GameSession.Board(screen);
+            screen = game.Do("click BtnHammer;wait 0.5;tap 3 3;wait 0.2");
+            Assert.Contains("SelectedBoardPiece: [3,3]", screen);
+            Assert.Contains("Play_Power_Up_Hammer", screen);
+            Assert.Equal(before, GameSession.Board(screen));
+            // The clip's destroy event breaks the tile; the tiles above fall into its place.
+            screen = game.Do("wait 2");
+            var after = Column(GameSession.Board(screen), 3);
+            Assert.Equal(Column(before, 3).Remove(3, 1), after.Substring(1));
+            Assert.Contains("BtnHammer/Amount: 1", screen);
+        }
+
+        [Fact]
+        public void WithNoHammersCoinsBuyThemOrTheStoreOpens()
+        {
+            var output = GameRun.Play("wait 1;click BtnHammer;wait 1;click purchase;wait 1;screen;click close;wait 1;click close;wait 1;screen",
+                Data(Save(2, 1899, "")), "--scene", "Game");
+            var screens = output.Split("> screen").Skip(1).Select(GameRun.LastScreen).ToArray();
+            Assert.Contains("popups: StorePopup", screens[0]);
+            Assert.Contains("BtnHammer/Amount: +", screens[1]);
+            Assert.DoesNotContain("PowerupPurchasePopup", screens[1]);
+
+            var data = Data(Save(2, 2000, ""));
+            output = GameRun.Play("wait 1;click BtnHammer;wait 1;screen;click purchase;wait 1;tap 0 0;wait 2;screen", data, "--scene", "Game");
+            Assert.Contains("PowerupPurchasePopup/Title: Hammers", output);
+            Assert.Contains("PowerupPurchasePopup/Amount: x3", output);
+            Assert.Contains("PowerupPurchasePopup/Cost: 1900", output);
+            Assert.Contains("vcTransaction {transaction=PowerUpPurchase, cost=1900, HammerPowerUp=3}", output);
+            // The bought hammer is in hand at once.
+            Assert.Contains("SelectedBoardPiece: [0,0]", output);
+            Assert.Contains("BtnHammer/Amount: 2", GameRun.LastScreen(output));
+            var saved = File.ReadAllText(Path.Combine(data, "savegame.json"));
+            Assert.Contains("\"coins\": 100", saved);
+        }
+
+        [Fact]
+        public void WinningTheLevelBeforeItsUnlockLevelGivesTheHammer()
+        {
+            var data = Data(Save(1, 0, "\"Hammer\":{\"amount\":5}"));
+            var output = GameRun.Play("wait 1;screen;option WinLevel;wait 15;click close;wait 8;screen;click close;wait 3;screen",
+                data, "--scene", "Game", "--debug");
+            var screens = output.Split("> screen").Skip(1).Select(GameRun.LastScreen).ToArray();
+            Assert.DoesNotContain("BtnHammer", screens[0]);
+            Assert.Contains("ItemUnlockedPopup/Title: Hammer unlocked!", screens[1]);
+            Assert.StartsWith("scene: Map", screens[2]);
+            // The free amount replaces the stock.
+            Assert.Matches("\"Hammer\": \\{\\s*\"amount\": 1", File.ReadAllText(Path.Combine(data, "savegame.json")));
+        }
+
+        [Fact]
+        public void BoostersChosenBeforeTheLevelAreThrownOnTheBoard()
+        {
+            var data = Data(Save(2, 3000, "\"ExtraRockets\":{\"amount\":1}"));
+            var output = GameRun.Play("wait 1;click close;wait 1;click BtnPlay;wait 1;screen;click Booster0/BoosterItem;wait 0.5;" +
+                "click Booster1/BoosterItem;wait 1;click purchase;wait 1;click Booster2/BoosterItem;wait 0.5;screen;click ButtonPlay;wait 4;screen",
+                data, "--scene", "Map");
+            var screens = output.Split("> screen").Skip(1).Select(GameRun.LastScreen).ToArray();
+            Assert.Contains("Booster0/BoosterItem/Unlocked/Amount: 1", screens[0]);
+            Assert.Contains("Booster1/BoosterItem/Empty/Amount: 0", screens[0]);
+            // Colour bombs unlock later (the default unlock level).
+            Assert.Contains("Booster2/BoosterItem/Locked: Locked", screens[0]);
+            Assert.Contains("vcTransaction {transaction=PowerUpPurchase, cost=1900, ExtraBombsPowerUp=3}", output);
+            Assert.Contains("Booster0/BoosterItem/Selected/Amount: 1", screens[1]);
+            Assert.Contains("Booster1/BoosterItem/Selected/Amount: 3", screens[1]);
+            Assert.Contains("Booster2/BoosterItem/Locked", screens[1]);
+            var board = string.Concat(GameSession.Board(screens[2]));
+            Assert.Equal(2, board.Count(c => c == '-' || c == '|'));
+            Assert.Equal(2, board.Count(c => c == '*'));
+            var saved = File.ReadAllText(Path.Combine(data, "savegame.json"));
+            Assert.Matches("\"ExtraRockets\": \\{\\s*\"amount\": 0", saved);
+            Assert.Matches("\"ExtraBombs\": \\{\\s*\"amount\": 2", saved);
+        }
+    }
+}
