@@ -25,7 +25,7 @@ namespace Start
             {
                 ColorBombTile(), ObjectiveDestroyerTile(), LayeredBlockerTile(), ColorBlockerTile(), BarrelTile(),
                 HoneyTile(), WineBottleTile(), WineBoxTile(), AccumulatorTile(),
-                DropTile(), LayeredTile(),
+                DropTile(), LayeredTile(), BoxTile(),
             };
         }
 
@@ -340,6 +340,14 @@ namespace Start
         static Transform LayeredTile()
         {
             return Blocker<LayeredTile, TC_TileView>("TileLayered", TileType.EMPTY, TileColorType.White, 2).transform;
+        }
+
+        /// <summary>The core's box: a match next to it breaks it, and its spawn rule leaves a row blaster in its cell.</summary>
+        static Transform BoxTile()
+        {
+            var tile = Blocker<BoxTile, TC_TileView>("TileBox", TileType.EMPTY, TileColorType.Orange, 1);
+            tile.spawnRule = new TileSpawnRule { ruleEntries = new List<RuleEntry> { new RuleEntry(TileType.SPECIAL_ROW, TileColorType.None) { randomType = false, randomColor = false } } };
+            return tile.transform;
         }
 
         /// <summary>The objective destroyer with its specials pivot (a swap with a bomb or a line shows one).</summary>

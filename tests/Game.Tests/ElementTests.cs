@@ -161,7 +161,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void LayersComeOffCellsAndTilesAndBordersAreDrawn()
+        public void LayersComeOffCellsAndTilesBordersAreDrawnAndABoxLeavesItsTile()
         {
             using (var game = Level(9))
             {
@@ -177,8 +177,11 @@ namespace Game.Tests
             }
             using (var game = Level(10))
             {
+                // The core's box, broken by the match beside it, leaves what its spawn rule says: a row blaster.
+                var screen = game.Do("wait 1;tap 2 2;wait 2");
+                Assert.Equal('-', GameSession.Board(screen)[4][2]);
                 // Every layer taken off counts for the goal that hits cells.
-                var screen = game.Do("wait 1;tap 2 0;wait 3");
+                screen = game.Do("tap 2 0;wait 3");
                 Assert.InRange(GameSession.Number(screen, "Count"), 4, 6);
             }
         }
