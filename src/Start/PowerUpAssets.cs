@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Pelmelio.Core.BoardComponent;
 using Pelmelio.Core.Data;
 using Pelmelio.Core.PowerUps;
 using Pelmelio.Core.Types;

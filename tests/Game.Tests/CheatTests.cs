@@ -13,6 +13,7 @@ namespace Game.Tests
     /// The debug build's cheats, the automated play-through, and the game-wide parts: analytics,
     /// sound, language and screen orientation.
     /// </summary>
+    [Collection("Engine")]
     public class CheatTests
     {
         static string[] Screens(string output) => output.Split("> screen").Skip(1).Select(GameRun.LastScreen).ToArray();

@@ -10,6 +10,7 @@ namespace Game.Tests
     /// The Map, played from its scene (a build whose first scene is Map) with a savegame set up as a
     /// player's progress would leave it.
     /// </summary>
+    [Collection("Engine")]
     public class MapTests
     {
         static string Map(string commands, string data = null) => GameRun.Play(commands, data, "--scene", "Map");

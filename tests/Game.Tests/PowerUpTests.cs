@@ -104,5 +104,34 @@ namespace Game.Tests
             Assert.Matches("\"ExtraRockets\": \\{\\s*\"amount\": 0", saved);
             Assert.Matches("\"ExtraBombs\": \\{\\s*\"amount\": 2", saved);
         }
+
+        [Fact]
+        public void TheOlderFamilyFromTheCheatPanelDestroysOrRecoloursWhatItReaches()
+        {
+            // The automated play-through brings the in-level cheat panel; stopping it leaves the board to the player.
+            var steps = new[] { "SquareDestroy;wait 0.5;tap 7 0", "RowDestroy;wait 0.5;tap 3 2", "ColumnDestroy;wait 0.5;tap 3 2",
+                "SingleTileDestroy;wait 0.5;tap 7 7", "DestroyTilesByColor;wait 0.5;tap 0 0", "ChangeTileColor;wait 2.2;click Blue;wait 0.5;tap 7 7" };
+            var output = GameRun.Play("click AutomatorPlayNormal;wait 20;click Stop test;wait 2;click Show Power Ups;screen;"
+                + string.Join(";", steps.Select(s => $"click {s};wait 3;screen")), Data("{\"coins\":5000}"), "--scene", "Automation", "--debug");
+            var boards = output.Split("> screen").Skip(1).Select(s => GameSession.Board(GameRun.LastScreen(s))).ToArray();
+            string[] Cols(int i) => Enumerable.Range(0, 8).Select(c => Column(boards[i], c)).ToArray();
+            var (b, a) = (Cols(0), Cols(1));
+            // The square around the bottom corner: rows 6 and 7 of columns 0 and 1.
+            Assert.All(new[] { 0, 1 }, c => Assert.Equal(b[c].Substring(0, 6), a[c].Substring(2)));
+            Assert.Equal(b.Skip(2), a.Skip(2));
+            (b, a) = (a, Cols(2));
+            Assert.All(Enumerable.Range(0, 8), c => Assert.Equal(b[c].Remove(3, 1), a[c].Substring(1)));
+            (b, a) = (a, Cols(3));
+            Assert.Equal(b.Where((_, c) => c != 2), a.Where((_, c) => c != 2));
+            (b, a) = (a, Cols(4));
+            Assert.Equal(b[7].Remove(7), a[7].Substring(1));
+            Assert.Equal(b.Take(7), a.Take(7));
+            (b, a) = (a, Cols(5));
+            var color = b[0][0].ToString();
+            Assert.All(Enumerable.Range(0, 8), c => Assert.EndsWith(b[c].Replace(color, ""), a[c]));
+            (b, a) = (a, Cols(6));
+            Assert.Equal(b[7].Remove(7) + "B", a[7]);
+            Assert.Equal(b.Take(7), a.Take(7));
+        }
     }
 }
