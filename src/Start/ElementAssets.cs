@@ -138,6 +138,58 @@ namespace Start
             var destroyer = IslandRule(finder, "MatchRuleIslandObjectiveDestroyer", 6, TileType.SPECIAL_AIRPLANE);
             finder.rules.Insert(0, colorBomb);
             finder.rules.Insert(2, destroyer);
+            finder.rules.Insert(0, CombinedRule(finder));
+        }
+
+        /// <summary>
+        /// Two specials swapped into each other: two rockets clear a cross, a rocket and a bomb a
+        /// three-wide cross, the colour bomb turns the board's main colour into the other special,
+        /// the objective destroyer drops the other special's blast on a goal tile.
+        /// </summary>
+        static TC_ComboMatchRuleTilesCombined CombinedRule(ColorIslandMatchesFinder finder)
+        {
+            var go = new GameObject("ComboMatchRuleTilesCombined");
+            go.transform.SetParent(finder.transform, false);
+            var rule = go.AddComponent<TC_ComboMatchRuleTilesCombined>();
+            rule.MinTiles = 2;
+            var tiles = DataController.GetConfigSet<TileSet>("Tiles");
+            var row = tiles.GetPrefab("TileRow").GetComponent<TC_DirectionalDestroyTile>();
+            var bomb = tiles.GetPrefab("TileBomb").GetComponent<DefaultTile>();
+            var spawnByColor = ColorEffect<TC_SpawnByColorElementEffect>("SpawnByColorEffect");
+            var dropper = DestroyerEffect<TC_ObjectiveDropperElementEffect>("ObjectiveDropperEffect");
+            spawnByColor.effectsToSpawn = new List<SpawnEffectForTile>();
+            dropper.effectsToSpawn = new List<SpawnEffectForTile>();
+            // It stays until the blast it drops has started, half a second after its end.
+            dropper.delayToDestroyEffect = 1f;
+            foreach (var type in new[] { TileType.SPECIAL_ROW, TileType.SPECIAL_COLUMN, TileType.SPECIAL_BOMB })
+            {
+                var special = type == TileType.SPECIAL_BOMB ? bomb.gameObject : tiles.GetPrefab(type == TileType.SPECIAL_ROW ? "TileRow" : "TileColumn").gameObject;
+                spawnByColor.effectsToSpawn.Add(new SpawnEffectForTile { sourceTileType = type, effectsRandomToSpawn = new List<GameObject> { special } });
+                var blast = type == TileType.SPECIAL_BOMB ? bomb.destroyEffectPrefab : type == TileType.SPECIAL_ROW ? row.RowEffectPrefab : row.ColumnEffectPrefab;
+                dropper.effectsToSpawn.Add(new SpawnEffectForTile { sourceTileType = type, effectsRandomToSpawn = new List<GameObject> { blast } });
+            }
+            var cross = new GameObject("CrossEffect").AddComponent<TC_CrossDestroyElementEffect>();
+            cross.delayBetweenDestroyAffectedElements = 0.05f;
+            cross.timeToStartDestroyAffectedElements = 0.1f;
+            rule.listComboTilesCombination = new List<ComboTilesResult>
+            {
+                Combination(TileType.SPECIAL_ROW, TileType.SPECIAL_ROW, cross.gameObject),
+                Combination(TileType.SPECIAL_ROW, TileType.SPECIAL_COLUMN, cross.gameObject),
+                Combination(TileType.SPECIAL_COLUMN, TileType.SPECIAL_COLUMN, cross.gameObject),
+                Combination(TileType.SPECIAL_ROW, TileType.SPECIAL_BOMB, cross.gameObject, 2),
+                Combination(TileType.SPECIAL_COLUMN, TileType.SPECIAL_BOMB, cross.gameObject, 2),
+            };
+            foreach (var type in new[] { TileType.SPECIAL_ROW, TileType.SPECIAL_COLUMN, TileType.SPECIAL_BOMB })
+            {
+                rule.listComboTilesCombination.Add(Combination(TileType.SPECIAL_BOMB_COLOR, type, spawnByColor.gameObject));
+                rule.listComboTilesCombination.Add(Combination(TileType.SPECIAL_AIRPLANE, type, dropper.gameObject));
+            }
+            return rule;
+        }
+
+        static ComboTilesResult Combination(TileType first, TileType second, GameObject effect, int affectedRatio = 1)
+        {
+            return new ComboTilesResult { tilesTypeToCombine = new List<TileType> { first, second }, tileTypeResult = TileType.NotAssigned, effectResultPrefab = effect, master = first, affectedRatio = affectedRatio };
         }
 
         static MatchRuleIsland IslandRule(ColorIslandMatchesFinder finder, string name, int minTiles, TileType special)

@@ -89,7 +89,7 @@ namespace Start
             input.AddComponent<TapRecognizer>();
             input.AddComponent<DragRecognizer>();
             input.AddComponent<ScreenRaycaster>().IgnoreLayerMask = 1 << LayerMask.NameToLayer("BoardPiece");
-            input.AddComponent<TileTapInput>();
+            input.AddComponent<TileSwitchInput>();
             input.AddComponent<DragCorrector>();
 
             var logicGo = Build.Root("Match3BoardGameLogic");

@@ -66,7 +66,7 @@ namespace Start
                     case "wait": Host.Wait(F(1)); return !Host.QuitRequested;
                     case "click": error = Host.Click(Rest(1)); if (error != null && Host.ClickGUI(Rest(1)) == null) error = null; break;
                     case "longpress": error = Host.LongPress(words[1]); break;
-                    case "drag": error = Host.Drag(words[1], F(2), F(3)); break;
+                    case "drag": error = words.Length > 4 ? Swipe(int.Parse(words[1]), int.Parse(words[2]), F(3), F(4)) : Host.Drag(words[1], F(2), F(3)); break;
                     case "tap": error = Tap(int.Parse(words[1]), int.Parse(words[2])); break;
                     case "key": Host.Key((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true)); break;
                     case "resize": Host.Resize(int.Parse(words[1]), int.Parse(words[2])); break;
@@ -88,12 +88,28 @@ namespace Start
         /// <summary>A tap on the board cell at row, col: at the cell's place on the screen, through the gesture recognizers.</summary>
         static string Tap(int row, int col)
         {
+            var error = CellPoint(row, col, out var point);
+            if (error != null) return error;
+            FingerGestures.SimulateTap(point);
+            Host.ClickGUIAt(point);
+            return null;
+        }
+
+        /// <summary>A finger drag on the board from the cell at row, col by dx, dy screen pixels, through the gesture recognizers.</summary>
+        static string Swipe(int row, int col, float dx, float dy)
+        {
+            var error = CellPoint(row, col, out var point);
+            if (error == null) FingerGestures.SimulateDrag(point, point + new Vector2(dx, dy));
+            return error;
+        }
+
+        static string CellPoint(int row, int col, out Vector2 point)
+        {
+            point = Vector2.zero;
             var board = Pelmelio.Core.Match3BoardGameLogic.IsInstanceValid ? Pelmelio.Core.Match3BoardGameLogic.Instance.CurrentBoardData : null;
             if (board == null) return "no board on screen";
             if (row < 0 || col < 0 || row >= board.NumRows || col >= board.NumColumns || board[row, col] == null) return $"no cell {row} {col}";
-            var point = Camera.main.WorldToScreenPoint(board[row, col].transform.position);
-            FingerGestures.SimulateTap(point);
-            Host.ClickGUIAt(point);
+            point = Camera.main.WorldToScreenPoint(board[row, col].transform.position);
             return null;
         }
     }

@@ -207,7 +207,8 @@ namespace Start
         }
 
         /// <summary>
-        /// A tap anywhere; the row blaster at row 5, column 2 set off by two taps; the objective
+        /// A tap anywhere; the tile at row 3, column 4 swiped left into its colour's group; the row
+        /// blaster at row 5, column 2 set off by two taps; the objective
         /// destroyer at row 4, column 4 aimed at row 0, column 0.
         /// </summary>
         static GameObject Tutorial()
@@ -215,6 +216,9 @@ namespace Start
             var go = new GameObject("Tutorial_Level_" + TutorialLevel);
             go.AddComponent<ToscanaTutorialManager>();
             TutorialStep<ToscanaTutorialJustTap>(go, "TUTORIAL_TAP");
+            var move = TutorialStep<ToscanaTutorialMovePiece>(go, "TUTORIAL_MOVE");
+            move.pieceToMove = Piece(3, 4);
+            move.swipeDirection = ToscanaTutorialMovePiece.SwipeDirection.Left;
             TutorialStep<ToscanaTutorialDobleTap>(go, "TUTORIAL_DOUBLE_TAP").pieceToDobleTap = Piece(5, 2);
             var objective = TutorialStep<ToscanaTutorialSetButterflyObjective>(go, null);
             objective.tileTypeToGo = TileType.NORMAL;

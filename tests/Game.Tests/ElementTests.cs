@@ -51,12 +51,38 @@ namespace Game.Tests
             // That was the goal: with moves left the final party sets the other specials off and pays their coins.
             Assert.Contains("[Match3BoardGameLogic] We actually win", screen);
             Assert.Contains("Play_Tile_Activation_Bomb", screen);
+            screen = game.Do("wait 3");
             Assert.Contains("skipFreeFall/Label: Skip", screen);
             int coins = GameSession.Number(screen, "Coins/Amount");
             Assert.True(coins > 50);
             screen = game.Do("click skipFreeFall;wait 2");
             Assert.Contains("CongratulationPanel/Title: Well done!", screen);
             Assert.True(GameSession.Number(screen, "RewardCoins") >= coins);
+        }
+
+        [Fact]
+        public void TwoSpecialsSwipedTogetherPlayTheirCombinedEffect()
+        {
+            using (var game = Level(3))
+            {
+                // The row and the column blaster of the top row, swiped together, clear a cross: the top row and the last column.
+                var screen = game.Do("wait 1;drag 0 7 90 0;wait 3");
+                Assert.Equal(1, Count(screen, "Play_Tile_Activation_Directional"));
+                Assert.Equal(15, Count(screen, "Play_Tile_Destroy_Normal"));
+                Assert.Equal(19, GameSession.Number(screen, "Moves"));
+                // The bomb swiped onto the objective destroyer: it flies to a tile and drops the bomb's blast there.
+                screen = game.Do("tap 6 0;wait 2;tap 7 0;wait 2;drag 6 0 0 -90;wait 5");
+                var flight = screen.Substring(screen.IndexOf("Objective_Destroyer_Init", StringComparison.Ordinal));
+                Assert.Contains("Play_Tile_Activation_Bomb", flight);
+                Assert.Equal(16, GameSession.Number(screen, "Moves"));
+            }
+            using (var game = Level(3))
+            {
+                // The bomb swiped onto the colour bomb turns every tile of the board's main colour into a bomb, which go off.
+                var screen = game.Do("wait 1;tap 6 0;wait 2;tap 7 0;wait 2;tap 8 0;wait 2;drag 7 0 0 -90;wait 6");
+                Assert.True(Count(screen, "Play_Tile_Creation_Bomb") > 10);
+                Assert.True(Count(screen, "Play_Tile_Activation_Bomb") > 10);
+            }
         }
 
         [Fact]

@@ -99,6 +99,15 @@ namespace Game.Tests
             Assert.Contains("TutorialPanel/Message: Tap a group of two or more tiles", screen);
             Assert.Contains("TutorialPanel/Continue: Tap to continue", screen);
             screen = game.Do("click TutorialPanel;wait 2");
+            Assert.Contains("TutorialPanel/Message: Swipe the tile into the group", screen);
+            Assert.Contains("[3,3] Piece/Movetile_Indicator(Clone)/Arrow/Text: Here", screen);
+            // A tap and a swipe the other way do nothing; the swipe taught joins the reds and blasts them.
+            var taught = GameSession.Board(screen);
+            screen = game.Do("tap 0 0;wait 1;drag 3 4 0 90;wait 1");
+            Assert.Equal(taught, GameSession.Board(screen));
+            screen = game.Do("drag 3 4 -90 0;wait 2");
+            Assert.Equal("B", GameSession.Board(screen)[3].Substring(4, 1));
+            Assert.Equal(19, GameSession.Number(screen, "Moves"));
             Assert.Contains("TutorialPanel/Message: Tap the special tile twice", screen);
             Assert.Contains("[5,2] Piece/Movetile_Indicator(Clone)/Arrow/Text: Here", screen);
             var board = GameSession.Board(screen);
@@ -106,10 +115,10 @@ namespace Game.Tests
             screen = game.Do($"tap {group.r} {group.c};wait 1");
             Assert.Equal(board, GameSession.Board(screen));
             screen = game.Do("tap 5 2;wait 0.5;tap 5 2;wait 3");
-            Assert.Equal(19, GameSession.Number(screen, "Moves"));
+            Assert.Equal(18, GameSession.Number(screen, "Moves"));
             Assert.DoesNotContain("Tutorials", screen);
             Assert.DoesNotContain("SPECIAL_AIRPLANE tile not found", game.Log.ToString());
-            Assert.Equal(18, GameSession.Number(game.TapIsland(screen), "Moves"));
+            Assert.Equal(17, GameSession.Number(game.TapIsland(screen), "Moves"));
         }
 
         [Fact]

@@ -1063,8 +1063,9 @@ namespace Pelmelio.Core
                     dstTile.IsMoving = false;
                 }
 
+                // The matches found for the switched tiles raise their actions, as a tap's do.
                 if (tileSwithResult)
-                    DestroyLastFoundMatches();
+                    matches.ForEach(matchData => matchData.rule.RaiseMatchActions(matchData.tiles, false, true));
 
                 // Raise tile switch callbacks
                 if (srcTile != null)

@@ -28,6 +28,15 @@ namespace Pelmelio.Core.Finder
             }
         }
 
+        /// <summary>
+        /// Two tiles that the input just swapped match when their pair has a combination,
+        /// whatever their colours.
+        /// </summary>
+        public override bool IsMatchWith(DefaultTile TileA, DefaultTile TileB)
+        {
+            return (TileA.movedByInput && TileB.movedByInput && this.CanBeMatched(TileA, TileB)) || base.IsMatchWith(TileA, TileB);
+        }
+
         public override bool RuleCompleted(ref List<DefaultTile> tilesList)
         {
             bool ruleEnabled = this.CheckRuleEnabled();

@@ -6,27 +6,17 @@ using UnityEngine;
 namespace Pelmelio.Core.Input
 {
     /// <summary>
-    /// Swipe input: dragging a tile towards a neighbouring cell swaps the two tiles (the way of
-    /// the drag decides the neighbour). Taps go as in TileTapInput. The input filter (the
-    /// tutorials) sees every move first; a tap reaches it with the direction Count.
+    /// Swipe input: dragging a tile towards a neighbouring cell swaps the two tiles when the finger
+    /// lifts (the way of the drag decides the neighbour). Taps go as in TileTapInput. The input
+    /// filter (the tutorials) sees every swipe first.
     /// </summary>
     public class TileSwitchInput : TileTapInput
     {
         public TileMoveDirection LastDragMoveDirection { get; private set; } = TileMoveDirection.Count;
 
-        public override void OnTapGesture(TapGesture eventData)
-        {
-            DefaultTile tile = GetTile(eventData.StartSelection);
-            if (tile != null && InputFilter != null && !InputFilter(tile, null, TileMoveDirection.Count))
-            {
-                return;
-            }
-            base.OnTapGesture(eventData);
-        }
-
         public override void OnDragGesture(DragGesture eventData)
         {
-            if (dragLock > 0)
+            if (dragLock > 0 || eventData.Phase != ContinuousGesturePhase.Ended)
             {
                 return;
             }
