@@ -39,12 +39,14 @@ public class LocalizationManager : ScriptableObject
 		{
 			if( m_instance == null)
 			{
-				// The first access always loads English, whatever defaultLanguage says.
+				// The first access loads the device's language, or defaultLanguage when the table
+				// has no column for it.
 				m_instance = CreateInstance<LocalizationManager>();
 				m_instance.AddReplacementVar("BLANK", string.Empty);
 				m_instance.AddReplacementVar("NEW_LINE", "\n");
-				string language = "english";
-				m_instance.LoadLanguage(language, false);
+				string language = Application.systemLanguage.ToString();
+				if (!m_instance.LoadLanguage(language, false))
+					m_instance.LoadLanguage(m_instance.defaultLanguage, false);
 			}
 
 			return m_instance;

@@ -113,7 +113,8 @@ namespace UnityEngine
         public static string productName => "Game";
         public static string identifier => "com.game";
         public static string unityVersion => "2019.4";
-        public static SystemLanguage systemLanguage { get; internal set; } = SystemLanguage.English;
+        /// <summary>The device's language: the machine's locale (LC_ALL, LC_MESSAGES or LANG, such as es_ES.UTF-8).</summary>
+        public static SystemLanguage systemLanguage { get; internal set; } = LocaleLanguage();
         public static NetworkReachability internetReachability => NetworkReachability.NotReachable;
         public static int targetFrameRate { get; set; } = 30;
         public static bool runInBackground { get; set; }
@@ -122,6 +123,29 @@ namespace UnityEngine
         public static void OpenURL(string url) => Console.Out.WriteLine("[Application] OpenURL " + url);
         public static void Quit() { Host.quitRequested = true; }
         internal static void RaiseQuitting() => quitting?.Invoke();
+
+        static SystemLanguage LocaleLanguage()
+        {
+            string locale = null;
+            foreach (var name in new[] { "LC_ALL", "LC_MESSAGES", "LANG" })
+            {
+                locale = Environment.GetEnvironmentVariable(name);
+                if (!string.IsNullOrEmpty(locale)) break;
+            }
+            switch ((locale ?? string.Empty).Split('_', '.', '-')[0].ToLowerInvariant())
+            {
+                case "en": return SystemLanguage.English;
+                case "es": return SystemLanguage.Spanish;
+                case "fr": return SystemLanguage.French;
+                case "de": return SystemLanguage.German;
+                case "it": return SystemLanguage.Italian;
+                case "pt": return SystemLanguage.Portuguese;
+                case "zh": return SystemLanguage.Chinese;
+                case "ja": return SystemLanguage.Japanese;
+                case "ko": return SystemLanguage.Korean;
+                default: return SystemLanguage.Unknown;
+            }
+        }
     }
 
     public enum LogType { Error, Assert, Warning, Log, Exception }

@@ -98,6 +98,9 @@ namespace Game.Tests
             Assert.Contains("Title: Welcome home", screens[0]);
             Assert.Contains("Title: Bienvenido a casa", screens[1]);
             Assert.Contains("BtnPlay/Label: Jugar", screens[1]);
+            // At start the texts are in the device's language, or in English when the table has no column for it.
+            Assert.Contains("Title: Bienvenido a casa", GameRun.LastScreen(GameRun.PlayWithLocale("es_ES.UTF-8", "wait 4;screen")));
+            Assert.Contains("Title: Welcome home", GameRun.LastScreen(GameRun.PlayWithLocale("fr_FR.UTF-8", "wait 4;screen")));
         }
 
         [Fact]

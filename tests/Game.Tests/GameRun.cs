@@ -20,7 +20,11 @@ namespace Game.Tests
             return dir;
         }
 
-        public static string Play(string commands, string data = null, params string[] options)
+        public static string Play(string commands, string data = null, params string[] options) =>
+            PlayWithLocale("en_US.UTF-8", commands, data, options);
+
+        /// <summary>A run on a device whose language is the locale's (such as es_ES.UTF-8).</summary>
+        public static string PlayWithLocale(string locale, string commands, string data = null, params string[] options)
         {
             var psi = new ProcessStartInfo("dotnet")
             {
@@ -30,6 +34,7 @@ namespace Game.Tests
                 UseShellExecute = false,
                 WorkingDirectory = AppContext.BaseDirectory,
             };
+            psi.Environment["LC_ALL"] = locale;
             psi.ArgumentList.Add("exec");
             psi.ArgumentList.Add(GameDll);
             psi.ArgumentList.Add("--data");

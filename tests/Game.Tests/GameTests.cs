@@ -32,6 +32,7 @@ namespace Game.Tests
                 UseShellExecute = false,
                 WorkingDirectory = AppContext.BaseDirectory,
             };
+            psi.Environment["LC_ALL"] = "en_US.UTF-8";
             foreach (var a in new[] { "exec", Path.Combine(AppContext.BaseDirectory, "Assembly-CSharp.dll"), "--data", Data, "--scene", "Game" })
                 psi.ArgumentList.Add(a);
             process = Process.Start(psi);
