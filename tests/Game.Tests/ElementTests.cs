@@ -70,10 +70,11 @@ namespace Game.Tests
                 Assert.Equal(1, Count(screen, "Play_Tile_Activation_Directional"));
                 Assert.Equal(15, Count(screen, "Play_Tile_Destroy_Normal"));
                 Assert.Equal(19, GameSession.Number(screen, "Moves"));
-                // The bomb swiped onto the objective destroyer: it flies to a tile and drops the bomb's blast there.
+                // The bomb swiped onto the objective destroyer: it flies to a tile and drops the bomb's blast there,
+                // so the bomb goes off after the flight starts (on their own, the bomb would go off first).
                 screen = game.Do("tap 6 0;wait 2;tap 7 0;wait 2;drag 6 0 0 -90;wait 5");
-                var flight = screen.Substring(screen.IndexOf("Objective_Destroyer_Init", StringComparison.Ordinal));
-                Assert.Contains("Play_Tile_Activation_Bomb", flight);
+                int bomb = screen.IndexOf("Play_Tile_Activation_Bomb", StringComparison.Ordinal);
+                Assert.InRange(screen.IndexOf("Objective_Destroyer_Init", StringComparison.Ordinal), 0, bomb - 1);
                 Assert.Equal(16, GameSession.Number(screen, "Moves"));
             }
             using (var game = Level(3))
