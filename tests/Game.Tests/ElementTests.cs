@@ -65,11 +65,12 @@ namespace Game.Tests
         {
             using (var game = Level(3))
             {
-                // The row and the column blaster of the top row, swiped together, clear a cross: the top row and the last column.
+                // The row and the column blaster of the top row, swiped together, clear a cross: the top row and the last column, which refill.
                 var screen = game.Do("wait 1;drag 0 7 90 0;wait 3");
                 Assert.Equal(1, Count(screen, "Play_Tile_Activation_Directional"));
                 Assert.Equal(15, Count(screen, "Play_Tile_Destroy_Normal"));
                 Assert.Equal(19, GameSession.Number(screen, "Moves"));
+                Assert.DoesNotContain(GameSession.Board(screen), r => r.Contains('.'));
                 // The bomb swiped onto the objective destroyer: it flies to a tile and drops the bomb's blast there,
                 // so the bomb goes off after the flight starts (on their own, the bomb would go off first).
                 screen = game.Do("tap 6 0;wait 2;tap 7 0;wait 2;drag 6 0 0 -90;wait 5");

@@ -328,6 +328,11 @@ namespace Pelmelio.Core.BoardElement.Effect
             }
 
             allElementsDestroyed = true;
+
+            if (destroyEffectAfterAffectedElementsFinished)
+            {
+                RaiseOnEffectEnd();
+            }
         }
 
         /// <summary>
