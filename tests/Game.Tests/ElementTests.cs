@@ -200,7 +200,9 @@ namespace Game.Tests
                 // Each tile destroyed on a cell takes a layer off; the goal counts the last layers.
                 screen = game.Do("tap 4 0;wait 3;tap 4 4;wait 3");
                 Assert.True(GameSession.Number(screen, "Slot0/ObjectiveDestroyerItem/Count") < 6);
+                // Matches beside the layered tile take its layers off; its last one meets the goal that counts tile layers.
                 screen = PlayUntil(game, screen, "21", s => !s.Contains("Slot1/ObjectiveDestroyerItem"));
+                Assert.DoesNotContain("Slot1/ObjectiveDestroyerItem", screen);
                 Assert.DoesNotContain(GameSession.Board(screen), r => r.Contains('2') || r.Contains('1'));
             }
             using (var game = Level(10))
