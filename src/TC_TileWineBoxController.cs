@@ -34,8 +34,8 @@ public class TC_TileWineBoxController : BoardPiecesBoardController{
 
     private void OnEnable()
     {
-        // Opens the first crate two seconds after the object is enabled. boxesInOrder must already
-        // be loaded by OnStartBoard by then.
+        // Opens the first crate two seconds after the object is enabled, unless a bottle collected
+        // before then has opened it. boxesInOrder must already be loaded by OnStartBoard by then.
         StartCoroutine(ActivateNewBoxCoroutine());
     }
 
@@ -77,7 +77,10 @@ public class TC_TileWineBoxController : BoardPiecesBoardController{
     {
         yield return new WaitForSeconds(2f);
         
-        ActivateNewBox();
+        if (activeBox == null)
+        {
+            ActivateNewBox();
+        }
     }
 
     #endregion

@@ -146,10 +146,10 @@ namespace Game.Tests
         public void BottlesFlyIntoTheOpenCrateAndFullCratesCount()
         {
             using var game = Level(6);
-            var screen = game.Do("wait 3");
+            var screen = game.Do("wait 1");
             Assert.Equal("%%%", GameSession.Board(screen)[3].Substring(2, 3));
-            // The reds pick up the three bottles above them: the first crate fills, breaks and the next opens.
-            screen = game.Do("tap 4 2;wait 3");
+            // A bottle taken at once opens the first crate; the reds pick up the two others: it fills, breaks and the next opens.
+            screen = game.Do("tap 3 1;wait 3;tap 4 2;wait 3");
             Assert.Equal(3, Count(screen, "Play_Tile_Wine_Crate"));
             Assert.Equal(1, GameSession.Number(screen, "Count"));
             Assert.Equal(1, GameSession.Board(screen)[6].Count(c => c == '='));
