@@ -224,7 +224,8 @@ namespace Game.Tests
             Assert.Contains("[Dynamic Difficulty] There is no configurations that reached the min threshold.", screen);
             screen = game.Do("key Escape;wait 1;click retry;wait 1;click exit;wait 4;click ButtonPlay;wait 4");
             Assert.Contains("[Dynamic Difficulty] Appying configuration", screen);
-            Assert.Contains("Color: Red = 0.2625", screen);
+            // The level's four colours (the specials have none): the goal's red and one other gain what the two others lose.
+            Assert.Contains("Color: Red = 0.3125", screen);
         }
     }
 }

@@ -241,7 +241,7 @@ namespace Pelmelio.Core.Data {
 			foreach (DefaultTile t in tilesAvailables) {
 				// Each colour appears once, in the order of tilesAvailables, which fixes the
 				// indices used by GetColorForIndex and GetIndexForColor.
-				if (!colors.Contains (t.TileColor) && t.TileColor != TileColorType.NoColor) { //NEVER ADD NOCOLOR
+				if (!colors.Contains (t.TileColor) && t.TileColor != TileColorType.NoColor && t.TileColor != TileColorType.None) { //NEVER ADD NOCOLOR OR NONE (THE SPECIALS')
 					if (onlyInBoard) {
 						// Counting by colour relies on InitComponent having set
 						// probabilisticBoardController.
