@@ -74,8 +74,8 @@ namespace Pelmelio.Core.PowerUps
             // was chosen is harmless here.
             AbstractTileInput.OnTapGestureRecognized -= HandleOnTapGestureRecognized;
 
-            Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(LayerMask.NameToLayer("Tile"), true);
-            Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(LayerMask.NameToLayer("Board"), false);
+            Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(LayerMask.NameToLayer("BoardTile"), true);
+            Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(LayerMask.NameToLayer("BoardPiece"), false);
 
             base.CancelUsingPowerUp();
         }
@@ -98,8 +98,8 @@ namespace Pelmelio.Core.PowerUps
                 boardRenderer.SpawnSpecificTileAt(selectedBoardPiece.BoardPosition, typeToSpawn, SelectedColor, null, false);
             }
             // Tile input is restored even when no piece or tile was chosen.
-            Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(LayerMask.NameToLayer("Tile"), true);
-            Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(LayerMask.NameToLayer("Board"), false);
+            Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(LayerMask.NameToLayer("BoardTile"), true);
+            Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(LayerMask.NameToLayer("BoardPiece"), false);
 
             base.DoPowerUp();
         }
@@ -127,8 +127,8 @@ namespace Pelmelio.Core.PowerUps
             if (ColorSelector != null)
             {
                 ColorSelector.gameObject.SetActive(true);
-                Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(LayerMask.NameToLayer("Tile"), false);
-                Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(LayerMask.NameToLayer("Board"), false);
+                Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(LayerMask.NameToLayer("BoardTile"), false);
+                Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(LayerMask.NameToLayer("BoardPiece"), false);
             }
             else
             {

@@ -81,10 +81,10 @@ namespace Pelmelio.Core.PowerUps
 
             //Regresar layers a lo original y deshabilita el inputmanager del board
             Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(
-                LayerMask.NameToLayer("Tile"),
+                LayerMask.NameToLayer("BoardTile"),
                 true);
             Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(
-                LayerMask.NameToLayer("Board"),
+                LayerMask.NameToLayer("BoardPiece"),
                 false);
 
             base.CancelUsingPowerUp();
@@ -163,7 +163,7 @@ namespace Pelmelio.Core.PowerUps
             }
 
             Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(
-                LayerMask.NameToLayer("Tile"),
+                LayerMask.NameToLayer("BoardTile"),
                 true);
 
             base.DoPowerUp();

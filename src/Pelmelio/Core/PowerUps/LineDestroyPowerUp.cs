@@ -66,10 +66,10 @@ namespace Pelmelio.Core.PowerUps
             AbstractTileInput.OnTapGestureRecognized -= HandleOnTapGestureRecognized;
 
             Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(
-                LayerMask.NameToLayer("Tile"),
+                LayerMask.NameToLayer("BoardTile"),
                 true);
             Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(
-                LayerMask.NameToLayer("Board"),
+                LayerMask.NameToLayer("BoardPiece"),
                 false);
 
             base.CancelUsingPowerUp();
@@ -138,7 +138,7 @@ namespace Pelmelio.Core.PowerUps
                 }
             }
             Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(
-                LayerMask.NameToLayer("Tile"),
+                LayerMask.NameToLayer("BoardTile"),
                 true);
 
             base.DoPowerUp();

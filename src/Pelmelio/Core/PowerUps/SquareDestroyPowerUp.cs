@@ -78,8 +78,8 @@ namespace Pelmelio.Core.PowerUps
 			AbstractTileInput.OnTapGestureRecognized -= HandleOnTapGestureRecognized;
 			
 			//Dejamos de ignorar tiles al deshacer la animacion de powerup
-			Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(LayerMask.NameToLayer("Tile"), true);
-			Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(LayerMask.NameToLayer("Board"), false);
+			Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(LayerMask.NameToLayer("BoardTile"), true);
+			Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(LayerMask.NameToLayer("BoardPiece"), false);
 
 			base.CancelUsingPowerUp ();
 		}
@@ -129,7 +129,7 @@ namespace Pelmelio.Core.PowerUps
 			}
 
 			//Dejamos de ignorar tiles al terminar el powerup
-			Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(LayerMask.NameToLayer("Tile"), true);
+			Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(LayerMask.NameToLayer("BoardTile"), true);
 
 			base.DoPowerUp ();
 		}
