@@ -110,7 +110,8 @@ namespace Game.Tests
         {
             // The automated play-through brings the in-level cheat panel; stopping it leaves the board to the player.
             var steps = new[] { "SquareDestroy;wait 0.5;tap 7 0", "RowDestroy;wait 0.5;tap 3 2", "ColumnDestroy;wait 0.5;tap 3 2",
-                "SingleTileDestroy;wait 0.5;tap 7 7", "DestroyTilesByColor;wait 0.5;tap 0 0", "ChangeTileColor;wait 2.2;tap 6 3;wait 2;screen;click Blue;wait 0.5;tap 7 7" };
+                "SingleTileDestroy;wait 0.5;tap 7 7", "DestroyTilesByColor;wait 2.5;tap 0 0;wait 3;click DestroyTilesByColor;wait 0.5;tap 0 0",
+                "DestroyTilesByColor;wait 0.5;tap 0 0", "ChangeTileColor;wait 2.2;tap 4 2;wait 2;screen;click Blue;wait 0.5;tap 7 7" };
             var output = GameRun.Play("click AutomatorPlayNormal;wait 20;click Stop test;wait 2;click Show Power Ups;screen;"
                 + string.Join(";", steps.Select(s => $"click {s};wait 3;screen")), Data("{\"coins\":5000}"), "--scene", "Automation", "--debug");
             var boards = output.Split("> screen").Skip(1).Select(s => GameSession.Board(GameRun.LastScreen(s))).ToArray();
@@ -127,14 +128,15 @@ namespace Game.Tests
             (b, a) = (a, Cols(4));
             Assert.Equal(b[7].Remove(7), a[7].Substring(1));
             Assert.Equal(b.Take(7), a.Take(7));
-            (b, a) = (a, Cols(5));
+            // Each use takes one of its three, also when the player waits before the tap: the third still plays.
+            (b, a) = (Cols(5), Cols(6));
             var color = b[0][0].ToString();
             Assert.All(Enumerable.Range(0, 8), c => Assert.EndsWith(b[c].Replace(color, ""), a[c]));
             // While the colour buttons (the board's colours, none for the specials) are open, a tap on a group does nothing.
             Assert.Contains("| Colors: | Red | Blue | Green | Yellow\n", output);
-            (b, a) = (a, Cols(6));
-            Assert.Equal(b, a);
             (b, a) = (a, Cols(7));
+            Assert.Equal(b, a);
+            (b, a) = (a, Cols(8));
             Assert.Equal(b[7].Remove(7) + "B", a[7]);
             Assert.Equal(b.Take(7), a.Take(7));
         }

@@ -26,10 +26,6 @@ namespace Pelmelio.Core.PowerUps
         {
             // Hace un init general.
             base.Awake();
-
-            // Starts the power-up by itself two seconds after Awake, through Unity's Invoke by
-            // method name; renaming ActivatePowerUp breaks this call silently.
-            Invoke("ActivatePowerUp", 2f);
         }
         #endregion
 
