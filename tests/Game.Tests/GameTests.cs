@@ -262,6 +262,8 @@ namespace Game.Tests
             screen = game.Do("click exit;wait 3");
             Assert.Contains("[Analytics] missionAbandoned", screen);
             Assert.Contains("scene: Map", screen);
+            // The Game scene unloads cleanly although no effect ran in it.
+            Assert.DoesNotContain("NullReferenceException", screen);
             Assert.Contains("\"lives\": 4", game.Savegame);
         }
 

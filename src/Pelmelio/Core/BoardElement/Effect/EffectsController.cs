@@ -74,11 +74,11 @@ namespace Pelmelio.Core.BoardElement.Effect
         }
 
         /// <summary>
-        /// CurrentEffects is created only by AddEffect, so this throws if no effect was ever added.
+        /// CurrentEffects is created only by AddEffect, so there is nothing to clear if no effect was ever added.
         /// </summary>
         public override void Clean()
         {
-            CurrentEffects.Clear();
+            CurrentEffects?.Clear();
         }
     }
 }
