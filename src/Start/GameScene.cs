@@ -236,7 +236,7 @@ namespace Start
             return go;
         }
 
-        /// <summary>The board as rows of cells, for the screen print: see CellCode.</summary>
+        /// <summary>The board as rows of cells, for the screen print: see CellCode; a cell under honey has "~" before its code.</summary>
         public static void PrintBoard(TextWriter output)
         {
             if (!Match3BoardGameLogic.IsInstanceValid || Match3BoardGameLogic.Instance.CurrentBoardData == null) return;
@@ -250,7 +250,8 @@ namespace Start
                 var line = new StringBuilder("  ");
                 for (int col = 0; col < board.NumColumns; col++)
                 {
-                    line.Append(' ').Append(CellCode(board[row, col]));
+                    var honey = board[row, col] is TC_HoneyBoardPiece piece && piece.currentState == TC_HoneyBoardPiece.HoneyBoardPieceState.Honey;
+                    line.Append(honey ? '~' : ' ').Append(CellCode(board[row, col]));
                 }
                 output.WriteLine(line.ToString());
             }

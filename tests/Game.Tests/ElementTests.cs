@@ -133,13 +133,15 @@ namespace Game.Tests
             screen = game.Do("tap 5 4;wait 3");
             Assert.Contains("Play_Tile_Honey_Break", screen);
             Assert.Equal(4, GameSession.Number(screen, "Count"));
-            // The honey reached the honey cells up to two cells from the pot; a group on them clears it there.
+            // The honey reached the honey cells up to two cells from the pot, each marked "~"; a group on them clears it there.
+            int honey = GameRun.LastScreen(screen).Count(c => c == '~');
             var board = GameSession.Board(screen);
             var group = GameSession.Islands(board).First(i => i.Count > 1 && i.Any(p => p.c > 0 && p.c < 6 && p.r > 2 && Math.Abs(p.r - 5) + Math.Abs(p.c - 3) <= 2));
             screen = game.Do($"tap {group[0].r} {group[0].c};wait 2");
             int cleared = Count(screen, "Play_Tile_Honey_Match");
             Assert.InRange(cleared, 1, group.Count);
             Assert.Equal(4 - cleared, GameSession.Number(screen, "Count"));
+            Assert.Equal(honey - cleared, GameRun.LastScreen(screen).Count(c => c == '~'));
         }
 
         [Fact]

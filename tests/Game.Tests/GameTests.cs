@@ -65,13 +65,13 @@ namespace Game.Tests
             process.Dispose();
         }
 
-        /// <summary>The board of the screen: one string of cell codes per row.</summary>
+        /// <summary>The board of the screen: one string of cell codes per row (without the honey marks).</summary>
         public static string[] Board(string output)
         {
             var lines = GameRun.LastScreen(output).Split('\n');
             int i = Array.FindIndex(lines, l => l.StartsWith("board:"));
             if (i < 0) return null;
-            return lines.Skip(i + 1).TakeWhile(l => l.StartsWith("   ")).Select(l => l.Replace(" ", "").TrimEnd('\r')).ToArray();
+            return lines.Skip(i + 1).TakeWhile(l => l.StartsWith("  ")).Select(l => l.Replace(" ", "").Replace("~", "").TrimEnd('\r')).ToArray();
         }
 
         /// <summary>The cells of each same-colour island of plain tiles, largest first.</summary>
