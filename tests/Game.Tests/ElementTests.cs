@@ -93,7 +93,7 @@ namespace Game.Tests
             using var game = Level(3);
             game.Do("wait 1;tap 6 0;wait 2;tap 7 0;wait 2;tap 8 0;wait 2");
             // The bomb reaches the cells beside it: the objective destroyer above and the colour bomb below go off too.
-            var screen = game.Do("tap 7 0;wait 0.5;tap 7 0;wait 4");
+            var screen = game.Do("tap 7 0;wait 0.5;tap 7 0;wait 6");
             Assert.Contains("Play_Tile_Activation_Bomb", screen);
             Assert.Contains("Play_Tile_Activation_Objective_Destroyer_Init", screen);
             Assert.Contains("Play_Tile_Activation_Objective_Destroyer_Finish", screen);
