@@ -40,7 +40,7 @@ namespace Pelmelio.Core.Types
         Purple = 5,
         Orange = 6,
         White = 7,
-        /// <summary>Special tiles: never counted as a board colour.</summary>
+        /// <summary>Never counted as a board colour, nor is None, the colour the special tiles carry.</summary>
         NoColor = 8,
         Count = 9
     }
