@@ -143,6 +143,7 @@ public class GameCheatsContainer : AbstractCheatsContainer
 
 	public override void Update()
 	{
+		IsBoardStable = StabilityChecker.IsInstanceValid && StabilityChecker.Instance.IsStable();
 	}
 }
 

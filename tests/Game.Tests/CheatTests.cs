@@ -21,8 +21,9 @@ namespace Game.Tests
         [Fact]
         public void TheDebugPanelHoldsEachScenesOptionsOnlyInADebugBuild()
         {
-            var game = GameRun.Play("wait 2;option Coins 500;option IsBoardStable true;option WinLevel;wait 1", null, "--debug", "--scene", "Game");
+            var game = GameRun.Play("wait 2;option Coins 500;option IsBoardStable;option IsBoardStable true;option WinLevel;wait 1", null, "--debug", "--scene", "Game");
             Assert.Contains("Coins = 500", game);
+            Assert.Contains("IsBoardStable = True", game);
             Assert.Contains("IsBoardStable is read-only", game);
             Assert.Contains("We actually win", game);
             var map = GameRun.Play("wait 2;option CurrentNode;option WinLevel", null, "--debug", "--scene", "Map");
