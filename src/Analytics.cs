@@ -53,11 +53,18 @@ public class AnalyticsUIEventsListener : MonoBehaviour
     void OnEnable()
     {
         UIButtonClick.onAnyButtonClick += OnAnyButtonClick;
+        PopupButton.OnAnyPopupButtonClick += OnAnyPopupButtonClick;
     }
 
     void OnDisable()
     {
         UIButtonClick.onAnyButtonClick -= OnAnyButtonClick;
+        PopupButton.OnAnyPopupButtonClick -= OnAnyPopupButtonClick;
+    }
+
+    private void OnAnyPopupButtonClick(PopupButton button)
+    {
+        OnAnyButtonClick(button.id, null);
     }
 
     private void OnAnyButtonClick(string id, UIButtonClick button)

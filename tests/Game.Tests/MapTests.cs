@@ -52,10 +52,12 @@ namespace Game.Tests
         public void TheDailyRewardShowsWhenDueAndIsCollected()
         {
             var data = Data("{\"progression\":{\"NormalProgression\":{\"nextLevel\":12}}}");
-            var screens = Screens(Map("wait 1;screen;click collect;wait 1;screen", data));
+            var output = Map("wait 1;screen;click collect;wait 1;screen", data);
+            var screens = Screens(output);
             Assert.Contains("popups: DailyRewardPopup", screens[0]);
             Assert.Contains("RewardItem(Clone)/Amount: x900", screens[0]);
             Assert.Contains("BtnCoins/Coins: 900", screens[1]);
+            Assert.Contains("[Analytics] uiButtonClick {button=collect, scene=Map}", output);
             Assert.Contains("sc\\u0022:1", File.ReadAllText(Path.Combine(data, "playerprefs.json")));
         }
 
