@@ -14,6 +14,7 @@ namespace Start
     {
         public static void Print(TextWriter output)
         {
+            Host.Render();
             output.WriteLine("scene: " + SceneManager.GetActiveScene().name);
             var camera = Camera.main != null ? ", camera at " + (Vector2)Camera.main.transform.position : string.Empty;
             output.WriteLine("screen: " + Screen.width + "x" + Screen.height + camera);

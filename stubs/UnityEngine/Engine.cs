@@ -256,17 +256,22 @@ namespace UnityEngine
         internal static void EndOfFrame()
         {
             foreach (var d in delayedDestroy.Where(d => d.time <= Time.time).ToList()) { delayedDestroy.Remove(d); MarkDestroy(d.obj); }
-            while (destroyQueue.Count > 0)
-            {
-                var batch = destroyQueue.ToList();
-                destroyQueue.Clear();
-                foreach (var o in batch) DestroyNow(o);
-            }
+            DestroyQueued();
             if (pendingLoads.Count > 0)
             {
                 var loads = pendingLoads.ToList();
                 pendingLoads.Clear();
                 foreach (var l in loads) LoadSceneNow(l.name, l.mode, l.op);
+            }
+        }
+
+        internal static void DestroyQueued()
+        {
+            while (destroyQueue.Count > 0)
+            {
+                var batch = destroyQueue.ToList();
+                destroyQueue.Clear();
+                foreach (var o in batch) DestroyNow(o);
             }
         }
 

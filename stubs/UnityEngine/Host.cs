@@ -57,6 +57,12 @@ namespace UnityEngine
         }
 
         public static void Frame() => Engine.RunFrame();
+        /// <summary>Before the screen is drawn: objects not yet started run Start and destroyed ones go, as Unity renders a scene only after its Start and its Destroys.</summary>
+        public static void Render()
+        {
+            Engine.RunStarts();
+            Engine.DestroyQueued();
+        }
         public static void Wait(float seconds)
         {
             int frames = Math.Max(1, (int)Math.Round(seconds / Time.FrameLength));

@@ -7,7 +7,8 @@ namespace Game.Tests
         [Fact]
         public void StartShowsSplashThenHomeAfterThreeSeconds()
         {
-            var output = GameRun.Play("screen;wait 2.9;screen;wait 0.2;wait 0.1;screen;click BtnPlay");
+            // wait 0.03: one frame, the one at whose end Home loads.
+            var output = GameRun.Play("screen;wait 2.9;screen;wait 0.03;screen;click BtnPlay");
             Assert.Contains("[TweaksSystem] Loaded", output);
             Assert.Contains("[Wwise] LoadBank Init", output);
             Assert.Contains("[Wwise] PostEvent Play_Music_Init", output);
@@ -16,6 +17,9 @@ namespace Game.Tests
             Assert.Contains("Loading...", screens[1]);
             Assert.Contains("scene: Launch", screens[2]);
             Assert.Contains("scene: Home", screens[3]);
+            // Home shows once its objects have started: its texts filled, the cheats button a release build hides gone.
+            Assert.Contains("Title: Welcome home", screens[3]);
+            Assert.DoesNotContain("OpenHomeCheats", screens[3]);
             // The analytics listener, added a frame after start-up, sees the button press.
             Assert.Contains("[Analytics] uiButtonClick {button=BtnPlay, scene=Home}", output);
         }
