@@ -33,7 +33,7 @@ namespace Start
         static void Popups(Transform canvas)
         {
             var popups = Build.Child(canvas, "Popups");
-            var bg = Build.Child(popups.transform, "PopupBG", false);
+            var bg = Build.FullScreen(Build.Child(popups.transform, "PopupBG", false));
             bg.AddComponent<Image>();
             Build.Clips(bg, ("PopupBGIn", 0.2f));
             popups.AddComponent<PopupManager>().bg = bg.AddComponent<PopupBG>();

@@ -38,6 +38,15 @@ namespace Start
             return go;
         }
 
+        /// <summary>Stretches the object's rect over its parent's, as a full-screen overlay is laid out.</summary>
+        public static GameObject FullScreen(GameObject go)
+        {
+            var rect = (RectTransform)go.transform;
+            rect.anchorMin = Vector2.zero;
+            rect.anchorMax = Vector2.one;
+            return go;
+        }
+
         public static void Camera(string name = "Main Camera", string tag = "MainCamera")
         {
             var cam = Root(name);

@@ -132,7 +132,7 @@ namespace Start
             var tutorials = Build.Child(ui.transform, "Tutorials", false);
             var highlight = Build.Child(tutorials.transform, "TutorialsHighlight");
             var popups = Build.Child(ui.transform, "Popups");
-            var bg = Build.Child(popups.transform, "PopupBG", false);
+            var bg = Build.FullScreen(Build.Child(popups.transform, "PopupBG", false));
             bg.AddComponent<Image>();
             Build.Clips(bg, ("PopupBGIn", 0.2f));
             popups.AddComponent<PopupManager>().bg = bg.AddComponent<PopupBG>();

@@ -70,7 +70,7 @@ namespace Start
             var minigamesUI = Build.Child(ui.transform, "MinigamesUI");
             Story(ui.transform, ids, laura, dialogOptionsUI, minigamesUI);
             var popups = Build.Child(ui.transform, "Popups");
-            var bg = Build.Child(popups.transform, "PopupBG", false);
+            var bg = Build.FullScreen(Build.Child(popups.transform, "PopupBG", false));
             bg.AddComponent<Image>();
             Build.Clips(bg, ("PopupBGIn", 0.2f));
             popups.AddComponent<PopupManager>().bg = bg.AddComponent<PopupBG>();

@@ -114,12 +114,16 @@ namespace Start
             return Build.Label(button.transform, "Text", null);
         }
 
-        /// <summary>Skip (first, as the automation looks for it), the frame the mini-game goes in (the middle of the screen) and its balloon.</summary>
+        /// <summary>Skip (first, as the automation looks for it), the frame the mini-game goes in (the middle of the screen),
+        /// its balloon, and the background click area (the BoxCollider) over the screen.</summary>
         static void MiniGames(GameObject go)
         {
             go.AddComponent<UIAnimations>();
             Build.Clips(go, ("Show", 0.3f), ("Hide", 0.3f));
             var minigames = go.AddComponent<MiniGamesUI>();
+            var clickArea = go.GetComponent<BoxCollider>();
+            clickArea.center = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+            clickArea.size = new Vector3(Screen.width, Screen.height, 0f);
             minigames.skipButton = Build.Button(go.transform, "BtnSkip").GetComponent<UIButtonClick>();
             Build.Label(minigames.skipButton.transform, "Label", null);
             minigames.minigamePivot = Build.Child(go.transform, "Minigame").transform;
@@ -129,8 +133,8 @@ namespace Start
         }
 
         /// <summary>
-        /// The Game scene's tutorial pieces: the highlight overlay holding the selector template,
-        /// the tutorial panel, the camera the arrows are placed by, the ids of the buttons a
+        /// The Game scene's tutorial pieces: the highlight overlay holding the selector template
+        /// (full-screen, it takes the presses it forwards to its target), the tutorial panel, the camera the arrows are placed by, the ids of the buttons a
         /// tutorial points at; and, for a level of normal progression that has one, its tutorial.
         /// </summary>
         static void Tutorial(GameObject camera, GameObject ui, GameObject gameUI, GameObject highlight)
@@ -143,7 +147,7 @@ namespace Start
             arrowsCamera.cullingMask = 0;
 
             highlight.AddComponent<Image>();
-            var selector = Build.Child(highlight.transform, "Selector", false);
+            var selector = Build.FullScreen(Build.Child(highlight.transform, "Selector", false));
             selector.AddComponent<Image>();
             selector.AddComponent<DialogManagerSelector>().tutorialArrow = Build.Child(selector.transform, "Arrow");
             Build.Label(selector.transform.Find("Arrow"), "Text", null, "TUTORIAL_ARROW");

@@ -1,6 +1,7 @@
 // Stand-in for the FingerGestures library: tap and drag recognizers raise their OnGesture event for
-// the taps and drags the host delivers (FingerGestures.SimulateTap/SimulateDrag), with the object
-// under the finger found by the recognizer's ScreenRaycaster (a physics raycast through the cameras).
+// the taps and drags the host delivers (FingerGestures.SimulateTap/SimulateDrag; a drag once it is
+// past the recognizer's MoveTolerance), with the object under the finger found by the recognizer's
+// ScreenRaycaster (a physics raycast through the cameras).
 using UnityEngine;
 
 public enum ContinuousGesturePhase { None, Started, Updated, Ended }
@@ -99,18 +100,12 @@ public static partial class FingerGestures
     }
 
     /// <summary>The stand-in's host entry: a drag from one screen position to another over a few frames,
-    /// delivered to every active drag recognizer as its Started, Updated and Ended phases.</summary>
+    /// delivered to every active drag recognizer as its Started (once the finger is past the recognizer's
+    /// MoveTolerance), Updated and Ended phases.</summary>
     public static void SimulateDrag(Vector2 from, Vector2 to)
     {
         var recognizers = Object.FindObjectsOfType<DragRecognizer>();
         var gestures = new DragGesture[recognizers.Length];
-        for (int i = 0; i < recognizers.Length; i++)
-        {
-            gestures[i] = new DragGesture { StartPosition = from, Phase = ContinuousGesturePhase.Started };
-            recognizers[i].Pick(gestures[i], from);
-            gestures[i].StartSelection = gestures[i].Selection;
-            recognizers[i].Raise(gestures[i]);
-        }
         var step = (to - from) / DragSteps;
         for (int s = 1; s <= DragSteps; s++)
         {
@@ -118,6 +113,14 @@ public static partial class FingerGestures
             for (int i = 0; i < recognizers.Length; i++)
             {
                 if (recognizers[i] == null || !recognizers[i].isActiveAndEnabled) continue;
+                if (gestures[i] == null)
+                {
+                    if ((step * s).magnitude < recognizers[i].MoveTolerance) continue;
+                    gestures[i] = new DragGesture { StartPosition = from, Phase = ContinuousGesturePhase.Started };
+                    recognizers[i].Pick(gestures[i], from);
+                    gestures[i].StartSelection = gestures[i].Selection;
+                    recognizers[i].Raise(gestures[i]);
+                }
                 var g = gestures[i];
                 recognizers[i].Pick(g, from + step * s);
                 g.DeltaMove = step;
@@ -127,7 +130,7 @@ public static partial class FingerGestures
         }
         for (int i = 0; i < recognizers.Length; i++)
         {
-            if (recognizers[i] == null || !recognizers[i].isActiveAndEnabled) continue;
+            if (gestures[i] == null || recognizers[i] == null || !recognizers[i].isActiveAndEnabled) continue;
             gestures[i].DeltaMove = Vector2.zero;
             gestures[i].Phase = ContinuousGesturePhase.Ended;
             recognizers[i].Raise(gestures[i]);

@@ -1,7 +1,7 @@
 // The stand-in's host interface: what the Unity player does around the game. The start registers
 // its scene builders and assets here, boots the first scene, runs frames, and passes on a player's
-// input (clicks, drags, keys, typed text, screen size) as the EventSystem and Input would, and
-// clicks on OnGUI buttons.
+// input (clicks, drags, keys, typed text, screen size) as the EventSystem, Input and the mouse
+// events (OnMouseDown/OnMouseUp to the collider under the pointer) would, and clicks on OnGUI buttons.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,7 +15,7 @@ namespace UnityEngine
     {
         internal static bool quitRequested;
         internal static bool pointerOverUI;
-        internal static GameObject pointerTarget;
+        internal static GameObject pointerTarget, mouseTarget;
 
         public static bool QuitRequested => quitRequested;
         public static float FrameLength => Time.FrameLength;
@@ -106,14 +106,43 @@ namespace UnityEngine
             return cam != null ? (Vector2)cam.WorldToScreenPoint(go.transform.position) : (Vector2)go.transform.position;
         }
 
-        static PointerEventData Press(GameObject go, out string error)
+        /// <summary>What a press on the object lands on, as the EventSystem's raycast finds it: the topmost active
+        /// full-screen raycast target drawn above it (a Graphic stretched over its parent: the stand-in lays
+        /// nothing out), or else the object.</summary>
+        static GameObject Covering(GameObject go)
         {
-            error = Blocked(go);
+            var hit = go;
+            bool above = false;
+            foreach (var t in DrawOrder(go.transform.root))
+            {
+                if (t == go.transform) above = true;
+                else if (above && t is RectTransform r && r.anchorMin == Vector2.zero && r.anchorMax == Vector2.one && t.GetComponent<UI.Graphic>() is UI.Graphic g
+                    && g.isActiveAndEnabled && g.raycastTarget && Blocked(t.gameObject) == null) hit = t.gameObject;
+            }
+            return hit;
+        }
+
+        static IEnumerable<Transform> DrawOrder(Transform t) => new[] { t }.Concat(t.children.SelectMany(DrawOrder));
+
+        /// <summary>The object whose collider is under the screen point, through the cameras from the topmost, as Unity finds it for OnMouseDown.</summary>
+        static GameObject ColliderAt(Vector2 pos)
+        {
+            foreach (var cam in Camera.allCameras.OrderByDescending(c => c.depth))
+                if (Physics.Raycast(cam.ScreenPointToRay(pos), out var hit, Mathf.Infinity, cam.cullingMask)) return hit.collider.gameObject;
+            return null;
+        }
+
+        static PointerEventData Press(GameObject named, out string error)
+        {
+            error = Blocked(named);
             if (error != null) return null;
+            var go = Covering(named);
             pointerTarget = go; pointerOverUI = go.transform is RectTransform;
             // The finger down is also the mouse button's, as Unity simulates a mouse with touches.
             Input.PressKey(KeyCode.Mouse0);
-            var pos = ScreenPositionOf(go);
+            var pos = ScreenPositionOf(named);
+            mouseTarget = ColliderAt(pos);
+            if (mouseTarget != null) mouseTarget.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
             var data = new PointerEventData(EventSystem.current)
             {
                 position = pos, pressPosition = pos, eligibleForClick = true, clickCount = 1, clickTime = Time.unscaledTime,
@@ -127,14 +156,15 @@ namespace UnityEngine
             return data;
         }
 
-        static void Release(GameObject go, PointerEventData data)
+        static void Release(PointerEventData data)
         {
             ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerUpHandler);
-            var clickHandler = ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
+            var clickHandler = ExecuteEvents.GetEventHandler<IPointerClickHandler>(pointerTarget);
             if (data.pointerPress != null && data.pointerPress == clickHandler && data.eligibleForClick)
                 ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerClickHandler);
             if (data.dragging && data.pointerDrag != null) ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.endDragHandler);
-            pointerTarget = null; pointerOverUI = false;
+            if (mouseTarget != null) mouseTarget.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
+            pointerTarget = mouseTarget = null; pointerOverUI = false;
         }
 
         /// <summary>A finger press and release on the active object, through the EventSystem. Returns an error, or null.</summary>
@@ -148,7 +178,7 @@ namespace UnityEngine
             var data = Press(go, out var error);
             if (data == null) return error;
             Wait(Math.Max(seconds, Time.FrameLength));
-            Release(go, data);
+            Release(data);
             return null;
         }
 
@@ -159,6 +189,7 @@ namespace UnityEngine
             if (go == null) return $"no active object named {name}";
             var data = Press(go, out var error);
             if (data == null) return error;
+            int threshold = EventSystem.current.pixelDragThreshold;
             const int steps = 10;
             var step = new Vector2(dx / steps, dy / steps);
             for (int i = 0; i < steps; i++)
@@ -166,16 +197,17 @@ namespace UnityEngine
                 Engine.RunFrame();
                 data.delta = step;
                 data.position += step;
-                if (!data.dragging)
+                // The drag begins once the pointer is past the EventSystem's drag threshold, as in Unity.
+                if (!data.dragging && (!data.useDragThreshold || (data.position - data.pressPosition).sqrMagnitude >= threshold * threshold))
                 {
                     data.dragging = true;
                     data.eligibleForClick = false;
                     if (data.pointerDrag != null) ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.beginDragHandler);
                 }
-                if (data.pointerDrag != null) ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.dragHandler);
+                if (data.dragging && data.pointerDrag != null) ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.dragHandler);
             }
             Engine.RunFrame();
-            Release(go, data);
+            Release(data);
             return null;
         }
 

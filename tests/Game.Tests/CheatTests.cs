@@ -164,6 +164,8 @@ namespace Game.Tests
             Assert.Equal(1f, go.GetComponent<TapRecognizer>().MoveTolerance);
             UnityEngine.Object.DestroyImmediate(go);
             Host.Resize(720, 1280);
+            // A press that moves less than the Game scene's 20-pixel threshold is still a click.
+            Assert.Contains("popups: PausePopup", GameRun.LastScreen(GameRun.Play("wait 2;drag BtnPause 15 0;wait 1;screen", null, "--scene", "Game")));
         }
     }
 }

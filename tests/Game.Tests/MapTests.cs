@@ -41,11 +41,13 @@ namespace Game.Tests
         [Fact]
         public void ANewDayShowsItsCardThenItsTasks()
         {
-            var screens = Screens(Map("wait 1;screen;wait 2;click BtnTasks;wait 1;screen", Data("{\"CurrentDay\":1,\"starsCount\":1}")));
+            // A press on the tasks button under the open popup lands on the popups' background, which closes it.
+            var screens = Screens(Map("wait 1;screen;wait 2;click BtnTasks;wait 1;screen;click BtnTasks;wait 1;screen", Data("{\"CurrentDay\":1,\"starsCount\":1}")));
             Assert.Contains("NewDayUI/ChapterIdx: DAY 1", screens[0]);
             Assert.Contains("NewDayUI/ChapterName: THE GARDEN", screens[0]);
             Assert.Contains("Task_table/table/Cost: 2", screens[1]);
             Assert.Contains("Task_gate/gate/Cost: 1", screens[1]);
+            Assert.DoesNotContain("popups: TasksPopup", screens[2]);
         }
 
         [Fact]
@@ -206,7 +208,8 @@ namespace Game.Tests
             Assert.Contains("Recharging/NextLife: 19:5", one);
             var full = GameRun.LastScreen(Map(look, Data(string.Format(save, 1, TicksIn(-180)))));
             Assert.Contains("Full/Lives: 5 lives", full);
-            var later = GameRun.LastScreen(Map("wait 301;" + look, Data(string.Format(save, 0, TicksIn(5)))));
+            // With no lives left the Map opens the lives popup itself.
+            var later = GameRun.LastScreen(Map("wait 302;screen", Data(string.Format(save, 0, TicksIn(5)))));
             Assert.Contains("Counter/Lives: 1 lives", later);
         }
 

@@ -85,7 +85,8 @@ namespace Game.Tests
         [Fact]
         public void IdleShowsTheHintAfterFifteenSecondsAndSkipSkips()
         {
-            var screens = Story("day1_fountain", "wait 14;screen;wait 2;screen;click BtnSkip;wait 1;screen");
+            // A press in the middle of the screen starts the idle time again.
+            var screens = Story("day1_fountain", "wait 10;click MinigamesUI/Minigame;wait 6;screen;wait 11;screen;click BtnSkip;wait 1;screen");
             Assert.DoesNotContain("Here!", screens[0]);
             Assert.Contains("Leak3/MinigameHighlightInteractionParticles(Clone)/Text: Here!", screens[1]);
             Assert.Contains("Balloon/Text: Unwrap the gift!", screens[2]);
@@ -128,7 +129,7 @@ namespace Game.Tests
             var screen = game.Do("wait 2");
             Assert.Contains("TutorialPanel/Message: Tap the hammer!", screen);
             Assert.Contains("BtnHammer/Amount: 1", screen);
-            screen = game.Do("click Selector(Clone);wait 2");
+            screen = game.Do("click BtnHammer;wait 2");
             Assert.Contains("TutorialPanel/Message: Now tap the tile to smash it!", screen);
             var board = GameSession.Board(screen);
             screen = game.Do("tap 0 0;wait 1;tap 3 3;wait 5");
