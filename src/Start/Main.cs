@@ -70,7 +70,7 @@ namespace Start
                     case "tap": error = Tap(int.Parse(words[1]), int.Parse(words[2])); break;
                     case "key": Host.Key((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true)); break;
                     case "resize": Host.Resize(int.Parse(words[1]), int.Parse(words[2])); break;
-                    case "type": error = Host.Type(words[1], words.Length > 2 ? Rest(2) : string.Empty); break;
+                    case "type": error = Host.Type(words[1], words.Length > 2 ? Rest(2) : string.Empty); if (error != null && words.Length > 2 && Host.TypeGUI(string.Join(" ", words, 1, words.Length - 2), words[words.Length - 1]) == null) error = null; break;
                     case "option": Console.Out.WriteLine(SRDebug.Option(words[1], words.Length > 2 ? Rest(2) : null)); break;
                     case "screen": ScreenPrinter.Print(Console.Out); break;
                     default: error = "unknown command " + words[0]; break;

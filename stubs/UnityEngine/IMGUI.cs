@@ -1,7 +1,7 @@
 // Stand-in for Unity's immediate-mode GUI (GUI, GUILayout, GUIStyle, GUIContent, GUISkin) and the
 // old GUIText component: nothing is drawn; the text of every control of an OnGUI pass is recorded
 // for the host, and a button whose label the host clicked, or a placed button under a point the
-// host touched, returns true in the next pass.
+// host touched, returns true in the next pass, as a slider returns the value the host typed for it.
 using System;
 using System.Collections.Generic;
 
@@ -13,9 +13,10 @@ namespace UnityEngine
         internal static List<string> drawn = new List<string>(), last = new List<string>();
         internal static List<string> queuedClicks = new List<string>(), clicks = new List<string>();
         internal static List<Vector2> queuedPoints = new List<Vector2>(), points = new List<Vector2>();
+        internal static List<(string label, float value)> queuedValues = new List<(string, float)>(), values = new List<(string, float)>();
 
-        internal static void Begin() { drawn = new List<string>(); clicks = queuedClicks; queuedClicks = new List<string>(); points = queuedPoints; queuedPoints = new List<Vector2>(); }
-        internal static void End() { last = drawn; clicks.Clear(); points.Clear(); }
+        internal static void Begin() { drawn = new List<string>(); clicks = queuedClicks; queuedClicks = new List<string>(); points = queuedPoints; queuedPoints = new List<Vector2>(); values = queuedValues; queuedValues = new List<(string, float)>(); }
+        internal static void End() { last = drawn; clicks.Clear(); points.Clear(); values.Clear(); }
 
         internal static void Draw(string label) { if (!string.IsNullOrEmpty(label)) drawn.Add(label); }
 
@@ -24,6 +25,16 @@ namespace UnityEngine
         {
             Draw(label);
             return clicks.Remove(label);
+        }
+
+        /// <summary>A slider: the value the host typed for the label drawn just before it (a label that begins with the one typed), kept within its range.</summary>
+        internal static float Slider(float value, float leftValue, float rightValue)
+        {
+            int i = drawn.Count == 0 ? -1 : values.FindIndex(v => drawn[drawn.Count - 1].StartsWith(v.label));
+            if (i < 0) return value;
+            value = values[i].value;
+            values.RemoveAt(i);
+            return Mathf.Clamp(value, Math.Min(leftValue, rightValue), Math.Max(leftValue, rightValue));
         }
 
         /// <summary>A button placed on the screen: clicked by its label, or by a touch inside it (GUI rects run from the top-left).</summary>
@@ -41,6 +52,15 @@ namespace UnityEngine
     {
         /// <summary>A touch at a screen point, answered in the next OnGUI pass by the placed button under it.</summary>
         public static void ClickGUIAt(Vector2 screenPoint) => GUIPass.queuedPoints.Add(screenPoint);
+
+        /// <summary>A value for the OnGUI slider after the label that begins with that text, set in the next OnGUI pass. Returns an error, or null.</summary>
+        public static string TypeGUI(string label, string value)
+        {
+            if (!GUIPass.last.Exists(l => l.StartsWith(label))) return $"no OnGUI control labelled {label}";
+            if (!float.TryParse(value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var number)) return $"{value} is not a number";
+            GUIPass.queuedValues.Add((label, number));
+            return null;
+        }
     }
 
     public partial class GUIContent
@@ -120,7 +140,7 @@ namespace UnityEngine
         public static bool Button(string text, params GUILayoutOption[] options) => GUIPass.Clicked(text);
         public static bool Button(GUIContent content, params GUILayoutOption[] options) => GUIPass.Clicked(content.text);
         public static bool Toggle(bool value, string text, params GUILayoutOption[] options) => GUIPass.Clicked(text) ? !value : value;
-        public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options) => value;
+        public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options) => GUIPass.Slider(value, leftValue, rightValue);
         public static int SelectionGrid(int selected, string[] texts, int xCount, params GUILayoutOption[] options)
         {
             int result = selected;

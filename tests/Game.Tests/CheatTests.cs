@@ -54,14 +54,16 @@ namespace Game.Tests
         public void TheAutomatedPlayThroughPlaysTheMapAndALevelWithTheInLevelCheatPanel()
         {
             var output = GameRun.Play("click OpenCheats;wait 1;type coins 5000;click CheatsExecute;wait 1;click AutomatorPlayNormal;wait 12;screen;"
-                + "click Show Tiles;wait 0.3;click By Types;wait 0.3;click SPECIAL_BOMB;tap 0 0;wait 0.3;screen;click Stop test;wait 3;screen", null, "--debug", "--scene", "Automation");
+                + "click Show Tiles;wait 0.3;click By Types;wait 0.3;click SPECIAL_BOMB;tap 0 0;wait 0.3;screen;click Show Debug Tools;wait 0.3;type Time Scale 2;wait 0.3;screen;"
+                + "click Stop test;wait 3;screen", null, "--debug", "--scene", "Automation");
             var screens = Screens(output);
             Assert.Contains("uiButtonClick {button=BtnPlay, scene=Map}", output);
             Assert.StartsWith("scene: Game", screens[0]);
             Assert.Contains("gui: Stop test | Cheats", screens[0]);
             Assert.DoesNotContain("Moves: 9999", screens[1]);
             Assert.Equal('*', GameSession.Board(screens[1])[0][0]);
-            Assert.DoesNotContain("Stop test", screens[2]);
+            Assert.Contains("Time Scale (2)", screens[2]);
+            Assert.DoesNotContain("Stop test", screens[3]);
             Assert.Contains("scene: Home", GameRun.Play("click RunNormal;wait 1;screen", null, "--debug", "--scene", "Automation"));
         }
 
