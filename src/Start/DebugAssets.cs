@@ -1,4 +1,12 @@
+using System.Collections.Generic;
+using Pelmelio.Core.BoardComponent;
+using Pelmelio.Core.BoardElement;
 using Pelmelio.Core.Controller;
+using Pelmelio.Core.Data;
+using Pelmelio.Core.Data.Condition;
+using Pelmelio.Core.Types;
+using Pelmelio.Core.Utils;
+using Pelmelio.Serialization;
 using UnityEngine;
 
 namespace Start
@@ -12,6 +20,38 @@ namespace Start
         static void RegisterDebug()
         {
             Host.RegisterResource("Controllers/TestBoardController", () => new GameObject("TestBoardController", typeof(TestBoardController)));
+        }
+    }
+
+    /// <summary>
+    /// The Debug scene: the Game scene with the debug components a developer adds to a level's scene
+    /// (key Y replays TestIAMovement's move, key N sends testanim's tile to its pivot).
+    /// </summary>
+    public static partial class Scenes
+    {
+        static void GameWithDebugComponents()
+        {
+            Game();
+            var debug = Build.Root("Debug");
+            debug.AddComponent<HUD>();
+            debug.AddComponent<GameObjectCounter>().parent = GameObject.Find("Match3BoardGameLogic");
+            debug.AddComponent<TestComponent4>().moveDirection = TileMoveDirection.Right;
+            var merger = debug.AddComponent<TestGameObjectMerger>();
+            merger.monoEnum = merger;
+            merger.testEnum = TestGameObjectMerger.TestEnum.ADIOS;
+            var move = new IAMovementType { tileToMove = new Vector2(3, 3), direction = TileMoveDirection.Right };
+            debug.AddComponent<TestIAMovement>().movementsToExecute = new List<IAMovementType> { move };
+            var winConditions = DataController.GetConfigSet<WinConditionSet>("WinConditions");
+            debug.AddComponent<TestFindCustomSerializer>().winCondition = winConditions.GetPrefab("TC_DestroyTileWinCondition").GetComponent<AbstractWinCondition>();
+            var pivot = Build.Child(debug.transform, "Pivot");
+            pivot.transform.position = new Vector3(3, 1, 0);
+            var anim = Build.Child(pivot.transform, "Anim").AddComponent<testanim>();
+            anim.moveTile = Build.Child(debug.transform, "Tile").AddComponent<DefaultTile>();
+            anim.timeTravel = 0.5f;
+            var view = Build.Child(debug.transform, "PieceView");
+            view.AddComponent<SpriteRenderer>();
+            view.AddComponent<TestPieceView>().HitColor = Color.red;
+            Build.ActivateRoots();
         }
     }
 }

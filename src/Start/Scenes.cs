@@ -14,6 +14,7 @@ namespace Start
             Host.RegisterScene("Map", Map);
             Host.RegisterScene("Game", Game);
             Host.RegisterScene("Automation", Automation);
+            Host.RegisterScene("Debug", GameWithDebugComponents);
         }
 
         static void Launch()

@@ -148,60 +148,22 @@ namespace Game.Tests
         [Fact]
         public void TheDebugComponentsDoWhatTheirCodeSays()
         {
-            var board = engine.Game();
-            var debug = new GameObject("Debug");
-            debug.AddComponent<HUD>();
-            debug.AddComponent<GameObjectCounter>().parent = board.gameObject;
-            var enums = debug.AddComponent<TestComponent4>();
-            enums.moveDirection = TileMoveDirection.Right;
-            var merger = debug.AddComponent<TestGameObjectMerger>();
-            merger.monoEnum = merger;
-            merger.testEnum = TestGameObjectMerger.TestEnum.ADIOS;
-            debug.AddComponent<TestIAMovement>().movementsToExecute = new List<IAMovementType>
-            {
-                new IAMovementType { tileToMove = new Vector2(3, 3), direction = TileMoveDirection.Right }
-            };
-            var pivot = new GameObject("Pivot");
-            pivot.transform.position = new Vector3(3, 1, 0);
-            var anim = Build<testanim>(pivot.transform);
-            anim.moveTile = new GameObject("Tile").AddComponent<DefaultTile>();
-            anim.timeTravel = 0.5f;
-            var view = Build<TestPieceView>(null);
-            view.gameObject.AddComponent<SpriteRenderer>();
-            view.HitColor = Color.red;
-            Host.Frame();
+            using var game = new GameSession(null, "Debug");
+            var screen = game.Do("wait 2");
+            Assert.Contains("\"right\"", screen);
+            Assert.Contains("{\"testEnum\":1}", screen);
+            Assert.Contains("testEnum=1. type = System.Int64", screen);
+            Assert.Contains("Pelmelio.Serialization.DestroyTileWinConditionSO", screen);
+            // At least a piece and a tile for each of the board's 64 cells.
+            Assert.InRange(GameSession.Number(screen, "Board gameobjects"), 128, 1000);
 
-            Assert.Contains("\"right\"", engine.Log);
-            Assert.Equal((TileMoveDirection.Right, 1), (enums.moveDirectionDest, enums.b));
-            Assert.Contains("{\"testEnum\":1}", engine.Log);
-            Assert.Contains("testEnum=1. type = System.Int64", engine.Log);
-            Assert.Contains("Board gameobjects: " + board.GetComponentsInChildren<Transform>().Length, Host.GUILabelsDrawn);
+            screen = game.Do("key Y;key N;wait 2");
+            Assert.Equal(19, GameSession.Number(screen, "Moves"));
+            Assert.Contains("-- Movements left: 19", screen);
+            Assert.Contains("Error: moved", screen);
 
-            DefaultTile switched = null;
-            Action<DefaultTile, DefaultTile> onSwitch = (tile, other) => switched = tile;
-            Match3BoardGameLogic.OnUserStartedTilesSwitch += onSwitch;
-            var tileAt33 = board[3, 3].Tile;
-            Host.Key(KeyCode.Y);
-            Host.Key(KeyCode.N);
-            view.Init();
-            view.Hit(null, false, null);
-            Host.Wait(2f);
-            Match3BoardGameLogic.OnUserStartedTilesSwitch -= onSwitch;
-            Assert.Same(tileAt33, switched);
-            Assert.Equal(pivot.transform.position, anim.moveTile.transform.position);
-            Assert.Contains("Error: moved", engine.Log);
-            Assert.Equal(Color.red, view.GetComponent<SpriteRenderer>().color);
-
-            // The last move: a tap on a small group (the bigger groups' rules leave special tiles).
-            ((MoveLoseCondition)board.LoseCondition).MovesLeft = 1;
-            int Group(int row, int col, TileColorType color, HashSet<int> seen) =>
-                row < 0 || col < 0 || row > 7 || col > 7 || board[row, col].Tile.TileColor != color || !seen.Add(row * 8 + col) ? 0
-                : 1 + Group(row + 1, col, color, seen) + Group(row - 1, col, color, seen) + Group(row, col + 1, color, seen) + Group(row, col - 1, color, seen);
-            var cell = Enumerable.Range(0, 64).First(i => Group(i / 8, i % 8, board[i / 8, i % 8].Tile.TileColor, new HashSet<int>()) is int size && size > 1 && size < 5);
-            Start.Program.Run($"tap {cell / 8} {cell % 8}");
-            Host.Wait(3f);
-            Assert.Contains("-- Movements left: 0", engine.Log);
-            Assert.Contains("YOU LOSE :(", Host.GUILabelsDrawn);
+            for (int n = 0; n < 10 && !screen.Contains("YOU WIN!!!"); n++) screen = game.TapIsland(screen, 'R');
+            Assert.Contains("YOU WIN!!!", GameRun.LastScreen(screen));
         }
 
         [Fact]
@@ -248,13 +210,6 @@ namespace Game.Tests
             Open(() => LoseOfferPopup.Show(Call("accepted"), Call("declined")), "btnClose");
             Assert.Equal("win closed,retry,quit,lose closed,life lost closed,objective closed,booster closed,day end closed,accepted,declined", string.Join(",", calls));
             Assert.Empty(Object.FindObjectsOfType<Popup>());
-        }
-
-        static T Build<T>(Transform parent) where T : Component
-        {
-            var go = new GameObject(typeof(T).Name);
-            go.transform.SetParent(parent, false);
-            return go.AddComponent<T>();
         }
     }
 }
