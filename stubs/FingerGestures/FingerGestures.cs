@@ -1,10 +1,10 @@
 // Stand-in for the FingerGestures library: tap and drag recognizers raise their OnGesture event for
 // the taps and drags the host delivers (FingerGestures.SimulateTap/SimulateDrag; a drag once it is
 // past the recognizer's MoveTolerance), with the object under the finger found by the recognizer's
-// ScreenRaycaster (a physics raycast through the cameras).
+// ScreenRaycaster (a physics raycast through the main camera).
 using UnityEngine;
 
-public enum ContinuousGesturePhase { None, Started, Updated, Ended }
+public enum ContinuousGesturePhase { Started, Updated, Ended }
 
 public partial struct ScreenRaycastData
 {
@@ -14,14 +14,9 @@ public partial struct ScreenRaycastData
 
 public abstract partial class Gesture
 {
-    public GestureRecognizer Recognizer { get; internal set; }
-    public Vector2 Position { get; internal set; }
-    public Vector2 StartPosition { get; internal set; }
     /// <summary>The object under the finger now, and where the gesture began.</summary>
     public GameObject Selection { get; internal set; }
     public GameObject StartSelection { get; internal set; }
-    public ScreenRaycastData Raycast { get; internal set; }
-    public RaycastHit Hit => Raycast.Hit3D;
 }
 
 public partial class TapGesture : Gesture { }
@@ -29,26 +24,19 @@ public partial class TapGesture : Gesture { }
 public partial class DragGesture : Gesture
 {
     public ContinuousGesturePhase Phase { get; internal set; }
-    public Vector2 DeltaMove { get; internal set; }
-    public Vector2 TotalMove => Position - StartPosition;
 }
 
 public delegate void GestureEventHandler<T>(T gesture) where T : Gesture;
 
 public abstract partial class GestureRecognizer : MonoBehaviour
 {
-    /// <summary>The raycaster that picks the gesture's object; by default the one on this object.</summary>
-    public ScreenRaycaster Raycaster;
     public float MoveTolerance = 0.5f;
 
     internal void Pick(Gesture gesture, Vector2 screenPos)
     {
-        gesture.Recognizer = this;
-        gesture.Position = screenPos;
-        if (Raycaster == null) Raycaster = GetComponent<ScreenRaycaster>();
+        var raycaster = GetComponent<ScreenRaycaster>();
         ScreenRaycastData data = default;
-        if (Raycaster != null) Raycaster.Raycast(screenPos, out data);
-        gesture.Raycast = data;
+        if (raycaster != null) raycaster.Raycast(screenPos, out data);
         gesture.Selection = data.GameObject;
     }
 }
@@ -64,20 +52,14 @@ public partial class DragRecognizer : GestureRecognizerTS<DragGesture> { }
 
 public partial class ScreenRaycaster : MonoBehaviour
 {
-    /// <summary>The cameras to cast through, in order; none means the main camera.</summary>
-    public Camera[] Cameras;
     public LayerMask IgnoreLayerMask;
 
     public bool Raycast(Vector2 screenPos, out ScreenRaycastData hitData)
     {
         hitData = default;
-        var cams = Cameras != null && Cameras.Length > 0 ? Cameras : new[] { Camera.main };
-        foreach (var cam in cams)
-        {
-            if (cam == null || !cam.isActiveAndEnabled) continue;
-            if (Physics.Raycast(cam.ScreenPointToRay(screenPos), out hitData.Hit3D, Mathf.Infinity, ~IgnoreLayerMask)) return true;
-        }
-        return false;
+        var cam = Camera.main;
+        if (cam == null || !cam.isActiveAndEnabled) return false;
+        return Physics.Raycast(cam.ScreenPointToRay(screenPos), out hitData.Hit3D, Mathf.Infinity, ~IgnoreLayerMask);
     }
 }
 
@@ -92,7 +74,7 @@ public static partial class FingerGestures
         Host.Key(KeyCode.Mouse0);
         foreach (var r in Object.FindObjectsOfType<TapRecognizer>())
         {
-            var g = new TapGesture { StartPosition = screenPos };
+            var g = new TapGesture();
             r.Pick(g, screenPos);
             g.StartSelection = g.Selection;
             r.Raise(g);
@@ -116,14 +98,13 @@ public static partial class FingerGestures
                 if (gestures[i] == null)
                 {
                     if ((step * s).magnitude < recognizers[i].MoveTolerance) continue;
-                    gestures[i] = new DragGesture { StartPosition = from, Phase = ContinuousGesturePhase.Started };
+                    gestures[i] = new DragGesture { Phase = ContinuousGesturePhase.Started };
                     recognizers[i].Pick(gestures[i], from);
                     gestures[i].StartSelection = gestures[i].Selection;
                     recognizers[i].Raise(gestures[i]);
                 }
                 var g = gestures[i];
                 recognizers[i].Pick(g, from + step * s);
-                g.DeltaMove = step;
                 g.Phase = ContinuousGesturePhase.Updated;
                 recognizers[i].Raise(g);
             }
@@ -131,7 +112,6 @@ public static partial class FingerGestures
         for (int i = 0; i < recognizers.Length; i++)
         {
             if (gestures[i] == null || recognizers[i] == null || !recognizers[i].isActiveAndEnabled) continue;
-            gestures[i].DeltaMove = Vector2.zero;
             gestures[i].Phase = ContinuousGesturePhase.Ended;
             recognizers[i].Raise(gestures[i]);
         }

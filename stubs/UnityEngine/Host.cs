@@ -14,11 +14,9 @@ namespace UnityEngine
     public static partial class Host
     {
         internal static bool quitRequested;
-        internal static bool pointerOverUI;
         internal static GameObject pointerTarget, mouseTarget;
 
         public static bool QuitRequested => quitRequested;
-        public static float FrameLength => Time.FrameLength;
 
         public static void Configure(string dataFolder, int seed, bool debugBuild)
         {
@@ -32,8 +30,6 @@ namespace UnityEngine
         public static void SetLogOutput(Action<string> output) => Debug.output = output;
         public static void RegisterScene(string name, Action build) => Engine.sceneBuilders.Add((name, build));
         public static void RegisterResource(string path, Func<Object> factory) => Resources.Register(path, factory);
-        /// <summary>Called once a frame after LateUpdate, where the player would draw OnGUI.</summary>
-        public static event Action OnGUI { add => Engine.OnGUIPhase += value; remove => Engine.OnGUIPhase -= value; }
 
         /// <summary>Runs the [RuntimeInitializeOnLoadMethod] methods around the first scene's load, as the player does.</summary>
         public static void Boot(string firstScene)
@@ -137,7 +133,7 @@ namespace UnityEngine
             error = Blocked(named);
             if (error != null) return null;
             var go = Covering(named);
-            pointerTarget = go; pointerOverUI = go.transform is RectTransform;
+            pointerTarget = go;
             // The finger down is also the mouse button's, as Unity simulates a mouse with touches.
             Input.PressKey(KeyCode.Mouse0);
             var pos = ScreenPositionOf(named);
@@ -145,11 +141,8 @@ namespace UnityEngine
             if (mouseTarget != null) mouseTarget.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
             var data = new PointerEventData(EventSystem.current)
             {
-                position = pos, pressPosition = pos, eligibleForClick = true, clickCount = 1, clickTime = Time.unscaledTime,
-                pointerCurrentRaycast = new RaycastResult { gameObject = go, screenPosition = pos, worldPosition = go.transform.position },
+                position = pos, pressPosition = pos, eligibleForClick = true,
             };
-            data.pointerPressRaycast = data.pointerCurrentRaycast;
-            data.rawPointerPress = go;
             var press = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
             data.pointerPress = press ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
             data.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(go);
@@ -164,7 +157,7 @@ namespace UnityEngine
                 ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerClickHandler);
             if (data.dragging && data.pointerDrag != null) ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.endDragHandler);
             if (mouseTarget != null) mouseTarget.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
-            pointerTarget = mouseTarget = null; pointerOverUI = false;
+            pointerTarget = mouseTarget = null;
         }
 
         /// <summary>A finger press and release on the active object, through the EventSystem. Returns an error, or null.</summary>
@@ -198,7 +191,7 @@ namespace UnityEngine
                 data.delta = step;
                 data.position += step;
                 // The drag begins once the pointer is past the EventSystem's drag threshold, as in Unity.
-                if (!data.dragging && (!data.useDragThreshold || (data.position - data.pressPosition).sqrMagnitude >= threshold * threshold))
+                if (!data.dragging && (data.position - data.pressPosition).sqrMagnitude >= threshold * threshold)
                 {
                     data.dragging = true;
                     data.eligibleForClick = false;
@@ -222,7 +215,6 @@ namespace UnityEngine
         public static IReadOnlyList<string> GUILabelsDrawn => GUIPass.last;
 
         public static void Key(KeyCode key) => Input.PressKey(key);
-        public static void SetMousePosition(Vector2 p) => Input.mousePosition = p;
 
         public static void Resize(int width, int height)
         {

@@ -66,8 +66,7 @@ namespace UnityEngine
     public partial class GUIContent
     {
         public string text;
-        public Texture image;
-        public GUIContent(string text, Texture image) { this.text = text; this.image = image; }
+        public GUIContent(string text, Texture image) { this.text = text; }
     }
 
     public partial class GUIStyleState
@@ -104,13 +103,12 @@ namespace UnityEngine
     public static partial class GUI
     {
         static GUISkin skinValue;
-        public static GUISkin skin { get => skinValue != null ? skinValue : (skinValue = ScriptableObject.CreateInstance<GUISkin>()); set => skinValue = value; }
+        public static GUISkin skin { get => skinValue != null ? skinValue : (skinValue = ScriptableObject.CreateInstance<GUISkin>()); }
         public static Color backgroundColor { get; set; } = Color.white;
         public static Color contentColor { get; set; } = Color.white;
 
         public static void Label(Rect position, string text) => GUIPass.Draw(text);
         public static void Label(Rect position, string text, GUIStyle style) => GUIPass.Draw(text);
-        public static void Box(Rect position, string text) => GUIPass.Draw(text);
         public static void Box(Rect position, string text, GUIStyle style) => GUIPass.Draw(text);
         public static void Box(Rect position, Texture image, GUIStyle style) { }
         public static bool Button(Rect position, string text) => GUIPass.Clicked(text, position);
@@ -152,6 +150,5 @@ namespace UnityEngine
     /// <summary>The old on-screen text component.</summary>
     public partial class GUIText : Behaviour
     {
-        public string text { get; set; } = "";
     }
 }
