@@ -21,7 +21,8 @@ namespace UnityEngine
         public HideFlags hideFlags { get; set; }
         public int GetInstanceID() => instanceId;
 
-        static bool IsNull(Object o) => ReferenceEquals(o, null) || o.destroyed;
+        // A component made with new and never added to a GameObject is no engine object: it equals null, as in Unity.
+        static bool IsNull(Object o) => ReferenceEquals(o, null) || o.destroyed || (o is Component c && c.gameObject is null);
         public static bool operator ==(Object a, Object b) => IsNull(a) ? IsNull(b) : !IsNull(b) && ReferenceEquals(a, b);
         public static bool operator !=(Object a, Object b) => !(a == b);
         public static implicit operator bool(Object o) => !IsNull(o);

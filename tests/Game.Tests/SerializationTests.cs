@@ -83,6 +83,15 @@ namespace Game.Tests
             Assert.Equal((9, new Vector2(1, 2)), (loadedController.testInt, loadedController.coords.Single()));
             Assert.False(((TC_DefaultTile)loaded[3, 3].Tile).flyToObjective);
             Assert.True(((TC_DefaultTile)loaded[3, 4].Tile).flyToObjective);
+
+            // Every level of the game, saved after it has run, loads again into what it saved. Loading puts a board's
+            // controllers in reverse order, so the text comes back after two round trips.
+            string RoundTrip(string json) => Engine.Save(engine.Game(() => LevelGameObjectSerializer.DeserializeLevelDataToGameObjectFromStringText(json)));
+            foreach (var file in System.IO.Directory.GetFiles(System.IO.Path.Combine(AppContext.BaseDirectory, "Resources", "Levels")))
+            {
+                var level = RoundTrip(System.IO.File.ReadAllText(file));
+                Assert.Equal(level, RoundTrip(RoundTrip(level)));
+            }
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Newtonsoft.Json;
 using Pelmelio.Core.Finder;
 using Pelmelio.Core.Types;
 using UnityEngine;
@@ -84,6 +85,8 @@ namespace Pelmelio.Core.BoardElement
 			}
 		}
 
+		/// <summary>Where the tile is at run time, not level data: a level saved after it has run leaves it out.</summary>
+		[JsonIgnore]
 		public Vector3 LocalPosition
 		{
 			get => transform.localPosition;

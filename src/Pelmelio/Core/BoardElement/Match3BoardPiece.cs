@@ -1,4 +1,5 @@
 using DG.Tweening;
+using Newtonsoft.Json;
 using Pelmelio.Core.Data;
 using Pelmelio.Core.Finder;
 using Pelmelio.Core.Types;
@@ -244,6 +245,7 @@ namespace Pelmelio.Core.BoardElement
 			}
 		}
 
+		[JsonIgnore]
 		public Vector3 LocalPosition
 		{
 			get
