@@ -9,7 +9,8 @@ using UnityEngine;
 /// </summary>
 public class Savegame
 {
-    public enum GameContext { Game, NormalProgression, EndLevelContent }
+    /// <summary>Game is another name of NormalProgression: the context of the game's own levels.</summary>
+    public enum GameContext { NormalProgression = 1, Game = NormalProgression, EndLevelContent }
 
     public class ProgressionInfo
     {

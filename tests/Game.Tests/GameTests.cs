@@ -223,7 +223,10 @@ namespace Game.Tests
             Assert.Contains($"\"coins\": {coins}", game.Savegame);
             Assert.Contains("\"starsCount\": 1", game.Savegame);
             Assert.Contains("\"nextLevel\": 2", game.Savegame);
-            screen = game.Do("click close;wait 8;click close;wait 3");
+            Assert.Contains("CongratulationPanel/Stars/Amount: 0", screen);
+            screen = game.Do("click close;wait 3");
+            Assert.Contains("CongratulationPanel/Stars/Amount: 1", screen);
+            screen = game.Do("wait 5;click close;wait 3");
             Assert.Contains("[Analytics] missionCompleted", screen);
             Assert.Contains("scene: Map", screen);
         }
