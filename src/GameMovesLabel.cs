@@ -26,9 +26,10 @@ public class GameMovesLabel : MonoBehaviour
     void Update()
     {
         Pelmelio.Core.Match3BoardGameLogic logic = Pelmelio.Core.Utils.Singleton<Pelmelio.Core.Match3BoardGameLogic>.Instance;
-        if (logic != null)
+        if (logic != null && logic.CurrentLoseCondition != null)
         {
-            // Polled every frame. Nothing changes while the board logic singleton is missing.
+            // Polled every frame. Nothing changes while the board logic singleton is missing, or
+            // between two boards of a level, when no board is current.
             myText.text = logic.CurrentLoseCondition.GetLoseCondLeft().ToString();
         }
     }

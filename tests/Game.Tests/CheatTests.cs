@@ -53,14 +53,17 @@ namespace Game.Tests
         public void TheAutomatedPlayThroughPlaysTheMapAndALevelWithTheInLevelCheatPanel()
         {
             var output = GameRun.Play("click OpenCheats;wait 1;type coins 5000;click CheatsExecute;wait 1;click AutomatorPlayNormal;wait 12;screen;"
-                + "click Show Tiles;wait 0.3;click By Types;wait 0.3;click SPECIAL_BOMB;tap 0 0;wait 0.3;screen;click Stop test;wait 3;screen", null, "--debug", "--scene", "Automation");
+                + "click Show Tiles;wait 0.3;click By Types;wait 0.3;click SPECIAL_BOMB;tap 0 0;wait 0.3;screen;click Next Board;wait 7;screen;click Stop test;wait 3;screen", null, "--debug", "--scene", "Automation");
             var screens = Screens(output);
             Assert.Contains("uiButtonClick {button=BtnPlay, scene=Map}", output);
             Assert.StartsWith("scene: Game", screens[0]);
             Assert.Contains("gui: Stop test | Cheats", screens[0]);
             Assert.DoesNotContain("Moves: 9999", screens[1]);
             Assert.Equal('*', GameSession.Board(screens[1])[0][0]);
-            Assert.DoesNotContain("Stop test", screens[2]);
+            // Level 1's second board, shown by the panel's Next Board.
+            Assert.Contains("Board: 2/2", screens[2]);
+            Assert.Equal(6, GameSession.Board(screens[2]).Length);
+            Assert.DoesNotContain("Stop test", screens[3]);
             Assert.Contains("scene: Home", GameRun.Play("click RunNormal;wait 1;screen", null, "--debug", "--scene", "Automation"));
         }
 

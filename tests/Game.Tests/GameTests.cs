@@ -210,7 +210,15 @@ namespace Game.Tests
         {
             using var game = new GameSession();
             var screen = game.Do("wait 1");
-            for (int i = 0; i < 20 && GameSession.Board(screen) != null && !screen.Contains("CongratulationPanel"); i++)
+            // Level 1 has two boards: the first one's goal shows the second, whose goal wins the level.
+            for (int i = 0; i < 10 && screen.Contains("ObjectiveDestroyerItem/Count"); i++)
+            {
+                screen = game.TapIsland(screen, 'R');
+            }
+            screen = game.Do("wait 6");
+            Assert.Equal(6, GameSession.Board(screen).Length);
+            Assert.Equal(15, GameSession.Number(screen, "Moves"));
+            for (int i = 0; i < 15 && GameSession.Board(screen) != null && !screen.Contains("CongratulationPanel"); i++)
             {
                 screen = game.TapIsland(screen, 'R');
             }
@@ -229,6 +237,7 @@ namespace Game.Tests
             screen = game.Do("wait 5;click close;wait 3");
             Assert.Contains("[Analytics] missionCompleted", screen);
             Assert.Contains("scene: Map", screen);
+            Assert.DoesNotContain("Exception", game.Log.ToString());
         }
 
         [Fact]

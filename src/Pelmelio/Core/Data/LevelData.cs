@@ -19,10 +19,18 @@ namespace Pelmelio.Core.Data
 
 		public LoseConditionSet LoseConditionsSet { get => loseConditionsSet; set => loseConditionsSet = value; }
 
+		private BoardData[] boardDatas;
+
+		/// <summary>
+		/// Its BoardData children, taken when first asked and kept, as the editor keeps a level's
+		/// list: a board the game has destroyed keeps its place, so the next one keeps its index.
+		/// </summary>
 		public BoardData[] BoardDatas
 		{
 			get
 			{
+				if (boardDatas != null)
+					return boardDatas;
 				List<BoardData> boards = new List<BoardData>();
 				foreach (Transform child in transform)
 				{
@@ -30,7 +38,7 @@ namespace Pelmelio.Core.Data
 					if (board != null)
 						boards.Add(board);
 				}
-				return boards.ToArray();
+				return boardDatas = boards.ToArray();
 			}
 		}
 
