@@ -141,42 +141,19 @@ namespace Start
             return go;
         }
 
-        /// <summary>A Game popup: a panel with its show and hide clips, a title and its buttons.</summary>
-        static T GamePopup<T>(string name, string titleKey, params string[] buttons) where T : Popup
-        {
-            var go = new GameObject(name);
-            go.AddComponent<RectTransform>();
-            var popup = go.AddComponent<T>();
-            popup.showAnimation = new AnimationClip { length = 0.3f };
-            popup.hideAnimation = new AnimationClip { length = 0.3f };
-            if (titleKey != null) Build.Label(go.transform, "Title", null, titleKey);
-            foreach (var id in buttons) GamePopupButton(go.transform, id);
-            return popup;
-        }
-
-        static PopupButton GamePopupButton(Transform parent, string id, string labelKey = null)
-        {
-            var go = Build.Child(parent, id);
-            go.AddComponent<Image>();
-            go.AddComponent<Button>();
-            var button = go.AddComponent<PopupButton>();
-            Build.Label(go.transform, "Label", null, labelKey ?? "BUTTON_" + id.ToUpperInvariant());
-            return button;
-        }
-
         static GameObject PausePopup()
         {
-            var popup = GamePopup<GamePausePopup>("PausePopup", "PAUSE", "retry", "exit", "close");
-            popup.sfxButton = GamePopupButton(popup.transform, "toggleFX", "BUTTON_SFX");
+            var popup = Popup<GamePausePopup>("PausePopup", "PAUSE", "retry", "exit", "close");
+            popup.sfxButton = PopupButton(popup.transform, "toggleFX", "BUTTON_SFX").GetComponent<PopupButton>();
             Build.Label(Build.Child(popup.sfxButton.transform, "Check").transform, "Text", null, "SOUND_OFF");
-            popup.musicButton = GamePopupButton(popup.transform, "toggleMusic", "BUTTON_MUSIC");
+            popup.musicButton = PopupButton(popup.transform, "toggleMusic", "BUTTON_MUSIC").GetComponent<PopupButton>();
             Build.Label(Build.Child(popup.musicButton.transform, "Check").transform, "Text", null, "SOUND_OFF");
             return popup.gameObject;
         }
 
         static GameObject LevelExitConfirmPopup()
         {
-            var popup = GamePopup<LevelExitConfirmPopup>("LevelExitConfirmPopup", null, "continue", "exit");
+            var popup = Popup<LevelExitConfirmPopup>("LevelExitConfirmPopup", null, "continue", "exit");
             popup.titleLabel = Build.Label(popup.transform, "Title", null);
             Objectives(popup.transform, false);
             return popup.gameObject;

@@ -82,9 +82,10 @@ namespace Start
             {
                 Build.Label(go.transform, "Text", null, textKey);
             }
+            // A popup's own buttons carry their ids, as in its prefab, so its Start can tell them apart before theirs run.
             foreach (var id in buttons)
             {
-                PopupButton(go.transform, id, "BUTTON_" + id.ToUpperInvariant());
+                PopupButton(go.transform, id, "BUTTON_" + id.ToUpperInvariant()).GetComponent<PopupButton>().id = id;
             }
             return popup;
         }

@@ -12,25 +12,25 @@ namespace Start
     {
         static void RegisterPopups()
         {
-            Host.RegisterResource("Popups/Game/WinPopup", () => GamePopup<WinPopup>("WinPopup", "GAME_WELL_DONE", "close").gameObject);
+            Host.RegisterResource("Popups/Game/WinPopup", () => Popup<WinPopup>("WinPopup", "GAME_WELL_DONE", "close").gameObject);
             Host.RegisterResource("Popups/Game/LosePopup", () =>
             {
-                var popup = GamePopup<LosePopup>("LosePopup", "GAME_OUT_OF_MOVES", "retry");
-                GamePopupButton(popup.transform, "quit", "BUTTON_EXIT");
-                GamePopupButton(popup.transform, "btnClose", "BUTTON_CLOSE");
+                var popup = Popup<LosePopup>("LosePopup", "GAME_OUT_OF_MOVES", "retry");
+                PopupButton(popup.transform, "quit", "BUTTON_EXIT");
+                PopupButton(popup.transform, "btnClose", "BUTTON_CLOSE");
                 return popup.gameObject;
             });
             Host.RegisterResource("Popups/Game/LoseOfferPopup", () =>
             {
-                var popup = GamePopup<LoseOfferPopup>("LoseOfferPopup", "GAME_MORE_MOVES");
+                var popup = Popup<LoseOfferPopup>("LoseOfferPopup", "GAME_MORE_MOVES");
                 popup.continueCostLabel = Build.Label(popup.transform, "Cost", null);
                 Objectives(popup.transform, false);
-                GamePopupButton(popup.transform, "accept", "BUTTON_CONTINUE");
-                GamePopupButton(popup.transform, "btnClose", "BUTTON_CLOSE");
+                PopupButton(popup.transform, "accept", "BUTTON_CONTINUE");
+                PopupButton(popup.transform, "btnClose", "BUTTON_CLOSE");
                 return popup.gameObject;
             });
-            Host.RegisterResource("Popups/Game/LiveLostPopup", () => GamePopup<LiveLostPopup>("LiveLostPopup", "GAME_LIFE_LOST").gameObject);
-            Host.RegisterResource("Popups/Game/ObjectivePopup", () => GamePopup<ObjectivePopup>("ObjectivePopup", null).gameObject);
+            Host.RegisterResource("Popups/Game/LiveLostPopup", () => Popup<LiveLostPopup>("LiveLostPopup", "GAME_LIFE_LOST").gameObject);
+            Host.RegisterResource("Popups/Game/ObjectivePopup", () => Popup<ObjectivePopup>("ObjectivePopup", null).gameObject);
             Host.RegisterResource("Popups/Map/BoosterPopup", () =>
             {
                 var popup = Popup<BoosterPopup>("BoosterPopup", null, "close");

@@ -62,7 +62,7 @@ namespace Start
 
         static GameObject PurchasePopup()
         {
-            var popup = GamePopup<PowerupPurchasePopup>("PowerupPurchasePopup", null, "purchase", "close");
+            var popup = Popup<PowerupPurchasePopup>("PowerupPurchasePopup", null, "purchase", "close");
             popup.titleLabel = Build.Label(popup.transform, "Title", null);
             popup.powerupIcon = Build.Child(popup.transform, "Icon").AddComponent<Image>();
             popup.amountLabel = Build.Label(popup.transform, "Amount", null);
@@ -72,7 +72,7 @@ namespace Start
 
         static GameObject UnlockedPopup()
         {
-            var popup = GamePopup<ItemUnlockedPopup>("ItemUnlockedPopup", null, "close");
+            var popup = Popup<ItemUnlockedPopup>("ItemUnlockedPopup", null, "close");
             popup.powerupIcon = Build.Child(popup.transform, "Icon").AddComponent<Image>();
             popup.titleText = Build.Label(popup.transform, "Title", null);
             popup.descriptionText = Build.Label(popup.transform, "Description", null);

@@ -268,7 +268,9 @@ namespace Game.Tests
             screen = game.Do("click toggleFX;wait 0.5");
             Assert.Contains("PostEvent EffectsOff", screen);
             Assert.Contains("toggleFX/Check/Text: Off", screen);
-            screen = game.Do("click close;wait 1;click BtnPause;wait 1;click exit;wait 1");
+            screen = game.Do("click close;wait 1;click BtnPause;wait 1;click retry;wait 1");
+            Assert.Contains("LevelExitConfirmPopup/exit/Label: Retry", screen);
+            screen = game.Do("click continue;wait 1;click BtnPause;wait 1;click exit;wait 1");
             Assert.Contains("popups: LevelExitConfirmPopup", screen);
             Assert.Contains("LevelExitConfirmPopup/exit/Label: Exit", screen);
             screen = game.Do("click exit;wait 3");
