@@ -83,11 +83,18 @@ public class ToscanaBlackboard : PersistentSingleton<ToscanaBlackboard>
         savegame.Save();
     }
 
-    /// <summary>The day and the indices of its open steps, as SetCurrentDayAndNodes takes them: "1_0,2".</summary>
+    /// <summary>
+    /// The day and the indices of its open steps, as SetCurrentDayAndNodes takes them: "1_0,2"; the
+    /// day alone ("1") when none are saved, which leaves them unsaved.
+    /// </summary>
     public string GetDayAndCurrentNodes()
     {
+        if (savegame.OpenNodesIDs == null)
+        {
+            return savegame.CurrentDay.ToString();
+        }
         var graph = Resources.Load<DayGraph>(DayPath(savegame.CurrentDay));
-        var nodes = graph == null || savegame.OpenNodesIDs == null
+        var nodes = graph == null
             ? Enumerable.Empty<string>()
             : savegame.OpenNodesIDs.Select(id => graph.nodes.FindIndex(node => ((SequenceBaseNode)node).NodeGuid == id).ToString());
         return savegame.CurrentDay + "_" + string.Join(",", nodes);

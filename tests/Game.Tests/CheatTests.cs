@@ -47,6 +47,10 @@ namespace Game.Tests
             var saved = File.ReadAllText(Path.Combine(data, "savegame.json"));
             Assert.Contains("\"coins\": 500", saved);
             Assert.Contains("\"day1_gate\"", saved);
+            // Applying only the coins on a new save leaves the day as it was: the Map then opens day 0's tasks.
+            var fresh = GameRun.NewDataFolder();
+            GameRun.Play("wait 4;click OpenHomeCheats;wait 1;type coins 500;click CheatsExecute;wait 1", fresh, "--debug");
+            Assert.Contains("Task_yard/Description: Clear the yard", GameRun.LastScreen(GameRun.Play("wait 1;screen", fresh, "--scene", "Map")));
         }
 
         [Fact]
