@@ -14,8 +14,8 @@ namespace Start
     /// </summary>
     public static partial class Assets
     {
-        /// <summary>The levels that teach their moves and the hammer, past the levels of normal progression.</summary>
-        public const int TutorialLevel = 20, HammerTutorialLevel = 21;
+        /// <summary>The levels that teach their moves and the hammer, the next levels of the progression after the plain ones.</summary>
+        public const int TutorialLevel = 11, HammerTutorialLevel = 12;
 
         static void RegisterStory()
         {

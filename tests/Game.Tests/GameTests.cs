@@ -20,8 +20,8 @@ namespace Game.Tests
         public readonly StringBuilder Log = new StringBuilder();
         public readonly string Data;
 
-        /// <summary>Starts the Game scene; savegame, when given, is the saved progress to start from.</summary>
-        public GameSession(string savegame = null)
+        /// <summary>Starts the Game scene, or the scene given; savegame, when given, is the saved progress to start from.</summary>
+        public GameSession(string savegame = null, string scene = "Game")
         {
             Data = GameRun.NewDataFolder();
             if (savegame != null) File.WriteAllText(Path.Combine(Data, "savegame.json"), savegame);
@@ -33,7 +33,7 @@ namespace Game.Tests
                 WorkingDirectory = AppContext.BaseDirectory,
             };
             psi.Environment["LC_ALL"] = "en_US.UTF-8";
-            foreach (var a in new[] { "exec", Path.Combine(AppContext.BaseDirectory, "Assembly-CSharp.dll"), "--data", Data, "--scene", "Game" })
+            foreach (var a in new[] { "exec", Path.Combine(AppContext.BaseDirectory, "Assembly-CSharp.dll"), "--data", Data, "--scene", scene })
                 psi.ArgumentList.Add(a);
             process = Process.Start(psi);
         }

@@ -94,8 +94,9 @@ namespace Game.Tests
         [Fact]
         public void ATutorialLevelLetsOnlyItsTaughtInputThroughUntilItsLastStep()
         {
-            using var game = new GameSession("{\"progression\":{\"NormalProgression\":{\"nextLevel\":20}}}");
-            var screen = game.Do("wait 2");
+            // Level 11, the next after the plain levels, played from the Map.
+            using var game = new GameSession("{\"progression\":{\"NormalProgression\":{\"nextLevel\":11}}}", "Map");
+            var screen = game.Do("wait 1;click close;wait 1;click BtnPlay;wait 1;click ButtonPlay;wait 4");
             Assert.Contains("TutorialPanel/Message: Tap a group of two or more tiles", screen);
             Assert.Contains("TutorialPanel/Continue: Tap to continue", screen);
             screen = game.Do("click TutorialPanel;wait 2");
@@ -106,7 +107,7 @@ namespace Game.Tests
             screen = game.Do("tap 0 0;wait 1;drag 3 4 0 90;wait 1");
             Assert.Equal(taught, GameSession.Board(screen));
             screen = game.Do("drag 3 4 -90 0;wait 2");
-            Assert.Equal("B", GameSession.Board(screen)[3].Substring(4, 1));
+            Assert.True(GameSession.Number(screen, "Count") < 10);
             Assert.Equal(19, GameSession.Number(screen, "Moves"));
             Assert.Contains("TutorialPanel/Message: Tap the special tile twice", screen);
             Assert.Contains("[5,2] Piece/Movetile_Indicator(Clone)/Arrow/Text: Here", screen);
@@ -119,13 +120,15 @@ namespace Game.Tests
             Assert.DoesNotContain("Tutorials", screen);
             Assert.DoesNotContain("SPECIAL_AIRPLANE tile not found", game.Log.ToString());
             Assert.Equal(17, GameSession.Number(game.TapIsland(screen), "Moves"));
+            Assert.Contains("ftue {step=1103_TutorialStep03}", game.Log.ToString());
+            Assert.Contains("ftue {step=1105_PlayerFree}", game.Log.ToString());
         }
 
         [Fact]
         public void TheHammerTutorialGivesAHammerAndAimsItAtItsTile()
         {
-            using var game = new GameSession("{\"progression\":{\"NormalProgression\":{\"nextLevel\":21}}}");
-            var screen = game.Do("wait 2");
+            using var game = new GameSession("{\"progression\":{\"NormalProgression\":{\"nextLevel\":12}}}", "Map");
+            var screen = game.Do("wait 1;click collect;wait 1;click close;wait 1;click BtnPlay;wait 1;click ButtonPlay;wait 4");
             Assert.Contains("TutorialPanel/Message: Tap the hammer!", screen);
             Assert.Contains("BtnHammer/Amount: 1", screen);
             screen = game.Do("click Selector(Clone);wait 2");
@@ -142,9 +145,9 @@ namespace Game.Tests
         public void TheTutorialsCheatTurnsThemOff()
         {
             var data = GameRun.NewDataFolder();
-            File.WriteAllText(Path.Combine(data, "savegame.json"), "{\"CurrentDay\":1,\"OpenNodesIDs\":[\"day1_gate\"],\"progression\":{\"NormalProgression\":{\"nextLevel\":20}}}");
-            var output = GameRun.Play("option DisableTutorials true;wait 1;click collect;wait 1;click BtnPlay;wait 1;click ButtonPlay;wait 4;screen", data, "--scene", "Map", "--debug");
-            Assert.Contains("GameUI/Level: Level 20", GameRun.LastScreen(output));
+            File.WriteAllText(Path.Combine(data, "savegame.json"), "{\"CurrentDay\":1,\"OpenNodesIDs\":[\"day1_gate\"],\"progression\":{\"NormalProgression\":{\"nextLevel\":11}}}");
+            var output = GameRun.Play("option DisableTutorials true;wait 1;click BtnPlay;wait 1;click ButtonPlay;wait 4;screen", data, "--scene", "Map", "--debug");
+            Assert.Contains("GameUI/Level: Level 11", GameRun.LastScreen(output));
             Assert.DoesNotContain("TutorialPanel", GameRun.LastScreen(output));
         }
     }
