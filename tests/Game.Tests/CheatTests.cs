@@ -56,7 +56,7 @@ namespace Game.Tests
         [Fact]
         public void TheAutomatedPlayThroughPlaysTheMapAndALevelWithTheInLevelCheatPanel()
         {
-            var output = GameRun.Play("click OpenCheats;wait 1;type coins 5000;click CheatsExecute;wait 1;click AutomatorPlayNormal;wait 12;screen;"
+            var output = GameRun.Play("click OpenCheats;wait 1;type coins 5000;click CheatsExecute;wait 1;click AutomatorPlayNormal;wait 22;screen;"
                 + "click Show Tiles;wait 0.3;click By Types;wait 0.3;click SPECIAL_BOMB;tap 0 0;wait 0.3;screen;click Next Board;wait 7;screen;click Stop test;wait 3;screen", null, "--debug", "--scene", "Automation");
             var screens = Screens(output);
             Assert.Contains("uiButtonClick {button=BtnPlay, scene=Map}", output);
