@@ -54,6 +54,15 @@ namespace Start
             Host.RegisterResource("Game/StarEffect", () => new GameObject("StarEffect", typeof(RectTransform)));
             Host.RegisterResource("Popups/Game/PausePopup", PausePopup);
             Host.RegisterResource("Popups/Game/LevelExitConfirmPopup", LevelExitConfirmPopup);
+            // The game's levels run to 100 (the end-content challenge draws from them) but only the first ones have
+            // files here: each Level_N up to 100 with no file is the level file at N's place in their cycle (with
+            // files 1 to 12, Level_13 is Level_1, Level_15 is Level_3).
+            var files = Enumerable.Range(1, 100).Where(n => Resources.Load<TextAsset>("Levels/Level_" + n) != null).ToList();
+            foreach (var n in Enumerable.Range(1, 100).Except(files))
+            {
+                var file = "Levels/Level_" + files[(n - 1) % files.Count];
+                Host.RegisterResource("Levels/Level_" + n, () => new TextAsset(Resources.Load<TextAsset>(file).text));
+            }
         }
 
         static T Set<T>(string name, params Transform[] prefabs) where T : BaseSet

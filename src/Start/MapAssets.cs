@@ -203,13 +203,15 @@ namespace Start
         }
 
         /// <summary>
-        /// Three chests, each with its level count and its button; the key animation on the active
-        /// pivot; the cooldown countdown.
+        /// Three chests, each with its level count and its button, and the play button; the key
+        /// animation on the active pivot; the cooldown countdown.
         /// </summary>
         static GameObject EndContentChallengePopup()
         {
-            var popup = Popup<EndContentChallengePopup>("EndContentChallengePopup", "CHALLENGE", "play", "close");
+            var popup = Popup<EndContentChallengePopup>("EndContentChallengePopup", "CHALLENGE", "close");
             popup.activePivot = Build.Child(popup.transform, "Active");
+            // Play goes with the run, so it hides with it during the cooldown.
+            PopupButton(popup.activePivot.transform, "play", "BUTTON_PLAY");
             var animator = popup.activePivot.AddComponent<Animator>();
             animator.runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { new AnimationClip { name = "Active_Key", length = 1f } } };
             popup.progressionText = Build.Label(popup.activePivot.transform, "Progression", null);

@@ -158,13 +158,15 @@ namespace Game.Tests
         [Fact]
         public void PastTheLastLevelTheChallengeOpens()
         {
-            var data = Data("{\"progression\":{\"NormalProgression\":{\"nextLevel\":11}}}");
-            var output = Map("wait 1;click close;wait 1;click BtnPlay;wait 1;screen;click close;wait 1.5;screen", data);
+            // The levels run to 100; past them, the challenge plays levels from 15 to 100.
+            var data = Data("{\"progression\":{\"NormalProgression\":{\"nextLevel\":101}}}");
+            var output = Map("wait 1;click collect;wait 1;click close;wait 1;click BtnPlay;wait 1;screen;click close;wait 1.5;screen;click play;wait 1;screen", data);
             var screens = Screens(output);
             Assert.Contains("popups: NoMoreLevelsPopup", screens[0]);
             Assert.Contains("popups: EndContentChallengePopup", screens[1]);
             Assert.Contains("Active/Progression: 0/3", screens[1]);
             Assert.Contains("[Analytics] challengeStarted", output);
+            Assert.Contains("LevelInfoPopup/Objectives/Slot0/ObjectiveDestroyerItem/Count", screens[2]);
         }
 
         [Fact]
@@ -176,6 +178,7 @@ namespace Game.Tests
             var screens = Screens(output);
             Assert.Contains("popups: EndContentChallengePopup, RewardPopup", screens[0]);
             Assert.Contains("Cooldown/Countdown: 24:00:00", screens[1]);
+            Assert.DoesNotContain("EndContentChallengePopup/play", screens[1]);
             Assert.Contains("BtnCoins/Coins: 1000", screens[1]);
             Assert.Contains("[Analytics] challengeCompleted", output);
             Assert.Contains("\"lives\": 7", Saved(data));
