@@ -54,6 +54,15 @@ namespace Start
             Host.RegisterResource("Game/StarEffect", () => new GameObject("StarEffect", typeof(RectTransform)));
             Host.RegisterResource("Popups/Game/PausePopup", PausePopup);
             Host.RegisterResource("Popups/Game/LevelExitConfirmPopup", LevelExitConfirmPopup);
+            // The game's levels run to 100 (the end-content challenge draws from them) but only the first ones have
+            // files here: each Level_N up to 100 with no file is the level file at N's place in their cycle (with
+            // files 1 to 12, Level_13 is Level_1, Level_15 is Level_3).
+            var files = Enumerable.Range(1, 100).Where(n => Resources.Load<TextAsset>("Levels/Level_" + n) != null).ToList();
+            foreach (var n in Enumerable.Range(1, 100).Except(files))
+            {
+                var file = "Levels/Level_" + files[(n - 1) % files.Count];
+                Host.RegisterResource("Levels/Level_" + n, () => new TextAsset(Resources.Load<TextAsset>(file).text));
+            }
         }
 
         static T Set<T>(string name, params Transform[] prefabs) where T : BaseSet
@@ -141,42 +150,19 @@ namespace Start
             return go;
         }
 
-        /// <summary>A Game popup: a panel with its show and hide clips, a title and its buttons.</summary>
-        static T GamePopup<T>(string name, string titleKey, params string[] buttons) where T : Popup
-        {
-            var go = new GameObject(name);
-            go.AddComponent<RectTransform>();
-            var popup = go.AddComponent<T>();
-            popup.showAnimation = new AnimationClip { length = 0.3f };
-            popup.hideAnimation = new AnimationClip { length = 0.3f };
-            if (titleKey != null) Build.Label(go.transform, "Title", null, titleKey);
-            foreach (var id in buttons) GamePopupButton(go.transform, id);
-            return popup;
-        }
-
-        static PopupButton GamePopupButton(Transform parent, string id, string labelKey = null)
-        {
-            var go = Build.Child(parent, id);
-            go.AddComponent<Image>();
-            go.AddComponent<Button>();
-            var button = go.AddComponent<PopupButton>();
-            Build.Label(go.transform, "Label", null, labelKey ?? "BUTTON_" + id.ToUpperInvariant());
-            return button;
-        }
-
         static GameObject PausePopup()
         {
-            var popup = GamePopup<GamePausePopup>("PausePopup", "PAUSE", "retry", "exit", "close");
-            popup.sfxButton = GamePopupButton(popup.transform, "toggleFX", "BUTTON_SFX");
+            var popup = Popup<GamePausePopup>("PausePopup", "PAUSE", "retry", "exit", "close");
+            popup.sfxButton = PopupButton(popup.transform, "toggleFX", "BUTTON_SFX").GetComponent<PopupButton>();
             Build.Label(Build.Child(popup.sfxButton.transform, "Check").transform, "Text", null, "SOUND_OFF");
-            popup.musicButton = GamePopupButton(popup.transform, "toggleMusic", "BUTTON_MUSIC");
+            popup.musicButton = PopupButton(popup.transform, "toggleMusic", "BUTTON_MUSIC").GetComponent<PopupButton>();
             Build.Label(Build.Child(popup.musicButton.transform, "Check").transform, "Text", null, "SOUND_OFF");
             return popup.gameObject;
         }
 
         static GameObject LevelExitConfirmPopup()
         {
-            var popup = GamePopup<LevelExitConfirmPopup>("LevelExitConfirmPopup", null, "continue", "exit");
+            var popup = Popup<LevelExitConfirmPopup>("LevelExitConfirmPopup", null, "continue", "exit");
             popup.titleLabel = Build.Label(popup.transform, "Title", null);
             Objectives(popup.transform, false);
             return popup.gameObject;

@@ -48,22 +48,29 @@ namespace Game.Tests
             var saved = File.ReadAllText(Path.Combine(data, "savegame.json"));
             Assert.Contains("\"coins\": 500", saved);
             Assert.Contains("\"day1_gate\"", saved);
+            // Applying only the coins on a new save leaves the day as it was: the Map then opens day 0's tasks.
+            var fresh = GameRun.NewDataFolder();
+            GameRun.Play("wait 4;click OpenHomeCheats;wait 1;type coins 500;click CheatsExecute;wait 1", fresh, "--debug");
+            Assert.Contains("Task_yard/Description: Clear the yard", GameRun.LastScreen(GameRun.Play("wait 1;screen", fresh, "--scene", "Map")));
         }
 
         [Fact]
         public void TheAutomatedPlayThroughPlaysTheMapAndALevelWithTheInLevelCheatPanel()
         {
-            var output = GameRun.Play("click OpenCheats;wait 1;type coins 5000;click CheatsExecute;wait 1;click AutomatorPlayNormal;wait 12;screen;"
-                + "click Show Tiles;wait 0.3;click By Types;wait 0.3;click SPECIAL_BOMB;tap 0 0;wait 0.3;screen;click Show Debug Tools;wait 0.3;type Time Scale 2;wait 0.3;screen;"
-                + "click Stop test;wait 3;screen", null, "--debug", "--scene", "Automation");
+            var output = GameRun.Play("click OpenCheats;wait 1;type coins 5000;click CheatsExecute;wait 1;click AutomatorPlayNormal;wait 22;screen;"
+                + "click Show Tiles;wait 0.3;click By Types;wait 0.3;click SPECIAL_BOMB;tap 0 0;wait 0.3;screen;click Next Board;wait 7;screen;"
+                + "click Show Debug Tools;wait 0.3;type Time Scale 2;wait 0.3;screen;click Stop test;wait 3;screen", null, "--debug", "--scene", "Automation");
             var screens = Screens(output);
             Assert.Contains("uiButtonClick {button=BtnPlay, scene=Map}", output);
             Assert.StartsWith("scene: Game", screens[0]);
             Assert.Contains("gui: Stop test | Cheats", screens[0]);
             Assert.DoesNotContain("Moves: 9999", screens[1]);
             Assert.Equal('*', GameSession.Board(screens[1])[0][0]);
-            Assert.Contains("Time Scale (2)", screens[2]);
-            Assert.DoesNotContain("Stop test", screens[3]);
+            // Level 1's second board, shown by the panel's Next Board.
+            Assert.Contains("Board: 2/2", screens[2]);
+            Assert.Equal(6, GameSession.Board(screens[2]).Length);
+            Assert.Contains("Time Scale (2)", screens[3]);
+            Assert.DoesNotContain("Stop test", screens[4]);
             Assert.Contains("scene: Home", GameRun.Play("click RunNormal;wait 1;screen", null, "--debug", "--scene", "Automation"));
         }
 

@@ -210,7 +210,15 @@ namespace Game.Tests
         {
             using var game = new GameSession();
             var screen = game.Do("wait 1");
-            for (int i = 0; i < 20 && GameSession.Board(screen) != null && !screen.Contains("CongratulationPanel"); i++)
+            // Level 1 has two boards: the first one's goal shows the second, whose goal wins the level.
+            for (int i = 0; i < 10 && screen.Contains("ObjectiveDestroyerItem/Count"); i++)
+            {
+                screen = game.TapIsland(screen, 'R');
+            }
+            screen = game.Do("wait 6");
+            Assert.Equal(6, GameSession.Board(screen).Length);
+            Assert.Equal(15, GameSession.Number(screen, "Moves"));
+            for (int i = 0; i < 15 && GameSession.Board(screen) != null && !screen.Contains("CongratulationPanel"); i++)
             {
                 screen = game.TapIsland(screen, 'R');
             }
@@ -223,9 +231,13 @@ namespace Game.Tests
             Assert.Contains($"\"coins\": {coins}", game.Savegame);
             Assert.Contains("\"starsCount\": 1", game.Savegame);
             Assert.Contains("\"nextLevel\": 2", game.Savegame);
-            screen = game.Do("click close;wait 8;click close;wait 3");
+            Assert.Contains("CongratulationPanel/Stars/Amount: 0", screen);
+            screen = game.Do("click close;wait 3");
+            Assert.Contains("CongratulationPanel/Stars/Amount: 1", screen);
+            screen = game.Do("wait 5;click close;wait 3");
             Assert.Contains("[Analytics] missionCompleted", screen);
             Assert.Contains("scene: Map", screen);
+            Assert.DoesNotContain("Exception", game.Log.ToString());
         }
 
         [Fact]
@@ -256,7 +268,9 @@ namespace Game.Tests
             screen = game.Do("click toggleFX;wait 0.5");
             Assert.Contains("PostEvent EffectsOff", screen);
             Assert.Contains("toggleFX/Check/Text: Off", screen);
-            screen = game.Do("click close;wait 1;click BtnPause;wait 1;click exit;wait 1");
+            screen = game.Do("click close;wait 1;click BtnPause;wait 1;click retry;wait 1");
+            Assert.Contains("LevelExitConfirmPopup/exit/Label: Retry", screen);
+            screen = game.Do("click continue;wait 1;click BtnPause;wait 1;click exit;wait 1");
             Assert.Contains("popups: LevelExitConfirmPopup", screen);
             Assert.Contains("LevelExitConfirmPopup/exit/Label: Exit", screen);
             screen = game.Do("click exit;wait 3");
