@@ -9,9 +9,6 @@ public interface IDebugService
 {
     void AddOptionContainer(object container);
     void RemoveOptionContainer(object container);
-    bool IsDebugPanelVisible { get; }
-    void ShowDebugPanel(bool requireEntryCode = true);
-    void HideDebugPanel();
 }
 
 public static class SRDebug
@@ -19,17 +16,13 @@ public static class SRDebug
     class Service : IDebugService
     {
         internal readonly List<object> containers = new List<object>();
-        public bool IsDebugPanelVisible { get; private set; }
         public void AddOptionContainer(object c) { if (c != null && !containers.Contains(c)) containers.Add(c); }
         public void RemoveOptionContainer(object c) => containers.Remove(c);
-        public void ShowDebugPanel(bool requireEntryCode = true) => IsDebugPanelVisible = true;
-        public void HideDebugPanel() => IsDebugPanelVisible = false;
     }
 
     static Service service;
     /// <summary>The debug service, set up on first use if Init has not run yet.</summary>
     public static IDebugService Instance { get { Init(); return service; } }
-    public static bool IsInitialized => service != null;
 
     public static void Init()
     {
@@ -38,17 +31,6 @@ public static class SRDebug
         var options = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType("SROptions")).FirstOrDefault(t => t != null);
         var current = options?.GetProperty("Current", BindingFlags.Static | BindingFlags.Public)?.GetValue(null);
         if (current != null) service.AddOptionContainer(current);
-    }
-
-    /// <summary>The options of every container: settable properties and parameterless methods.</summary>
-    public static IEnumerable<string> OptionNames()
-    {
-        if (service == null) yield break;
-        foreach (var c in service.containers)
-        {
-            foreach (var p in c.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public).Where(p => p.CanRead)) yield return p.Name;
-            foreach (var m in c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly).Where(m => !m.IsSpecialName && m.GetParameters().Length == 0 && m.ReturnType == typeof(void))) yield return m.Name;
-        }
     }
 
     /// <summary>Invokes the option, or sets it to the value; returns what the panel would show.</summary>

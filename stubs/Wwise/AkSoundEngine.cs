@@ -4,12 +4,11 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-public enum AKRESULT { AK_NotImplemented = 0, AK_Success = 1, AK_Fail = 2, AK_FileNotFound = 66, AK_BankAlreadyLoaded = 49 }
+public enum AKRESULT { AK_NotImplemented = 0, AK_Success = 1, AK_FileNotFound = 66 }
 
 public static class AkSoundEngine
 {
     static uint nextPlayingId = 1;
-    public static bool IsInitialized() => true;
     public static uint PostEvent(string eventName, GameObject gameObject)
     {
         Console.Out.WriteLine($"[Wwise] PostEvent {eventName}" + (gameObject != null ? $" on {gameObject.name}" : ""));
@@ -17,7 +16,6 @@ public static class AkSoundEngine
     }
     public static AKRESULT Suspend() { Console.Out.WriteLine("[Wwise] Suspend"); return AKRESULT.AK_Success; }
     public static AKRESULT WakeupFromSuspend() { Console.Out.WriteLine("[Wwise] WakeupFromSuspend"); return AKRESULT.AK_Success; }
-    public static AKRESULT StopAll() => AKRESULT.AK_Success;
 }
 
 public static class AkCallbackManager

@@ -37,13 +37,6 @@ namespace XNode
         public NodePort GetPort(string fieldName) => Ports.TryGetValue(fieldName, out var p) ? p : null;
         public NodePort GetInputPort(string fieldName) { var p = GetPort(fieldName); return p != null && p.IsInput ? p : null; }
         public NodePort GetOutputPort(string fieldName) { var p = GetPort(fieldName); return p != null && p.IsOutput ? p : null; }
-
-        /// <summary>The value an output port hands to the inputs connected to it.</summary>
-        public virtual object GetValue(NodePort port)
-        {
-            Debug.LogWarning("No GetValue(NodePort port) override defined for " + GetType());
-            return null;
-        }
     }
 
     public partial class NodePort
