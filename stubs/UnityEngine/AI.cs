@@ -3,12 +3,11 @@
 // loop). Off-mesh links keep their flag; no path crosses one.
 namespace UnityEngine.AI
 {
-    public enum NavMeshPathStatus { PathComplete, PathPartial, PathInvalid }
+    public enum NavMeshPathStatus { PathComplete, PathInvalid }
 
     public sealed partial class NavMeshPath
     {
         internal Vector3[] points = new Vector3[0];
-        public Vector3[] corners => (Vector3[])points.Clone();
         public NavMeshPathStatus status { get; internal set; } = NavMeshPathStatus.PathInvalid;
     }
 

@@ -294,7 +294,6 @@ namespace UnityEngine
             if (mode == LoadSceneMode.Single || activeScene.handle == 0) activeScene = scene;
             var builderActive = activeScene;
             activeScene = scene;
-            Time.timeSinceLevelLoadStart = Time.time;
             sceneBuilders[index].build();
             activeScene = builderActive;
             if (op != null) op.isDone = true;
