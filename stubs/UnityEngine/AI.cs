@@ -14,7 +14,6 @@ namespace UnityEngine.AI
     public partial struct NavMeshHit
     {
         public Vector3 position { get; set; }
-        public bool hit { get; set; }
     }
 
     public static partial class NavMesh
@@ -23,7 +22,7 @@ namespace UnityEngine.AI
         /// <summary>Every point lies on the mesh, so the nearest mesh point is the point itself.</summary>
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
         {
-            hit = new NavMeshHit { position = sourcePosition, hit = true };
+            hit = new NavMeshHit { position = sourcePosition };
             return true;
         }
     }

@@ -57,23 +57,6 @@ namespace UnityEngine
             return true;
         }
 
-        internal static Type FindType(string name)
-        {
-            foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                var t = asm.GetType(name);
-                if (t != null) return t;
-            }
-            foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                Type[] types;
-                try { types = asm.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(x => x != null).ToArray(); }
-                var t = types.FirstOrDefault(x => x.Name == name);
-                if (t != null) return t;
-            }
-            return null;
-        }
-
         // ---- messages ----
         static readonly Dictionary<(Type, string), MethodInfo> methodCache = new Dictionary<(Type, string), MethodInfo>();
         internal static MethodInfo FindMethod(Type type, string name)
@@ -301,16 +284,8 @@ namespace UnityEngine
             if (activeScene.handle != previous.handle) SceneManager.RaiseActiveChanged(previous, activeScene);
         }
 
-        internal static void UnloadScene(Scene scene)
-        {
-            foreach (var go in objects.Where(g => g.transform.parent == null && g.scene.handle == scene.handle).ToList()) DestroyNow(go);
-            loadedScenes.RemoveAll(s => s.handle == scene.handle);
-            if (activeScene.handle == scene.handle && loadedScenes.Count > 0) activeScene = loadedScenes[0];
-            SceneManager.RaiseUnloaded(scene);
-        }
-
         // ---- coroutines ----
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName = null)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine == null) return null;
             if (!owner.gameObject.activeInHierarchy)
@@ -318,7 +293,7 @@ namespace UnityEngine
                 Debug.LogError($"Coroutine couldn't be started because the the game object '{owner.name}' is inactive!");
                 return null;
             }
-            var co = new Coroutine { owner = owner, root = routine, methodName = methodName };
+            var co = new Coroutine { owner = owner, root = routine };
             co.stack.Push(routine);
             coroutines.Add(co);
             Step(co);
@@ -341,7 +316,6 @@ namespace UnityEngine
                 co.waiting = cur;
                 co.yieldFrame = Time.frameCount;
                 if (cur is WaitForSeconds ws) co.resumeAt = Time.time + ws.seconds;
-                else if (cur is WaitForSecondsRealtime wr) co.resumeAt = Time.unscaledTime + wr.waitTime;
                 return;
             }
             co.done = true;
@@ -357,7 +331,6 @@ namespace UnityEngine
             {
                 case null: return Time.frameCount > co.yieldFrame;
                 case WaitForSeconds _: return Time.time >= co.resumeAt - 1e-5f;
-                case WaitForSecondsRealtime _: return Time.unscaledTime >= co.resumeAt - 1e-5f;
                 case CustomYieldInstruction c: return !c.keepWaiting;
                 case Coroutine c: return c.done;
                 case AsyncOperation a: return a.isDone;
@@ -380,10 +353,6 @@ namespace UnityEngine
         {
             foreach (var co in coroutines.Where(c => c.owner == owner && c.root == routine).ToList()) StopCoroutine(co);
         }
-        internal static void StopCoroutine(MonoBehaviour owner, string method)
-        {
-            foreach (var co in coroutines.Where(c => c.owner == owner && c.methodName == method).ToList()) StopCoroutine(co);
-        }
         internal static void StopAllCoroutines(MonoBehaviour owner)
         {
             foreach (var co in coroutines.Where(c => ReferenceEquals(c.owner, owner)).ToList()) StopCoroutine(co);
@@ -394,8 +363,6 @@ namespace UnityEngine
             invokes.Add(new InvokeEntry { owner = owner, method = method, time = Time.time + time, repeat = repeat });
         internal static void CancelInvoke(MonoBehaviour owner, string method) =>
             invokes.RemoveAll(i => ReferenceEquals(i.owner, owner) && (method == null || i.method == method));
-        internal static bool IsInvoking(MonoBehaviour owner, string method) =>
-            invokes.Any(i => ReferenceEquals(i.owner, owner) && (method == null || i.method == method));
         static void RunInvokes()
         {
             foreach (var i in invokes.ToList())
@@ -543,7 +510,6 @@ namespace UnityEngine
     {
         internal MonoBehaviour owner;
         internal IEnumerator root;
-        internal string methodName;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object waiting;
         internal int yieldFrame;
@@ -557,7 +523,6 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
     public sealed partial class WaitForEndOfFrame : YieldInstruction { }
-    public sealed partial class WaitForFixedUpdate : YieldInstruction { }
 
     public abstract partial class CustomYieldInstruction : IEnumerator
     {
@@ -565,13 +530,6 @@ namespace UnityEngine
         public object Current => null;
         public bool MoveNext() => keepWaiting;
         public virtual void Reset() { }
-    }
-    public partial class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        float until = -1;
-        public float waitTime { get; set; }
-        public WaitForSecondsRealtime(float time) { waitTime = time; }
-        public override bool keepWaiting { get { if (until < 0) until = Time.unscaledTime + waitTime; return Time.unscaledTime < until - 1e-5f; } }
     }
     public sealed partial class WaitUntil : CustomYieldInstruction
     {
@@ -590,15 +548,6 @@ namespace UnityEngine
     {
         bool doneFlag;
         public bool isDone { get => doneFlag; internal set { doneFlag = value; if (value) completed?.Invoke(this); } }
-        public float progress => isDone ? 1f : 0f;
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
         public event Action<AsyncOperation> completed;
-    }
-
-    public partial class ResourceRequest : AsyncOperation
-    {
-        internal Object loaded;
-        public Object asset => loaded;
     }
 }

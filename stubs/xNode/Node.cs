@@ -27,8 +27,8 @@ namespace XNode
                 ports = new Dictionary<string, NodePort>();
                 foreach (var f in GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
                 {
-                    if (f.IsDefined(typeof(InputAttribute), true)) ports[f.Name] = new NodePort(f.Name, this, NodePort.IO.Input);
-                    else if (f.IsDefined(typeof(OutputAttribute), true)) ports[f.Name] = new NodePort(f.Name, this, NodePort.IO.Output);
+                    if (f.IsDefined(typeof(InputAttribute), true)) ports[f.Name] = new NodePort(this, NodePort.IO.Input);
+                    else if (f.IsDefined(typeof(OutputAttribute), true)) ports[f.Name] = new NodePort(this, NodePort.IO.Output);
                 }
                 return ports;
             }
@@ -44,8 +44,7 @@ namespace XNode
         public enum IO { Input, Output }
         readonly List<NodePort> connections = new List<NodePort>();
 
-        internal NodePort(string fieldName, Node node, IO direction) { this.fieldName = fieldName; this.node = node; this.direction = direction; }
-        public string fieldName { get; }
+        internal NodePort(Node node, IO direction) { this.node = node; this.direction = direction; }
         public Node node { get; }
         public IO direction { get; }
         public bool IsInput => direction == IO.Input;
