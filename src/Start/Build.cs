@@ -38,12 +38,12 @@ namespace Start
             return go;
         }
 
-        public static void Camera(string name = "Main Camera", string tag = "MainCamera")
+        public static Camera Camera(string name = "Main Camera", string tag = "MainCamera")
         {
             var cam = Root(name);
             cam.tag = tag;
-            cam.AddComponent<Camera>();
             cam.transform.position = new Vector3(0, 0, -10);
+            return cam.AddComponent<Camera>();
         }
 
         public static GameObject EventSystem()

@@ -23,12 +23,10 @@ namespace Start
     {
         static void Game()
         {
-            var camera = Build.Root("Main Camera");
-            camera.tag = "MainCamera";
-            var boardCamera = camera.AddComponent<Camera>();
+            var boardCamera = Build.Camera();
+            var camera = boardCamera.gameObject;
             boardCamera.orthographicSize = 8f;
             boardCamera.cullingMask = ~(1 << LayerMask.NameToLayer("UI"));
-            camera.transform.position = new Vector3(0f, 0f, -10f);
             var cameraSize = camera.AddComponent<CameraSize>();
             cameraSize.cameraCached = cameraSize.cameraBoardMask = boardCamera;
             // The effects camera goes with the board camera; the cheat panel and the tutorials find it by its tag.

@@ -15,9 +15,7 @@ namespace Start
     {
         static void Map()
         {
-            var cameraGo = Build.Root("Main Camera");
-            cameraGo.tag = "MainCamera";
-            cameraGo.AddComponent<Camera>();
+            var cameraGo = Build.Camera().gameObject;
             cameraGo.transform.position = new Vector3(0f, 12f, -12f);
             cameraGo.transform.rotation = Quaternion.Euler(45f, 0f, 0f);
             var limits = cameraGo.AddComponent<CameraLimits>();
