@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.SceneManagement: scenes are built by the host's registered builders;
 // a load runs after the current frame.
-using System;
 using System.Linq;
 
 namespace UnityEngine.SceneManagement

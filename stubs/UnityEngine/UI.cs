@@ -1,7 +1,6 @@
 // Stand-in for Unity's UI (UnityEngine.UI) and its RectTransform: the components keep their state
 // as plain data; Button answers the EventSystem's click; InputField takes typed text.
 using System;
-using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
