@@ -97,7 +97,7 @@ public static partial class FingerGestures
                 if (recognizers[i] == null || !recognizers[i].isActiveAndEnabled) continue;
                 if (gestures[i] == null)
                 {
-                    if ((step * s).magnitude < recognizers[i].MoveTolerance) continue;
+                    if ((step * s).sqrMagnitude < recognizers[i].MoveTolerance * recognizers[i].MoveTolerance) continue;
                     gestures[i] = new DragGesture { Phase = ContinuousGesturePhase.Started };
                     recognizers[i].Pick(gestures[i], from);
                     gestures[i].StartSelection = gestures[i].Selection;

@@ -3,19 +3,17 @@
 // loop). Off-mesh links keep their flag; no path crosses one.
 namespace UnityEngine.AI
 {
-    public enum NavMeshPathStatus { PathComplete, PathPartial, PathInvalid }
+    public enum NavMeshPathStatus { PathComplete, PathInvalid }
 
     public sealed partial class NavMeshPath
     {
         internal Vector3[] points = new Vector3[0];
-        public Vector3[] corners => (Vector3[])points.Clone();
         public NavMeshPathStatus status { get; internal set; } = NavMeshPathStatus.PathInvalid;
     }
 
     public partial struct NavMeshHit
     {
         public Vector3 position { get; set; }
-        public bool hit { get; set; }
     }
 
     public static partial class NavMesh
@@ -24,7 +22,7 @@ namespace UnityEngine.AI
         /// <summary>Every point lies on the mesh, so the nearest mesh point is the point itself.</summary>
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
         {
-            hit = new NavMeshHit { position = sourcePosition, hit = true };
+            hit = new NavMeshHit { position = sourcePosition };
             return true;
         }
     }

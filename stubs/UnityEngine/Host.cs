@@ -123,7 +123,7 @@ namespace UnityEngine
         /// <summary>The object whose collider is under the screen point, through the cameras from the topmost, as Unity finds it for OnMouseDown.</summary>
         static GameObject ColliderAt(Vector2 pos)
         {
-            foreach (var cam in Camera.allCameras.OrderByDescending(c => c.depth))
+            foreach (var cam in Object.FindObjectsOfType<Camera>())
                 if (Physics.Raycast(cam.ScreenPointToRay(pos), out var hit, Mathf.Infinity, cam.cullingMask)) return hit.collider.gameObject;
             return null;
         }
@@ -138,7 +138,7 @@ namespace UnityEngine
             Input.PressKey(KeyCode.Mouse0);
             var pos = ScreenPositionOf(named);
             mouseTarget = ColliderAt(pos);
-            if (mouseTarget != null) mouseTarget.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
+            if (mouseTarget != null) mouseTarget.SendMessage("OnMouseDown", null, SendMessageOptions.DontRequireReceiver);
             var data = new PointerEventData(EventSystem.current)
             {
                 position = pos, pressPosition = pos, eligibleForClick = true,
@@ -156,7 +156,7 @@ namespace UnityEngine
             if (data.pointerPress != null && data.pointerPress == clickHandler && data.eligibleForClick)
                 ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerClickHandler);
             if (data.dragging && data.pointerDrag != null) ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.endDragHandler);
-            if (mouseTarget != null) mouseTarget.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
+            if (mouseTarget != null) mouseTarget.SendMessage("OnMouseUp", null, SendMessageOptions.DontRequireReceiver);
             pointerTarget = mouseTarget = null;
         }
 

@@ -27,8 +27,8 @@ namespace XNode
                 ports = new Dictionary<string, NodePort>();
                 foreach (var f in GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
                 {
-                    if (f.IsDefined(typeof(InputAttribute), true)) ports[f.Name] = new NodePort(f.Name, this, NodePort.IO.Input);
-                    else if (f.IsDefined(typeof(OutputAttribute), true)) ports[f.Name] = new NodePort(f.Name, this, NodePort.IO.Output);
+                    if (f.IsDefined(typeof(InputAttribute), true)) ports[f.Name] = new NodePort(this, NodePort.IO.Input);
+                    else if (f.IsDefined(typeof(OutputAttribute), true)) ports[f.Name] = new NodePort(this, NodePort.IO.Output);
                 }
                 return ports;
             }
@@ -37,13 +37,6 @@ namespace XNode
         public NodePort GetPort(string fieldName) => Ports.TryGetValue(fieldName, out var p) ? p : null;
         public NodePort GetInputPort(string fieldName) { var p = GetPort(fieldName); return p != null && p.IsInput ? p : null; }
         public NodePort GetOutputPort(string fieldName) { var p = GetPort(fieldName); return p != null && p.IsOutput ? p : null; }
-
-        /// <summary>The value an output port hands to the inputs connected to it.</summary>
-        public virtual object GetValue(NodePort port)
-        {
-            Debug.LogWarning("No GetValue(NodePort port) override defined for " + GetType());
-            return null;
-        }
     }
 
     public partial class NodePort
@@ -51,8 +44,7 @@ namespace XNode
         public enum IO { Input, Output }
         readonly List<NodePort> connections = new List<NodePort>();
 
-        internal NodePort(string fieldName, Node node, IO direction) { this.fieldName = fieldName; this.node = node; this.direction = direction; }
-        public string fieldName { get; }
+        internal NodePort(Node node, IO direction) { this.node = node; this.direction = direction; }
         public Node node { get; }
         public IO direction { get; }
         public bool IsInput => direction == IO.Input;
