@@ -129,11 +129,7 @@ namespace Start
             var reshuffle = Panel(ui.transform, "ReshufflePanel", "GAME_RESHUFFLE");
             var tutorials = Build.Child(ui.transform, "Tutorials", false);
             var highlight = Build.Child(tutorials.transform, "TutorialsHighlight");
-            var popups = Build.Child(ui.transform, "Popups");
-            var bg = Build.FullScreen(Build.Child(popups.transform, "PopupBG", false));
-            bg.AddComponent<Image>();
-            Build.Clips(bg, ("PopupBGIn", 0.2f));
-            popups.AddComponent<PopupManager>().bg = bg.AddComponent<PopupBG>();
+            Popups(ui.transform);
 
             var fsmGo = Build.Root("GameFSM");
             var game = fsmGo.AddComponent<GameFSM>();

@@ -67,11 +67,7 @@ namespace Start
             var dialogOptionsUI = Build.Child(ui.transform, "DialogOptionsUI");
             var minigamesUI = Build.Child(ui.transform, "MinigamesUI");
             Story(ui.transform, ids, laura, dialogOptionsUI, minigamesUI);
-            var popups = Build.Child(ui.transform, "Popups");
-            var bg = Build.FullScreen(Build.Child(popups.transform, "PopupBG", false));
-            bg.AddComponent<Image>();
-            Build.Clips(bg, ("PopupBGIn", 0.2f));
-            popups.AddComponent<PopupManager>().bg = bg.AddComponent<PopupBG>();
+            Popups(ui.transform);
 
             var mapGo = Build.Root("MapFSM");
             var map = mapGo.AddComponent<MapFSM>();
