@@ -271,7 +271,6 @@ namespace UnityEngine
 
     public partial struct AnimatorStateInfo
     {
-        internal string stateName; internal float time, clipLength;
         /// <summary>The state's own speed; states play at their normal speed.</summary>
         public float speed => 1f;
     }
@@ -295,7 +294,7 @@ namespace UnityEngine
         public void SetTrigger(string name) { parameters[name] = true; Play(name); }
         public void ResetTrigger(string name) => parameters.Remove(name);
         public void SetBool(string name, bool v) { parameters[name] = v; if (v) Play(name); }
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) => new AnimatorStateInfo { stateName = player.clip?.name, time = player.time, clipLength = player.clip?.length ?? 0 };
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) => new AnimatorStateInfo();
         public bool IsInTransition(int layer) => false;
         readonly Dictionary<int, float> layerWeights = new Dictionary<int, float>();
         /// <summary>Controllers here have the one base layer.</summary>

@@ -15,7 +15,6 @@ namespace UnityEngine
     {
         internal static int BuildingAsset;
         internal static GameObject constructing;
-        internal static bool quitting;
         static readonly List<GameObject> objects = new List<GameObject>();
         static readonly List<Behaviour> behaviours = new List<Behaviour>();
         static readonly List<Behaviour> pendingStart = new List<Behaviour>();
@@ -27,9 +26,8 @@ namespace UnityEngine
         internal static Scene activeScene = new Scene(0, "", -1);
         internal static readonly List<Scene> loadedScenes = new List<Scene>();
         internal static readonly List<(string name, Action build)> sceneBuilders = new List<(string, Action)>();
-        static readonly List<(string name, LoadSceneMode mode, AsyncOperation op)> pendingLoads = new List<(string, LoadSceneMode, AsyncOperation)>();
+        static readonly List<(string name, LoadSceneMode mode)> pendingLoads = new List<(string, LoadSceneMode)>();
         static int nextSceneHandle = 1;
-        internal static event Action OnGUIPhase;
 
         class InvokeEntry { public MonoBehaviour owner; public string method; public float time; public float repeat; }
 
@@ -230,7 +228,6 @@ namespace UnityEngine
             CallAll("LateUpdate");
             GUIPass.Begin();
             CallAll("OnGUI");
-            OnGUIPhase?.Invoke();
             GUIPass.End();
             StepCoroutines(true);
             EndOfFrame();
@@ -244,7 +241,7 @@ namespace UnityEngine
             {
                 var loads = pendingLoads.ToList();
                 pendingLoads.Clear();
-                foreach (var l in loads) LoadSceneNow(l.name, l.mode, l.op);
+                foreach (var l in loads) LoadSceneNow(l.name, l.mode);
             }
         }
 
@@ -260,13 +257,13 @@ namespace UnityEngine
 
         // ---- scenes ----
         internal static int BuildIndexOf(string name) => sceneBuilders.FindIndex(s => s.name == name);
-        internal static void QueueLoad(string name, LoadSceneMode mode, AsyncOperation op)
+        internal static void QueueLoad(string name, LoadSceneMode mode)
         {
             if (BuildIndexOf(name) < 0) throw new ArgumentException($"Scene '{name}' couldn't be loaded because it has not been added to the build settings");
-            pendingLoads.Add((name, mode, op));
+            pendingLoads.Add((name, mode));
         }
 
-        internal static void LoadSceneNow(string name, LoadSceneMode mode, AsyncOperation op)
+        internal static void LoadSceneNow(string name, LoadSceneMode mode)
         {
             int index = BuildIndexOf(name);
             if (mode == LoadSceneMode.Single)
@@ -278,15 +275,12 @@ namespace UnityEngine
             }
             var scene = new Scene(nextSceneHandle++, name, index);
             loadedScenes.Add(scene);
-            var previous = activeScene;
             if (mode == LoadSceneMode.Single || activeScene.handle == 0) activeScene = scene;
             var builderActive = activeScene;
             activeScene = scene;
             sceneBuilders[index].build();
             activeScene = builderActive;
-            if (op != null) op.isDone = true;
             SceneManager.RaiseLoaded(scene, mode);
-            if (activeScene.handle != previous.handle) SceneManager.RaiseActiveChanged(previous, activeScene);
         }
 
         // ---- coroutines ----
@@ -338,7 +332,6 @@ namespace UnityEngine
                 case WaitForSeconds _: return Time.time >= co.resumeAt - 1e-5f;
                 case CustomYieldInstruction c: return !c.keepWaiting;
                 case Coroutine c: return c.done;
-                case AsyncOperation a: return a.isDone;
                 default: return Time.frameCount > co.yieldFrame;
             }
         }
@@ -547,12 +540,5 @@ namespace UnityEngine
         readonly Func<bool> predicate;
         public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
         public override bool keepWaiting => predicate();
-    }
-
-    public partial class AsyncOperation : YieldInstruction
-    {
-        bool doneFlag;
-        public bool isDone { get => doneFlag; internal set { doneFlag = value; if (value) completed?.Invoke(this); } }
-        public event Action<AsyncOperation> completed;
     }
 }

@@ -35,7 +35,7 @@ namespace UnityEngine
         public static void Boot(string firstScene)
         {
             RunInitializers(RuntimeInitializeLoadType.BeforeSceneLoad);
-            Engine.LoadSceneNow(firstScene, LoadSceneMode.Single, null);
+            Engine.LoadSceneNow(firstScene, LoadSceneMode.Single);
             RunInitializers(RuntimeInitializeLoadType.AfterSceneLoad);
         }
 
@@ -68,8 +68,6 @@ namespace UnityEngine
         public static void Quit()
         {
             foreach (var mb in Object.FindObjectsOfType<MonoBehaviour>(true)) Engine.CallMessage(mb, "OnApplicationQuit", null, false);
-            Application.RaiseQuitting();
-            Engine.quitting = true;
             PlayerPrefs.Save();
         }
 

@@ -69,9 +69,7 @@ namespace UnityEngine
         /// <summary>The device's language: the machine's locale (LC_ALL, LC_MESSAGES or LANG, such as es_ES.UTF-8).</summary>
         public static SystemLanguage systemLanguage { get; internal set; } = LocaleLanguage();
         public static int targetFrameRate { get; set; } = 30;
-        public static event Action quitting;
         public static void OpenURL(string url) => Console.Out.WriteLine("[Application] OpenURL " + url);
-        internal static void RaiseQuitting() => quitting?.Invoke();
 
         static SystemLanguage LocaleLanguage()
         {
@@ -250,7 +248,6 @@ namespace UnityEngine
         public static bool GetKey(KeyCode k) => held.Contains(k);
         public static bool GetKeyUp(KeyCode k) => up.Contains(k);
         public static bool GetMouseButtonDown(int b) => GetKeyDown(KeyCode.Mouse0 + b);
-        public static Vector3 mousePosition { get; internal set; }
     }
 
     /// <summary>The on-screen keyboard: it is up while an InputField is being edited.</summary>

@@ -26,16 +26,14 @@ namespace UnityEngine.SceneManagement
     {
         public static event Events.UnityAction<Scene, LoadSceneMode> sceneLoaded;
         public static event Events.UnityAction<Scene> sceneUnloaded;
-        public static event Events.UnityAction<Scene, Scene> activeSceneChanged;
         internal static void RaiseLoaded(Scene s, LoadSceneMode m) => sceneLoaded?.Invoke(s, m);
         internal static void RaiseUnloaded(Scene s) => sceneUnloaded?.Invoke(s);
-        internal static void RaiseActiveChanged(Scene a, Scene b) => activeSceneChanged?.Invoke(a, b);
 
         public static int sceneCount => Engine.loadedScenes.Count;
         public static Scene GetActiveScene() => Engine.activeScene;
         public static Scene GetSceneAt(int i) => Engine.loadedScenes[i];
         public static Scene[] GetAllScenes() => Engine.loadedScenes.ToArray();
         public static void LoadScene(string name) => LoadScene(name, LoadSceneMode.Single);
-        public static void LoadScene(string name, LoadSceneMode mode) => Engine.QueueLoad(name, mode, null);
+        public static void LoadScene(string name, LoadSceneMode mode) => Engine.QueueLoad(name, mode);
     }
 }

@@ -1,8 +1,6 @@
 // Stand-in for Unity's UI (UnityEngine.UI) and its RectTransform: the components keep their state
-// as plain data; Button answers the EventSystem's click; InputField takes typed text.
+// as plain data; InputField takes typed text.
 using System;
-using UnityEngine.Events;
-using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
@@ -55,60 +53,34 @@ namespace UnityEngine.UI
     public partial class Selectable : UIBehaviour
     {
         public bool interactable { get; set; } = true;
-        public bool IsInteractable()
-        {
-            if (!interactable) return false;
-            for (var t = transform; t != null; t = t.parent)
-            {
-                var g = t.GetComponent<CanvasGroup>();
-                if (g != null && g.enabled && !g.interactable) return false;
-                if (g != null && g.ignoreParentGroups) break;
-            }
-            return true;
-        }
     }
 
-    public partial class Button : Selectable, IPointerClickHandler
-    {
-        [Serializable] public class ButtonClickedEvent : UnityEvent { }
-        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
-        public void OnPointerClick(PointerEventData eventData)
-        {
-            if (isActiveAndEnabled && IsInteractable()) onClick.Invoke();
-        }
-    }
+    public partial class Button : Selectable { }
 
     public partial class InputField : Selectable
     {
-        [Serializable] public class OnChangeEvent : UnityEvent<string> { }
-        [Serializable] public class SubmitEvent : UnityEvent<string> { }
         public enum ContentType { Standard, IntegerNumber }
         string value = "";
         public Text textComponent { get; set; }
         public Graphic placeholder { get; set; }
-        public int characterLimit { get; set; }
         public ContentType contentType { get; set; }
         public bool isFocused { get; private set; }
-        public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
-        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
         public string text
         {
             get => value;
             set
             {
                 var v = value ?? "";
-                if (characterLimit > 0 && v.Length > characterLimit) v = v.Substring(0, characterLimit);
                 if (v == this.value) return;
                 this.value = v;
                 if (textComponent != null) textComponent.text = v;
                 if (placeholder != null) placeholder.enabled = v.Length == 0;
-                onValueChanged.Invoke(v);
             }
         }
         public void ActivateInputField() => isFocused = true;
         public void DeactivateInputField() => isFocused = false;
         /// <summary>What a player types: the text is set and editing ends.</summary>
-        internal void Type(string t) { ActivateInputField(); text = t; DeactivateInputField(); onEndEdit.Invoke(value); }
+        internal void Type(string t) { ActivateInputField(); text = t; DeactivateInputField(); }
     }
 
     public abstract partial class LayoutGroup : UIBehaviour
