@@ -1,4 +1,5 @@
 using Pelmelio.Core;
+using Pelmelio.Core.Data;
 using UnityEngine;
 
 /// <summary>Where the Game scene goes when the level is left.</summary>
@@ -6,7 +7,7 @@ public enum GameFSMStateQuitExitType { Map, Retry }
 
 /// <summary>
 /// The Game scene's controller: its state machine and the panels the states show. The level
-/// starts running as the scene starts, and the HUD's goal display follows the level's goal.
+/// starts running as the scene starts, and the HUD's goal display follows each board's goal.
 /// </summary>
 public class GameFSM : SceneSingleton<GameFSM>
 {
@@ -32,11 +33,18 @@ public class GameFSM : SceneSingleton<GameFSM>
     {
         fsm = gameObject.AddComponent<FSM>();
         Match3BoardGameLogic.OnStartGame += HandleOnStartGame;
+        Match3BoardGameLogic.OnStartBoard += HandleOnStartBoard;
     }
 
     void OnDestroy()
     {
         Match3BoardGameLogic.OnStartGame -= HandleOnStartGame;
+        Match3BoardGameLogic.OnStartBoard -= HandleOnStartBoard;
+    }
+
+    private void HandleOnStartBoard(BoardData board)
+    {
+        HandleOnStartGame();
     }
 
     private void HandleOnStartGame()

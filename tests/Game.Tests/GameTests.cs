@@ -218,6 +218,11 @@ namespace Game.Tests
             screen = game.Do("wait 6");
             Assert.Equal(6, GameSession.Board(screen).Length);
             Assert.Equal(15, GameSession.Number(screen, "Moves"));
+            // The HUD shows the second board's goal, and its reds fly to it.
+            Assert.Equal(6, GameSession.Number(screen, "Count"));
+            screen = game.TapIsland(screen, 'R');
+            Assert.Contains("Play_Tile_Destroy_Objective", screen);
+            Assert.InRange(GameSession.Number(screen, "Count"), 1, 4);
             for (int i = 0; i < 15 && GameSession.Board(screen) != null && !screen.Contains("CongratulationPanel"); i++)
             {
                 screen = game.TapIsland(screen, 'R');
@@ -237,6 +242,10 @@ namespace Game.Tests
             screen = game.Do("wait 5;click close;wait 3");
             Assert.Contains("[Analytics] missionCompleted", screen);
             Assert.Contains("scene: Map", screen);
+            // The next level plays with no handler of the finished one left behind.
+            screen = game.TapIsland(game.Do("click close;wait 1;click BtnPlay;wait 1;click ButtonPlay;wait 4"));
+            Assert.Contains("GameUI/Level: Level 2", screen);
+            Assert.DoesNotContain("is inactive", game.Log.ToString());
             Assert.DoesNotContain("Exception", game.Log.ToString());
         }
 

@@ -754,8 +754,8 @@ namespace Pelmelio.Core
             
             CurrentBoardData.InitComponent();
 
-            // This subscription is added each time a board starts, but it is removed only in
-            // OnDestroy.
+            // Subscribed once however many boards start; OnDestroy removes it.
+            DefaultTile.OnTileMovingStopped -= OnTileMovingChanged;
             DefaultTile.OnTileMovingStopped += OnTileMovingChanged;
             if (CurrentLoseCondition != null)
             {
