@@ -146,6 +146,10 @@ namespace Game.Tests
             Assert.Contains("LevelInfoPopup/Title: LEVEL 1", screens[0]);
             Assert.Contains("ObjectiveDestroyerItem/Count: 15", screens[0]);
             Assert.StartsWith("scene: Game", screens[1]);
+            // A level whose goal counts layers of cells shows it without a board in play.
+            var output = Map("wait 1;click close;wait 1;click BtnPlay;wait 1;screen", Data("{\"progression\":{\"NormalProgression\":{\"nextLevel\":9}}}"));
+            Assert.Contains("LevelInfoPopup/Title: LEVEL 9", output);
+            Assert.DoesNotContain("Exception", output);
         }
 
         [Fact]

@@ -87,7 +87,12 @@ namespace Pelmelio.Core.Data.Condition
             {
                 // Fetched only on the first call and hidden at once, so later calls return the
                 // same inactive instance.
-                cachedElement = Singleton<Match3BoardGameLogic>.Instance.CurrentBoardData.Provider.GetBoardPiece<Match3BoardPiece>(boardPieceType);
+                var boardDataProvider = GetComponentInParent<BoardDataProvider>();
+                if (boardDataProvider == null)
+                {
+                    boardDataProvider = Singleton<Match3BoardGameLogic>.Instance.CurrentBoardData.Provider;
+                }
+                cachedElement = boardDataProvider.GetBoardPiece<Match3BoardPiece>(boardPieceType);
                 cachedElement.gameObject.SetActive(false);
             }
             return cachedElement;
