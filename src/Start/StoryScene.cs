@@ -134,8 +134,9 @@ namespace Start
 
         /// <summary>
         /// The Game scene's tutorial pieces: the highlight overlay holding the selector template
-        /// (full-screen, it takes the presses it forwards to its target), the tutorial panel, the camera the arrows are placed by, the ids of the buttons a
-        /// tutorial points at; and, for a level of normal progression that has one, its tutorial.
+        /// (full-screen, it takes the presses it forwards to its target), the tutorial panel, the
+        /// camera the arrows are placed by, the ids of the buttons a tutorial points at; and, for a
+        /// level of normal progression that has one, its tutorial.
         /// </summary>
         static void Tutorial(GameObject camera, GameObject ui, GameObject gameUI, GameObject highlight)
         {

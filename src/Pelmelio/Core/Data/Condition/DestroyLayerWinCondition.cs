@@ -12,7 +12,7 @@ namespace Pelmelio.Core.Data.Condition
 	{
 		public Match3ElementLayer Layer;
 		public int MinLayersToDestroy;
-        [field: HideInInspector]
+        [HideInInspector]
         public int CurrentLayersLeft { get; protected set; }
 
         public override void InitComponent()
