@@ -59,7 +59,7 @@ namespace DG.Tweening
         internal float duration, delay, position, delayLeft;
         internal int loops = 1;
         internal LoopType loopType;
-        internal Ease ease = DOTween.defaultEaseType;
+        internal Ease ease = DOTween.DefaultEaseType;
         internal AnimationCurve easeCurve;
         internal bool playing = true, started, complete, killed, autoKill = true;
         internal Sequence parent;
@@ -174,8 +174,8 @@ namespace DG.Tweening
     {
         internal static readonly List<Tween> active = new List<Tween>();
         static DOTweenComponent component;
-        public static Ease defaultEaseType = Ease.OutQuad;
-        public static bool defaultAutoKill = true;
+        internal const Ease DefaultEaseType = Ease.OutQuad;
+        const bool DefaultAutoKill = true;
         static int tweenersCapacity = 200, sequencesCapacity = 50;
 
         internal static DOTweenComponent Component
@@ -195,7 +195,7 @@ namespace DG.Tweening
         internal static T Add<T>(T t, object target, float duration) where T : Tween
         {
             _ = Component;
-            t.target = target; t.duration = duration; t.autoKill = defaultAutoKill;
+            t.target = target; t.duration = duration; t.autoKill = DefaultAutoKill;
             active.Add(t);
             return t;
         }

@@ -166,8 +166,6 @@ namespace UnityEngine
     {
         public float alpha { get; set; } = 1f;
         public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
-        public bool ignoreParentGroups { get; set; }
     }
 
     public partial class AudioSource : Behaviour
@@ -183,7 +181,6 @@ namespace UnityEngine
     }
 
     // ---- curves ----
-    public enum WrapMode { Loop = 2, Default = 0, ClampForever = 8 }
     [Serializable]
     public partial struct Keyframe
     {
@@ -216,18 +213,12 @@ namespace UnityEngine
     {
         public float time;
         public string functionName;
-        public string stringParameter;
-        public int intParameter;
-        public float floatParameter;
-        public Object objectReferenceParameter;
     }
 
     /// <summary>A clip: a name, a length and events that fire by name after their time.</summary>
     public partial class AnimationClip : Object
     {
         public float length { get; set; }
-        public bool isLooping { get; set; }
-        public WrapMode wrapMode { get; set; }
         public AnimationEvent[] events { get; set; } = new AnimationEvent[0];
         public void AddEvent(AnimationEvent e) => events = events.Append(e).OrderBy(x => x.time).ToArray();
     }
@@ -251,16 +242,11 @@ namespace UnityEngine
             while (playing && clip != null && nextEvent < clip.events.Length && clip.events[nextEvent].time <= time + 1e-5f)
             {
                 var e = clip.events[nextEvent++];
-                object arg = e.objectReferenceParameter != null ? e.objectReferenceParameter : e.stringParameter != null ? e.stringParameter : e.floatParameter != 0 ? (object)e.floatParameter : e.intParameter;
                 foreach (var mb in go.GetComponents<MonoBehaviour>())
-                    Engine.CallMessage(mb, e.functionName, arg, true);
+                    Engine.CallMessage(mb, e.functionName, null, false);
             }
             if (speed < 0 && time <= 0) { time = 0; playing = false; }
-            if (clip != null && speed >= 0 && time >= clip.length)
-            {
-                if (clip.isLooping || clip.wrapMode == WrapMode.Loop) { time -= Math.Max(clip.length, 1e-3f); nextEvent = 0; }
-                else if (clip.wrapMode != WrapMode.ClampForever) playing = false;
-            }
+            if (clip != null && speed >= 0 && time >= clip.length) playing = false;
         }
     }
 
@@ -285,9 +271,8 @@ namespace UnityEngine
         readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
         public float speed { get => player.speed; set => player.speed = value; }
-        public static int StringToHash(string name) => name.GetHashCode();
 
-        AnimationClip Clip(string name) => runtimeAnimatorController?.animationClips.FirstOrDefault(c => c.name == name || Animator.StringToHash(c.name).ToString() == name);
+        AnimationClip Clip(string name) => runtimeAnimatorController?.animationClips.FirstOrDefault(c => c.name == name);
         public void Play(string stateName) => Play(stateName, -1, 0f);
         public void Play(string stateName, int layer, float normalizedTime) { var c = Clip(stateName); if (c != null) player.Play(c, float.IsNegativeInfinity(normalizedTime) ? 0 : normalizedTime); }
         public void CrossFade(string stateName, float t, int layer) => Play(stateName);

@@ -72,7 +72,7 @@ namespace UnityEngine
         }
 
         /// <summary>The active object with that name or path ending; the newest one where several match.</summary>
-        public static GameObject FindActive(string nameOrPath)
+        static GameObject FindActive(string nameOrPath)
         {
             GameObject found = null;
             foreach (var go in Engine.AllObjects())
@@ -84,16 +84,10 @@ namespace UnityEngine
         static string Blocked(GameObject go)
         {
             if (EventSystem.current == null) return "no EventSystem in the scene";
-            for (var t = go.transform; t != null; t = t.parent)
-            {
-                var g = t.GetComponent<CanvasGroup>();
-                if (g != null && g.enabled && !g.blocksRaycasts) return "its CanvasGroup blocks no raycasts";
-                if (g != null && g.ignoreParentGroups) break;
-            }
             return null;
         }
 
-        public static Vector2 ScreenPositionOf(GameObject go)
+        static Vector2 ScreenPositionOf(GameObject go)
         {
             if (go.transform is RectTransform) return go.transform.position;
             var cam = Camera.main;

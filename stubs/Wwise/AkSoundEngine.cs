@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-public enum AKRESULT { AK_NotImplemented = 0, AK_Success = 1, AK_FileNotFound = 66 }
+public enum AKRESULT { AK_Success = 1, AK_FileNotFound = 66 }
 
 public static class AkSoundEngine
 {
