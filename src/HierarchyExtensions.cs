@@ -53,12 +53,18 @@ public static class HierarchyExtensions
     }
 
     /// <summary>
-    /// The box around the object's renderers (with recursive, its descendants' too); an object
-    /// without renderers gives a box of no size at its position.
+    /// The box around the object's renderers (with recursive, its descendants' too); a UI object
+    /// without renderers gives its rect, any other a box of no size at its position.
     /// </summary>
     public static Bounds GetBounds(this GameObject go, bool recursive)
     {
         var renderers = recursive ? go.GetComponentsInChildren<Renderer>() : go.GetComponents<Renderer>();
+        var rect = go.transform as RectTransform;
+        if (renderers.Length == 0 && rect != null)
+        {
+            var size = Vector3.Scale(rect.sizeDelta, rect.lossyScale);
+            return new Bounds(rect.position + new Vector3((0.5f - rect.pivot.x) * size.x, (0.5f - rect.pivot.y) * size.y, 0f), size);
+        }
         if (renderers.Length == 0) return new Bounds(go.transform.position, Vector3.zero);
         var bounds = renderers[0].bounds;
         foreach (var renderer in renderers) bounds.Encapsulate(renderer.bounds);

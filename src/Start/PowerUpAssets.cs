@@ -83,6 +83,10 @@ namespace Start
         public static void PowerUpButton(Transform parent, PowerupType type)
         {
             var go = Build.Button(parent, "Btn" + type);
+            // At the bottom of the screen, on the UI camera's layer, where a tutorial's selector finds it.
+            go.layer = LayerMask.NameToLayer("UI");
+            go.transform.position = new Vector3(Screen.width / 2f, 100f, 0f);
+            ((RectTransform)go.transform).sizeDelta = new Vector2(120f, 120f);
             Build.Child(go.transform, "Icon").AddComponent<Image>();
             Build.Label(go.transform, "Amount", null);
             go.AddComponent<GamePowerupButton>().powerupType = type;

@@ -134,7 +134,7 @@ namespace Start
 
         /// <summary>
         /// The Game scene's tutorial pieces: the highlight overlay holding the selector template
-        /// (full-screen, it takes the presses it forwards to its target), the tutorial panel, the
+        /// (placed over its target, it takes the presses it forwards to it), the tutorial panel, the
         /// camera the arrows are placed by, the ids of the buttons a tutorial points at; and, for a
         /// level of normal progression that has one, its tutorial.
         /// </summary>
@@ -148,7 +148,9 @@ namespace Start
             arrowsCamera.cullingMask = 0;
 
             highlight.AddComponent<Image>();
-            var selector = Build.FullScreen(Build.Child(highlight.transform, "Selector", false));
+            var selector = Build.Child(highlight.transform, "Selector", false);
+            // Its LateUpdate places its rect over the target from the rect's bottom left corner.
+            ((RectTransform)selector.transform).pivot = Vector2.zero;
             selector.AddComponent<Image>();
             selector.AddComponent<DialogManagerSelector>().tutorialArrow = Build.Child(selector.transform, "Arrow");
             Build.Label(selector.transform.Find("Arrow"), "Text", null, "TUTORIAL_ARROW");

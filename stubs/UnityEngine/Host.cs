@@ -95,19 +95,28 @@ namespace UnityEngine
         }
 
         /// <summary>What a press on the object lands on, as the EventSystem's raycast finds it: the topmost active
-        /// full-screen raycast target drawn above it (a Graphic stretched over its parent: the stand-in lays
-        /// nothing out), or else the object.</summary>
+        /// raycast target drawn above it that covers it (a Graphic stretched over its parent, full-screen, or one
+        /// whose rect holds the object's position: the stand-in lays nothing else out), or else the object.</summary>
         static GameObject Covering(GameObject go)
         {
             var hit = go;
             bool above = false;
+            var point = ScreenPositionOf(go);
             foreach (var t in DrawOrder(go.transform.root))
             {
                 if (t == go.transform) above = true;
-                else if (above && t is RectTransform r && r.anchorMin == Vector2.zero && r.anchorMax == Vector2.one && t.GetComponent<UI.Graphic>() is UI.Graphic g
-                    && g.isActiveAndEnabled && g.raycastTarget && Blocked(t.gameObject) == null) hit = t.gameObject;
+                else if (above && t is RectTransform r && (r.anchorMin == Vector2.zero && r.anchorMax == Vector2.one || Holds(r, point))
+                    && t.GetComponent<UI.Graphic>() is UI.Graphic g && g.isActiveAndEnabled && g.raycastTarget && Blocked(t.gameObject) == null) hit = t.gameObject;
             }
             return hit;
+        }
+
+        /// <summary>Whether the rect, placed by its position, pivot and size (none until it is given one), holds the point.</summary>
+        static bool Holds(RectTransform r, Vector2 point)
+        {
+            Vector2 size = Vector3.Scale(r.sizeDelta, r.lossyScale);
+            var min = (Vector2)r.position - new Vector2(r.pivot.x * size.x, r.pivot.y * size.y);
+            return point.x >= min.x && point.y >= min.y && point.x < min.x + size.x && point.y < min.y + size.y;
         }
 
         static IEnumerable<Transform> DrawOrder(Transform t) => new[] { t }.Concat(t.children.SelectMany(DrawOrder));

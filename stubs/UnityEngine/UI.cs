@@ -6,7 +6,8 @@ namespace UnityEngine
 {
     public partial class RectTransform : Transform
     {
-        public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
+        /// <summary>Nothing is laid out: a rect has no size until the game or the start gives it one.</summary>
+        public Vector2 sizeDelta { get; set; }
         public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);

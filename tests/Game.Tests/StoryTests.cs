@@ -132,7 +132,11 @@ namespace Game.Tests
             var screen = game.Do("wait 1;click collect;wait 1;click close;wait 1;click BtnPlay;wait 1;click ButtonPlay;wait 4");
             Assert.Contains("TutorialPanel/Message: Tap the hammer!", screen);
             Assert.Contains("BtnHammer/Amount: 1", screen);
-            screen = game.Do("click BtnHammer;wait 2");
+            // The selector covers the hammer alone: another button takes its own press.
+            screen = game.Do("click BtnPause;wait 1");
+            Assert.Contains("uiButtonClick {button=BtnPause", screen);
+            Assert.Contains("TutorialPanel/Message: Tap the hammer!", screen);
+            screen = game.Do("click close;wait 1;click BtnHammer;wait 2");
             Assert.Contains("TutorialPanel/Message: Now tap the tile to smash it!", screen);
             var board = GameSession.Board(screen);
             screen = game.Do("tap 0 0;wait 1;tap 3 3;wait 5");
