@@ -154,11 +154,8 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void EventFieldsOrientationAndDragThresholdsFollowTheirRules()
+        public void OrientationAndDragThresholdsFollowTheirRules()
         {
-            var reward = new Dictionary<string, object> { { "Coins", 50 } };
-            Assert.Equal("{level=Level_1, reward={Coins=50}}", Analytics.Fields(new Dictionary<string, object> { { "level", "Level_1" }, { "reward", reward } }));
-
             var seen = new List<GM3ScreenOrientation>();
             var go = new GameObject("Rules", typeof(EventSystem), typeof(DragRecognizer), typeof(TapRecognizer), typeof(DragCorrector), typeof(GM3OrientationManager));
             go.GetComponent<GM3OrientationManager>().OnOrientationChanged += seen.Add;

@@ -26,6 +26,18 @@ namespace Game.Tests
         /// <summary>A run on a device whose language is the locale's (such as es_ES.UTF-8).</summary>
         public static string PlayWithLocale(string locale, string commands, string data = null, params string[] options)
         {
+            using var process = Start(locale, data ?? NewDataFolder(), options);
+            var stderr = process.StandardError.ReadToEndAsync();
+            process.StandardInput.Write(commands.Replace(";", "\n") + "\n");
+            process.StandardInput.Close();
+            var output = process.StandardOutput.ReadToEnd();
+            if (!process.WaitForExit(120000)) { process.Kill(); throw new TimeoutException(output); }
+            return output + stderr.Result;
+        }
+
+        /// <summary>The game started on the data folder, with its input, output and errors to be read.</summary>
+        public static Process Start(string locale, string data, params string[] options)
+        {
             var psi = new ProcessStartInfo("dotnet")
             {
                 RedirectStandardInput = true,
@@ -38,15 +50,9 @@ namespace Game.Tests
             psi.ArgumentList.Add("exec");
             psi.ArgumentList.Add(GameDll);
             psi.ArgumentList.Add("--data");
-            psi.ArgumentList.Add(data ?? NewDataFolder());
+            psi.ArgumentList.Add(data);
             foreach (var o in options) psi.ArgumentList.Add(o);
-            using var process = Process.Start(psi);
-            var stderr = process.StandardError.ReadToEndAsync();
-            process.StandardInput.Write(commands.Replace(";", "\n") + "\n");
-            process.StandardInput.Close();
-            var output = process.StandardOutput.ReadToEnd();
-            if (!process.WaitForExit(120000)) { process.Kill(); throw new TimeoutException(output); }
-            return output + stderr.Result;
+            return Process.Start(psi);
         }
 
         /// <summary>The lines that a `screen` command printed last, from "scene:" on.</summary>

@@ -25,17 +25,7 @@ namespace Game.Tests
         {
             Data = GameRun.NewDataFolder();
             if (savegame != null) File.WriteAllText(Path.Combine(Data, "savegame.json"), savegame);
-            var psi = new ProcessStartInfo("dotnet")
-            {
-                RedirectStandardInput = true,
-                RedirectStandardOutput = true,
-                UseShellExecute = false,
-                WorkingDirectory = AppContext.BaseDirectory,
-            };
-            psi.Environment["LC_ALL"] = "en_US.UTF-8";
-            foreach (var a in new[] { "exec", Path.Combine(AppContext.BaseDirectory, "Assembly-CSharp.dll"), "--data", Data, "--scene", scene })
-                psi.ArgumentList.Add(a);
-            process = Process.Start(psi);
+            process = GameRun.Start("en_US.UTF-8", Data, "--scene", scene);
         }
 
         /// <summary>Runs the commands, then a `screen`; returns all they printed.</summary>

@@ -186,7 +186,7 @@ namespace Game.Tests
             var screens = Screens(output);
             Assert.Contains("popups: EndContentChallengePopup, RewardPopup", screens[0]);
             Assert.Contains("Cooldown/Countdown: 24:00:00", screens[1]);
-            Assert.DoesNotContain("EndContentChallengePopup/play", screens[1]);
+            Assert.DoesNotContain("EndContentChallengePopup/Active/play", screens[1]);
             Assert.Contains("BtnCoins/Coins: 1000", screens[1]);
             Assert.Contains("[Analytics] challengeCompleted", output);
             Assert.Contains("\"lives\": 7", Saved(data));

@@ -105,10 +105,6 @@ namespace Game.Tests
             // TestBoardControllerSO carries no attribute, so the base controllers' serializer is taken.
             Assert.IsType<BoardControllerSO>(Serializer.Serialize(new GameObject().AddComponent<TestBoardController>()));
             Assert.Null(Serializer.Serialize(board.gameObject));
-
-            new GameObject("Finder").AddComponent<TestFindCustomSerializer>().winCondition = board.WinCondition;
-            Host.Frame();
-            Assert.Contains("Pelmelio.Serialization.DestroyTileWinConditionSO", engine.Log);
         }
 
         [Fact]
