@@ -13,19 +13,30 @@ namespace Start
 {
     /// <summary>
     /// The developers' board controller, in the Resources folder where a level's controllers are
-    /// looked up by name (DataController.GetController), so a level that holds it loads it back.
+    /// looked up by name (DataController.GetController), so a level that holds it loads it back;
+    /// and the Debug scene's blue tile.
     /// </summary>
     public static partial class Assets
     {
         static void RegisterDebug()
         {
             Host.RegisterResource("Controllers/TestBoardController", () => new GameObject("TestBoardController", typeof(TestBoardController)));
+            // Its view, TestPieceView, logs and tints each hit but never ends a destroy, so no blast
+            // takes its last layer: a blast only hits it.
+            Host.RegisterResource("Debug/TileBlue", () =>
+            {
+                var blue = Element<DefaultTile, TestPieceView>("TileBlue", TileType.NORMAL, TileColorType.Blue);
+                blue.Health = int.MaxValue;
+                blue.GetComponentInChildren<TestPieceView>().HitColor = Color.red;
+                return blue.gameObject;
+            });
         }
     }
 
     /// <summary>
     /// The Debug scene: the Game scene with the debug components a developer adds to a level's scene
-    /// (key Y replays TestIAMovement's move, key N sends testanim's tile to its pivot).
+    /// (key Y replays TestIAMovement's move, key N sends testanim's tile to its pivot), its blue
+    /// tiles TestPieceView's.
     /// </summary>
     public static partial class Scenes
     {
@@ -48,9 +59,8 @@ namespace Start
             var anim = Build.Child(pivot.transform, "Anim").AddComponent<testanim>();
             anim.moveTile = Build.Child(debug.transform, "Tile").AddComponent<DefaultTile>();
             anim.timeTravel = 0.5f;
-            var view = Build.Child(debug.transform, "PieceView");
-            view.AddComponent<SpriteRenderer>();
-            view.AddComponent<TestPieceView>().HitColor = Color.red;
+            var tiles = DataController.GetConfigSet<TileSet>("Tiles").prefabs;
+            tiles[System.Array.FindIndex(tiles, t => t.name == "TileBlue")] = Resources.Load<Transform>("Debug/TileBlue");
             Build.ActivateRoots();
         }
     }

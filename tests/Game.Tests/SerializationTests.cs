@@ -170,6 +170,9 @@ namespace Game.Tests
             Assert.Equal(19, GameSession.Number(screen, "Moves"));
             Assert.Contains("-- Movements left: 19", screen);
             Assert.Contains("Error: moved", screen);
+            // The blue tiles' view is TestPieceView: a blast of them is its hit, which it logs.
+            screen = game.TapIsland(screen, 'B');
+            Assert.Contains("Error: hit ", screen);
 
             for (int n = 0; n < 10 && !screen.Contains("YOU WIN!!!"); n++) screen = game.TapIsland(screen, 'R');
             Assert.Contains("YOU WIN!!!", GameRun.LastScreen(screen));
