@@ -73,33 +73,16 @@ namespace Start
             return set;
         }
 
-        /// <summary>A tile: the tile component, its collider on the BoardTile layer, its movement and its view.</summary>
-        static T Tile<T>(string name) where T : DefaultTile
-        {
-            var go = new GameObject(name);
-            go.layer = LayerMask.NameToLayer("BoardTile");
-            go.AddComponent<BoxCollider>();
-            var tile = go.AddComponent<T>();
-            go.AddComponent<Move>();
-            var view = new GameObject("View");
-            view.transform.SetParent(go.transform, false);
-            view.AddComponent<SpriteRenderer>();
-            view.AddComponent<TC_TileView>();
-            return tile;
-        }
-
         static Transform PlainTile(TileColorType color)
         {
-            var tile = Tile<TC_DefaultTile>("Tile" + color);
-            tile.TileColor = color;
+            var tile = Element<TC_DefaultTile, TC_TileView>("Tile" + color, TileType.NORMAL, color);
             return tile.transform;
         }
 
         /// <summary>The row or column blaster with its two line effects.</summary>
         static Transform LineTile(string name, TileType type)
         {
-            var tile = Tile<TC_DirectionalDestroyTile>(name);
-            tile.TileType = type;
+            var tile = Element<TC_DirectionalDestroyTile, TC_TileView>(name, type);
             tile.RowEffectPrefab = LineEffect("RowEffect", true);
             tile.ColumnEffectPrefab = LineEffect("ColumnEffect", false);
             tile.destroyEffectPrefab = tile.RowEffectPrefab;
@@ -118,8 +101,7 @@ namespace Start
 
         static Transform BombTile()
         {
-            var tile = Tile<TC_BombTile>("TileBomb");
-            tile.TileType = TileType.SPECIAL_BOMB;
+            var tile = Element<TC_BombTile, TC_TileView>("TileBomb", TileType.SPECIAL_BOMB);
             tile.expansiveRadiusArea = 1;
             var effect = new GameObject("BombEffect").AddComponent<TC_BombDestoyEffect>();
             effect.timeToStartDestroyAffectedElements = 0.1f;
