@@ -29,9 +29,9 @@ namespace Start
             foreach (var go in list) go.SetActive(true);
         }
 
-        public static GameObject Child(Transform parent, string name, bool active = true)
+        public static GameObject Child(Transform parent, string name, bool active = true, params System.Type[] components)
         {
-            var go = new GameObject(name);
+            var go = new GameObject(name, components);
             if (parent is RectTransform) go.AddComponent<RectTransform>();
             go.transform.SetParent(parent, false);
             go.SetActive(active);

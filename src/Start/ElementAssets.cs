@@ -36,8 +36,8 @@ namespace Start
             honey.layer = LayerMask.NameToLayer("BoardPiece");
             honey.AddComponent<BoxCollider>();
             honey.AddComponent<TC_HoneyBoardPiece>().boardPieceType = BoardPieceType.HONEY;
-            var honeyView = Child(honey, "View", true, typeof(TC_HoneyBoardPieceView)).GetComponent<TC_HoneyBoardPieceView>();
-            honeyView.honeyLayers = new[] { Child(honeyView.gameObject, "Honey", false, typeof(SpriteRenderer)) };
+            var honeyView = Build.Child(honey.transform, "View", true, typeof(TC_HoneyBoardPieceView)).GetComponent<TC_HoneyBoardPieceView>();
+            honeyView.honeyLayers = new[] { Build.Child(honeyView.transform, "Honey", false, typeof(SpriteRenderer)) };
             honeyView.destroyEffect = new GameObject("HoneyRemoved", typeof(ParticleSystem));
             return new[] { honey.transform };
         }
@@ -52,7 +52,7 @@ namespace Start
             layered.layer = LayerMask.NameToLayer("BoardPiece");
             layered.AddComponent<BoxCollider>();
             layered.AddComponent<LayeredBoardPiece>();
-            Child(layered, "View", true, typeof(SpriteRenderer), typeof(TC_DefaultBoardPieceView));
+            Build.Child(layered.transform, "View", true, typeof(SpriteRenderer), typeof(TC_DefaultBoardPieceView));
             return layered.transform;
         }
 
@@ -115,7 +115,7 @@ namespace Start
             {
                 var go = new GameObject(type.ToString());
                 go.AddComponent<Match3ElementBorder>().Match3BorderType = type;
-                Child(go, "Sprite", true, typeof(SpriteRenderer));
+                Build.Child(go.transform, "Sprite", true, typeof(SpriteRenderer));
                 return go.transform;
             });
         }
@@ -219,14 +219,6 @@ namespace Start
             return tile;
         }
 
-        static GameObject Child(GameObject parent, string name, bool active = true, params System.Type[] components)
-        {
-            var go = new GameObject(name, components);
-            go.transform.SetParent(parent.transform, false);
-            go.SetActive(active);
-            return go;
-        }
-
         static GameObject Sprite(string name) => new GameObject(name, typeof(SpriteRenderer));
 
         static Transform ColorBombTile()
@@ -242,7 +234,7 @@ namespace Start
             var effect = new GameObject(name).AddComponent<T>();
             effect.combineEffect = Sprite("CombineEffect");
             effect.trailEffect = new GameObject("Trail");
-            Child(effect.trailEffect, "TrailRenderer", true, typeof(TrailRenderer));
+            Build.Child(effect.trailEffect.transform, "TrailRenderer", true, typeof(TrailRenderer));
             effect.tileHit = new GameObject("TileHit", typeof(ParticleSystem));
             effect.delayTimeForTrail = 0.3f;
             return effect;
@@ -272,8 +264,8 @@ namespace Start
         {
             var tile = Blocker<TC_LayeredBlockerTile, TC_LayeredBlockerRenderer>("TileLayeredBlocker", TileType.EMPTY, TileColorType.None, 3);
             var view = (TC_LayeredBlockerRenderer)tile.GetComponentInChildren<View>();
-            view.layersPivot = Child(view.gameObject, "Layers").transform;
-            for (int i = 1; i <= 3; i++) Child(view.layersPivot.gameObject, "Layer" + i, true, typeof(SpriteRenderer));
+            view.layersPivot = Build.Child(view.transform, "Layers").transform;
+            for (int i = 1; i <= 3; i++) Build.Child(view.layersPivot, "Layer" + i, true, typeof(SpriteRenderer));
             view.hitParticles = Particles("BlockerHit", 4);
             return tile.transform;
         }
@@ -285,8 +277,8 @@ namespace Start
             // It hands its view over to the plain tile it leaves, so it has none left to fly to the goal.
             tile.flyToObjective = false;
             var view = (TC_NormalTileBlockerRenderer)tile.GetComponentInChildren<View>();
-            view.layers = new[] { Child(view.gameObject, "Layer1", true, typeof(SpriteRenderer)), Child(view.gameObject, "Layer2", true, typeof(SpriteRenderer)) };
-            view.tileRenderer = Child(view.gameObject, "Tile", true, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+            view.layers = new[] { Build.Child(view.transform, "Layer1", true, typeof(SpriteRenderer)), Build.Child(view.transform, "Layer2", true, typeof(SpriteRenderer)) };
+            view.tileRenderer = Build.Child(view.transform, "Tile", true, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
             view.colors = System.Array.ConvertAll(colors, c => new Sprite { name = "blocker_" + c.ToString().ToLowerInvariant() });
             view.hitParticles = Particles("ColorBlockerHit", 3);
             return tile.transform;
@@ -299,17 +291,17 @@ namespace Start
             tile.spawnType = SpecialSpawnType.SPECIAL_BOMB;
             tile.destroyEffectPrefab = new GameObject("BarrelEffect", typeof(TC_SpawnerSpecialTileDestroyElementEffect));
             var view = (TC_SpawnerSpecialTileRenderer)tile.GetComponentInChildren<View>();
-            view.specialImg = Child(view.gameObject, "Special", true, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+            view.specialImg = Build.Child(view.transform, "Special", true, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
             view.specialsByType = new[] { new TC_SpawnerSpecialTileRenderer.MaterialByTileType { tileType = TileType.SPECIAL_BOMB, image = new Sprite { name = "barrel_bomb" } } };
             view.metalVersion = new[] { new Sprite { name = "metal_ring1" }, new Sprite { name = "metal_ring2" } };
             view.destructionEffect = new GameObject("BarrelBroken", typeof(ParticleSystem));
             view.barrels = new SpawnSpecialBarrel[2];
             for (int n = 1; n <= 2; n++)
             {
-                var barrel = Child(view.gameObject, "Barrel" + n, true, typeof(SpawnSpecialBarrel)).GetComponent<SpawnSpecialBarrel>();
+                var barrel = Build.Child(view.transform, "Barrel" + n, true, typeof(SpawnSpecialBarrel)).GetComponent<SpawnSpecialBarrel>();
                 barrel.nLayers = n;
                 barrel.rings = new GameObject[n];
-                for (int i = 0; i < n; i++) barrel.rings[i] = Child(barrel.gameObject, "Ring" + i, true, typeof(SpriteRenderer));
+                for (int i = 0; i < n; i++) barrel.rings[i] = Build.Child(barrel.transform, "Ring" + i, true, typeof(SpriteRenderer));
                 barrel.effectsDestroyBarrel = Particles("RingBroken", n);
                 view.barrels[n - 1] = barrel;
             }
@@ -324,10 +316,10 @@ namespace Start
             effect.affectedRatio = 2;
             tile.destroyEffectPrefab = effect.gameObject;
             var view = (TC_HoneyTileRenderer)tile.GetComponentInChildren<View>();
-            view.layersPivot = Child(view.gameObject, "Layers").transform;
-            Child(view.layersPivot.gameObject, "Pot", true, typeof(SpriteRenderer));
-            Child(view.layersPivot.gameObject, "Covered", true, typeof(SpriteRenderer));
-            view.covers = new[] { Child(view.gameObject, "Cover", true, typeof(SpriteRenderer), typeof(PhysicsComponent)) };
+            view.layersPivot = Build.Child(view.transform, "Layers").transform;
+            Build.Child(view.layersPivot, "Pot", true, typeof(SpriteRenderer));
+            Build.Child(view.layersPivot, "Covered", true, typeof(SpriteRenderer));
+            view.covers = new[] { Build.Child(view.transform, "Cover", true, typeof(SpriteRenderer), typeof(PhysicsComponent)) };
             view.destroyEffect = new GameObject("HoneyBroken", typeof(ParticleSystem));
             return tile.transform;
         }
@@ -357,12 +349,12 @@ namespace Start
             spawn.tileTypeToSpawn = TileType.WINE_BOTTLE;
             var view = (TC_TileWineBoxRenderer)tile.GetComponentInChildren<View>();
             view.rendererAnimator = view.gameObject.AddComponent<Animator>();
-            view.coverClose = Child(view.gameObject, "Cover", true, typeof(SpriteRenderer));
+            view.coverClose = Build.Child(view.transform, "Cover", true, typeof(SpriteRenderer));
             view.bottles = new GameObject[4];
             for (int i = 0; i < 4; i++)
             {
-                view.bottles[i] = Child(view.gameObject, "Bottle" + i, false, typeof(SpriteRenderer));
-                Child(view.bottles[i], "Pivot");
+                view.bottles[i] = Build.Child(view.transform, "Bottle" + i, false, typeof(SpriteRenderer));
+                Build.Child(view.bottles[i].transform, "Pivot");
             }
             view.addBottleParticlesPrefab = new GameObject("BottleAdded", typeof(ParticleSystem));
             view.addBottleAnimationDuration = 0.3f;
@@ -406,9 +398,9 @@ namespace Start
         static Transform ObjectiveDestroyerTile()
         {
             var tile = Element<TC_ObjectiveDestroyerTile, TC_ObjectiveDestroyerRenderer>("TileObjectiveDestroyer", TileType.SPECIAL_AIRPLANE);
-            var pivot = Child(tile.gameObject, "Specials");
-            Child(pivot, "BombTile", false, typeof(SpriteRenderer));
-            Child(pivot, "DirectionalDestroyTile", false, typeof(SpriteRenderer));
+            var pivot = Build.Child(tile.transform, "Specials");
+            Build.Child(pivot.transform, "BombTile", false, typeof(SpriteRenderer));
+            Build.Child(pivot.transform, "DirectionalDestroyTile", false, typeof(SpriteRenderer));
             tile.goSpecialsPivot = pivot.transform;
             tile.destroyEffectPrefab = DestroyerEffect<TC_ObjectiveDestroyerElementEffect>("ObjectiveDestroyerEffect").gameObject;
             return tile.transform;
@@ -418,12 +410,12 @@ namespace Start
         static T DestroyerEffect<T>(string name) where T : TC_ObjectiveDestroyerElementEffect
         {
             var go = new GameObject(name);
-            Child(go, "Bomb", true, typeof(SpriteRenderer));
-            Child(go, "Explosion", true, typeof(ParticleSystem));
+            Build.Child(go.transform, "Bomb", true, typeof(SpriteRenderer));
+            Build.Child(go.transform, "Explosion", true, typeof(ParticleSystem));
             var effect = go.AddComponent<T>();
             effect.flyingEffect = Sprite("FlyingDestroyer");
-            Child(effect.flyingEffect, "BombTile", false, typeof(SpriteRenderer));
-            Child(effect.flyingEffect, "DirectionalDestroyTile", false, typeof(SpriteRenderer));
+            Build.Child(effect.flyingEffect.transform, "BombTile", false, typeof(SpriteRenderer));
+            Build.Child(effect.flyingEffect.transform, "DirectionalDestroyTile", false, typeof(SpriteRenderer));
             effect.hitEffect = new GameObject("DestroyerHit", typeof(ParticleSystem));
             return effect;
         }
