@@ -47,10 +47,10 @@ namespace Start
             return go;
         }
 
-        public static Camera Camera(string name = "Main Camera", string tag = "MainCamera")
+        public static Camera Camera()
         {
-            var cam = Root(name);
-            cam.tag = tag;
+            var cam = Root("Main Camera");
+            cam.tag = "MainCamera";
             cam.transform.position = new Vector3(0, 0, -10);
             return cam.AddComponent<Camera>();
         }
