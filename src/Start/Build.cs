@@ -29,9 +29,9 @@ namespace Start
             foreach (var go in list) go.SetActive(true);
         }
 
-        public static GameObject Child(Transform parent, string name, bool active = true)
+        public static GameObject Child(Transform parent, string name, bool active = true, params System.Type[] components)
         {
-            var go = new GameObject(name);
+            var go = new GameObject(name, components);
             if (parent is RectTransform) go.AddComponent<RectTransform>();
             go.transform.SetParent(parent, false);
             go.SetActive(active);
@@ -47,10 +47,10 @@ namespace Start
             return go;
         }
 
-        public static Camera Camera(string name = "Main Camera", string tag = "MainCamera")
+        public static Camera Camera()
         {
-            var cam = Root(name);
-            cam.tag = tag;
+            var cam = Root("Main Camera");
+            cam.tag = "MainCamera";
             cam.transform.position = new Vector3(0, 0, -10);
             return cam.AddComponent<Camera>();
         }
