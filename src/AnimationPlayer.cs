@@ -121,9 +121,9 @@ public class AnimationPlayer : MonoBehaviour
         // The state info is read only after the crossfade ends, because during it the state can
         // still be the previous one.
         yield return new WaitUntil(() => { return !animator.IsInTransition(layerIdx); });
-        // Length divided by state speed, times loops: a 2 s clip at speed 2 with 3 loops waits 3
-        // s.
-        yield return new WaitForSeconds(_request.clip.length / animator.GetCurrentAnimatorStateInfo(layerIdx).speed * _request.loops);
+        // Length divided by state speed and animator speed, times loops: a 2 s clip at speed 2 with
+        // 3 loops waits 3 s.
+        yield return new WaitForSeconds(_request.clip.length / (animator.GetCurrentAnimatorStateInfo(layerIdx).speed * animator.speed) * _request.loops);
 
         loopPlayback = null;
         CurrentClip = null;
