@@ -24,7 +24,7 @@ public class CleanImage : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDr
 
 	public void OnPointerUp (PointerEventData eventData)
 	{
-		if(currentPointerId.Value == eventData.pointerId && !eventData.dragging)
+		if(currentPointerId == eventData.pointerId && !eventData.dragging)
 		{
 			OnEndDrag(eventData);
 		}
@@ -32,7 +32,7 @@ public class CleanImage : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDr
 
 	public void OnDrag (PointerEventData eventData)
 	{
-		if(currentPointerId.Value == eventData.pointerId)
+		if(currentPointerId == eventData.pointerId)
 		{
 			Vector3 pos = transform.InverseTransformPoint(MapFSM.Instance.uiCamera.ScreenToWorldPoint(eventData.position));
 			RectTransform rt = transform as RectTransform;
@@ -45,7 +45,7 @@ public class CleanImage : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDr
 
 	public void OnEndDrag (PointerEventData eventData)
 	{
-		if(currentPointerId.Value == eventData.pointerId)
+		if(currentPointerId == eventData.pointerId)
 		{
 			currentPointerId = null;
 			onDragEnd.SafeInvoke();
