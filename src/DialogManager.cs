@@ -34,7 +34,11 @@ public class DialogManager : MonoBehaviour {
 
         // The tap-to-continue hint appears only on phrases that cannot be skipped.
         if (!skipButton.gameObject.activeSelf) {
-            this.DoAfterSeconds(tapToContinueDelay, () => { tapToContinue.gameObject.SetActive(true); });
+            this.DoAfterSeconds(tapToContinueDelay, () => {
+                                    if (DoneWriting() && !skipButton.gameObject.activeSelf) {
+                                        tapToContinue.gameObject.SetActive(true);
+                                    }
+                                });
         }
     }
 
@@ -190,7 +194,7 @@ public class DialogManager : MonoBehaviour {
 
     public void SetTutorialPosition(Vector2 pos) {
         balloons[1].balloon.transform.localPosition = new Vector3(pos.x, pos.y,
-                                                                  balloons[1].balloon.transform.position.z);
+                                                                  balloons[1].balloon.transform.localPosition.z);
     }
 
     /// <summary>
