@@ -44,6 +44,9 @@ public class DialogManagerAutoplayer : MonoBehaviour {
     }
 
     private void DialogManagerOnOnPhraseDisplayed() {
+        if (!autoplay) {
+            return;
+        }
         StartCoroutine(NextPhrase());
     }
 
@@ -67,7 +70,10 @@ public class DialogManagerAutoplayer : MonoBehaviour {
     /// skipped.
     /// </summary>
     IEnumerator NextPhrase() {
+        DialogManager manager = dialogManager;
         yield return new WaitForSeconds(waitSeconds);
-        dialogManager.Finish(false);
+        if (manager != null && manager == dialogManager) {
+            manager.Finish(false);
+        }
     }
 }
