@@ -12,6 +12,7 @@ public class FixTheFountainMinigame : MiniGameActivity
 	{
 		SoundManager.Instance.PlaySound(SoundEvents.PIPE_LEAK_START);
 		leaks = new List<GameObject>();
+		fixedLeaks = 0;
 		foreach(Transform leak in leaksParent.transform)
 		{
 			leaks.Add(leak.gameObject);
