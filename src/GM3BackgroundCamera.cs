@@ -57,8 +57,9 @@ public class GM3BackgroundCamera : MonoBehaviour
   {
     ActiveBorders(true);
     copyCamera = true;
-    // Every call schedules another DisableRender, so the camera turns off renderTime seconds after
-    // each activation.
+    // Every call replaces any pending DisableRender, so the camera turns off renderTime seconds
+    // after the latest activation.
+    CancelInvoke("DisableRender");
     Invoke("DisableRender", renderTime);
   }
 
