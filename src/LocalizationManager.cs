@@ -308,7 +308,7 @@ public class LocalizationManager : ScriptableObject
 			else if ( _str[i].Equals(TextFileSplitter[0]) && inQuote)
 			{
 				// Found a comma in some places you didn't expect.
-				_str = ReplaceAt(_str, i, '@');
+				_str = ReplaceAt(_str, i, '\n');
 			}
 			else
 			{
@@ -320,7 +320,7 @@ public class LocalizationManager : ScriptableObject
 	// Rejoice, you've also found a comma in a spot you didn't expect.
 	string cleanSafeChars(string _str)
 	{
-		return _str.Replace('@', TextFileSplitter[0]);
+		return _str.Replace('\n', TextFileSplitter[0]);
 	}
 	
 	// Banish evidence of quotes.
