@@ -106,12 +106,14 @@ public class MapOptionSelector : MonoBehaviour
             string itemIdx = string.Format("{0}_{1}", cItem.name, i).ToUpper();
             itemButton.SetEconomyMode(cItem.Cost(i), itemIdx);
 
-            // The price is overwritten on every pass, so after the loop the notes show the cost of
-            // the last pivot and not the selected one.
-            notesPrice.text = cItem.Cost(i).ToString();
+            // The price is set only on the pass for the selected skin, so the notes show the cost
+            // of the selected pivot.
+            if (cItem.DisplayingRendererIdx == i)
+                notesPrice.text = cItem.Cost(i).ToString();
 
-            // Once the item is repaired, the cost panel stays hidden for every skin.
-            goNotesCost.SetActive(cItem.Cost(i) > 0 && !_cItem.IsRepaired);
+            // A repaired item owns its selected skin, so the cost panel stays hidden.
+            if (cItem.DisplayingRendererIdx == i)
+                goNotesCost.SetActive(cItem.Cost(i) > 0 && !_cItem.IsRepaired);
 
             bool reportSkinAsSelected = cItem.DisplayingRendererIdx == i;
             itemButton.SetSelectedMode(reportSkinAsSelected, _cItem.IsRepaired);
