@@ -74,7 +74,7 @@ public class Match3CoinsSystem : MonoBehaviour {
 		}
 		// Coins count only while the final party is destroying combos; tiles destroyed in normal
 		// play give nothing.
-		if(finalPartyController.DestroyingCombos)
+		if(finalPartyController != null && finalPartyController.DestroyingCombos)
 		{
 			TileType tileType = specialTile.TileType;
 			if(tileType != TileType.NONE)
@@ -152,8 +152,9 @@ public class Match3CoinsSystem : MonoBehaviour {
 		// Example: 3 bombs at the default of 2 coins add 6.
 		foreach (TileType key in triggersCounter.Keys)
 		{
-			// Does not raise OnCoinsUpdated; the display changes on the next update only.
+			// OnCoinsUpdated is raised once, after all counts are added.
 			freeFallCoins += GetTileTypeCoins(key) * triggersCounter[key];
 		}
+		OnCoinsUpdated.SafeInvoke(this);
 	}
 }
