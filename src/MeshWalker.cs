@@ -44,6 +44,11 @@ public class MeshWalker : MonoBehaviour
 		gameObject.layer = LayerMask.NameToLayer("Character");
 	}
 
+	void OnDestroy()
+	{
+		DOTween.Kill(this);
+	}
+
 	public void SetPosition(Transform _pivot)
 	{
 		SetPositionAndRotation(_pivot.position, _pivot.rotation);
@@ -119,6 +124,7 @@ public class MeshWalker : MonoBehaviour
 			OnStopWalking.SafeInvoke();
 
 			StopCoroutine(walkCoroutine);
+			DOTween.Kill(this);
 			var _onComplete = onComplete;
 			onComplete = null;
 			walkCoroutine = null;
@@ -160,6 +166,7 @@ public class MeshWalker : MonoBehaviour
 				var rot = transform.rotation;
 				// Final turn at 200 degrees per second: 90 degrees takes 0.45 s.
 				DOTween.To(() => { return t; }, (float v) => { t = v; }, 1f, Quaternion.Angle(rot, _rotation) / 200f)
+					.SetTarget(this)
 					.OnUpdate(() =>
 					{
 						transform.rotation = Quaternion.Lerp(rot, _rotation, t);
