@@ -88,6 +88,7 @@ public class MiniGamesUI : MonoBehaviour
             // Hide hint if it is being shown
             if (hintVisible)
             {
+                hintVisible = false;
                 minigame.ShowHint(false);
             }
 
