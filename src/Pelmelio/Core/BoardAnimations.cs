@@ -234,21 +234,42 @@ namespace Pelmelio.Core
         {
             this.RaiseOnCombineTilesForComboStarted(this, tiles, dstBoardPiece);
 
+            int pendingCombines = 1;
+
+            Action combineFinished = () =>
+            {
+                pendingCombines--;
+
+                if (pendingCombines != 0)
+                {
+                    return;
+                }
+
+                if (onAnimFinished != null)
+                {
+                    onAnimFinished.Invoke(this, dstBoardPiece, dstBoardPiece, false);
+                }
+
+                RaiseOnCombineTilesForComboFinished(this, tiles, dstBoardPiece);
+            };
+
             foreach (var tile in tiles)
             {
                 // Tiles on pieces that forbid destruction do not move and are marked as not
-                // combining at once. This method raises no finished event and never calls
-                // onAnimFinished.
+                // combining at once. The finished event and onAnimFinished run once every
+                // started tween has completed.
                 if (tile.BoardPiece.AllowTileDestroy)
                 {
                     tile.IsTileCombining = true;
                     tile.MoveEnabled = false;
+                    pendingCombines++;
 
                     // Only the combining flag is reset on completion; MoveEnabled stays false, so
                     // something else must turn it back on.
                     tile.transform.DOLocalMove(dstBoardPiece.LocalPosition, this.combineAnimationDuration).SetEase(this.combineTilesForComboEasetype).OnComplete(() =>
                     {
                         tile.IsTileCombining = false;
+                        combineFinished();
                     });
                 }
                 else
@@ -256,6 +277,8 @@ namespace Pelmelio.Core
                     tile.IsTileCombining = false;
                 }
             }
+
+            combineFinished();
         }
 
         public virtual bool CanCombineTiles(List<DefaultTile> _tileList)
