@@ -38,12 +38,12 @@ namespace Pelmelio.Core.BoardComponent
 
         public virtual void Init (object element = null, bool forceInit = false) 
         {
-            // Runs once, and later calls change nothing unless forceInit is true. The element must
-            // be a Match3BoardElement, because its view is read right after the cast.
+            // Runs once, and later calls change nothing unless forceInit is true. The view is read
+            // only when the element is a Match3BoardElement; otherwise it is left null.
             if (!initialized || forceInit)
             {
                 owner = element;
-                ownerView = (element as Match3BoardElement).view;
+                ownerView = (element as Match3BoardElement)?.view;
                 IsActive = true;
                 initialized = true;
             }
