@@ -19,6 +19,7 @@ namespace Pelmelio.Core.BoardComponent
 		private Dictionary<DefaultTile, int> batches;
 		private int lastBatch = 1;
 		protected bool IsCheckingMovement;
+		private Match3BoardPiece nextBoardPiece;
 
 		#region Init
 
@@ -179,7 +180,6 @@ namespace Pelmelio.Core.BoardComponent
 			{
 				MoveVel = maxVel;
 			}
-			MoveVel = 6;
 
 			transform.Translate(MoveDir * MoveVel * Time.deltaTime);
 
@@ -206,8 +206,9 @@ namespace Pelmelio.Core.BoardComponent
 		/// </summary>
 		protected IEnumerator ChangeBoardPiece()
 		{
+			Match3BoardPiece destPiece = nextBoardPiece;
 			yield return new WaitForSeconds(0.05f);
-			tile.BoardPiece.MoveTileTo(tile.BoardPiece);
+			tile.BoardPiece.MoveTileTo(destPiece);
 			MoveDir = (tile.BoardPiece.LocalPosition - tile.LocalPosition).normalized;
 		}
 
@@ -324,6 +325,7 @@ namespace Pelmelio.Core.BoardComponent
 		public override void MoveTile(Match3BoardPiece destPiece, bool isFallMovement, bool isSideMovement, bool isDiagonalMovement = false)
 		{
 			// DECIDE THE NEXT PIECE SHOULD BE THIS
+			nextBoardPiece = destPiece;
 			StartCoroutine(ChangeBoardPiece());
 			MoveDir = (destPiece.LocalPosition - tile.LocalPosition).normalized;
 
@@ -373,7 +375,7 @@ namespace Pelmelio.Core.BoardComponent
 					// Comprueba si la que está debajo se esta moviendo
 					bool move3 = tile.BoardPiece != null && tile.BoardPiece.Bottom != null && 
 						!tile.BoardPiece.Bottom.IsLocked && tile.BoardPiece.Bottom.Tile != null && 
-						(tile.BoardPiece.Bottom.Tile.IsMoving || tile.BoardPiece.Tile.movement.IsFalling);
+						(tile.BoardPiece.Bottom.Tile.IsMoving || (tile.BoardPiece.Bottom.Tile.movement != null && tile.BoardPiece.Bottom.Tile.movement.IsFalling));
 
 					// Comprueba si encima hay una tile
 					bool move4 = tile.BoardPiece.Top != null && tile.BoardPiece.Top.Tile != null && tile.BoardPiece.Top.Tile.MoveEnabled;
@@ -410,7 +412,7 @@ namespace Pelmelio.Core.BoardComponent
 					bool move2 = AnyTileCanFallInPosition(targetPiece.BoardPosition);
 					bool move3 = tile.BoardPiece != null && tile.BoardPiece.Bottom != null &&
 							!tile.BoardPiece.Bottom.IsLocked && tile.BoardPiece.Bottom.Tile != null &&
-							(tile.BoardPiece.Bottom.Tile.IsMoving || tile.BoardPiece.Tile.movement.IsFalling);
+							(tile.BoardPiece.Bottom.Tile.IsMoving || (tile.BoardPiece.Bottom.Tile.movement != null && tile.BoardPiece.Bottom.Tile.movement.IsFalling));
 
 					bool move4 = tile.BoardPiece.Top != null && tile.BoardPiece.Top.Tile != null && tile.BoardPiece.Top.Tile.MoveEnabled;
 					bool move5 = (tile.BoardPiece.BoardPosition.col > 0 && tile.BoardPiece.Left == null)
@@ -542,9 +544,9 @@ namespace Pelmelio.Core.BoardComponent
 				yield break;
 			isRunningBounceEffect = true;
 
-			if (tile.view != null) {
+			if (tile.view == null) {
 				isRunningBounceEffect = false;
-				yield return null;
+				yield break;
 			}
 
 			if (tile.view != null) {
