@@ -39,14 +39,16 @@ namespace Pelmelio.Core.BoardComponent
 		public override void Hit(object sourceDestroy, bool useEffect, Action<BoardElementComponent> endCallback)
 		{
 			base.Hit(sourceDestroy, useEffect, endCallback);
-			// This tint is not reversed here, so later hits keep the hit colour.
-			viewRenderer.DOColor(HitColor, 0.2f).SetEase(Ease.InBounce);
+			// The tint returns to the starting colour once it completes.
+			viewRenderer.DOKill();
+			viewRenderer.DOColor(HitColor, 0.2f).SetEase(Ease.InBounce).OnComplete(() => viewRenderer.DOColor(initialColor, 0.2f));
 			UpdateHealthText();
 		}
 
 		public override void DestroyView(object sourceDestroy, bool useEffect, Action<BoardElementComponent> endCallback)
 		{
 			base.DestroyView(sourceDestroy, useEffect, endCallback);
+			viewRenderer.DOKill();
 			viewRenderer.DOColor(DestroyedColor, 0.2f).SetEase(Ease.InBounce);
 			UpdateHealthText();
 			// Completion is signalled right away, without waiting for the 0.2 s tint to finish.
