@@ -840,7 +840,7 @@ namespace Pelmelio.Core.BoardComponent
 
             isRunningBounceEffect = true;
 
-            if (tile.view != null)
+            if (tile.view == null)
             {
                 isRunningBounceEffect = false;
                 yield return null;
