@@ -41,7 +41,7 @@ namespace Pelmelio.Core.BoardElement
 		public override bool IsMatchWith (DefaultTile otherTile)
 		{
 			// The second clause lets two input-moved tiles match regardless of colour or state.
-			return (otherTile != null && otherTile.TileType != DefaultTile.TILE_TYPE.NONE && otherTile.CanBeMatched && this.CanBeMatched && TileColor == otherTile.TileColor) || (movedByInput && otherTile.movedByInput);
+			return (otherTile != null && otherTile.TileType != DefaultTile.TILE_TYPE.NONE && otherTile.CanBeMatched && this.CanBeMatched && TileColor == otherTile.TileColor) || (movedByInput && otherTile != null && otherTile.movedByInput);
 		}
 
 		public override void RaiseEventTileTap ()
