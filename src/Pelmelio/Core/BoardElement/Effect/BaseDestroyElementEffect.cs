@@ -63,6 +63,7 @@ namespace Pelmelio.Core.BoardElement.Effect
             // destroyed, so tiles stay retained and locked for the whole animation.
             isRunning = false;
             this.allElementsDestroyed = true;
+            this.destroyEffectAfterAffectedElementsFinished = this.destroyDuration == 0;
             this.ReleaseAffectedElements();
             this.UnlockAffectedElements();
             this.ClearAffectedElements();
@@ -93,6 +94,11 @@ namespace Pelmelio.Core.BoardElement.Effect
             this.RetainAffectedElements();
             this.LockAffectedElements();
             this.SortAffectedElements();
+
+            if (this.NeigbourElements != null)
+            {
+                this.NeigbourElements.Clear();
+            }
 
             if (this.expansiveRatio > 0)
             {
