@@ -22,6 +22,17 @@ namespace Pelmelio.Core.BoardElement.Effect
         private int FirstRowElementsCount => rowElements.Count > 0 ? rowElements[0].Count : 0;
         private int FirstColumnElementsCount => columnElements.Count > 0 ? columnElements[0].Count : 0;
 
+        private static int MaxLevelCount(List<List<Match3BoardElement>> levels)
+        {
+            int max = 0;
+            foreach (var level in levels)
+            {
+                max = Mathf.Max(max, level.Count);
+            }
+
+            return max;
+        }
+
         public override void Init(List<DefaultTile> tileList)
         {
             base.Init(tileList);
@@ -223,8 +234,8 @@ namespace Pelmelio.Core.BoardElement.Effect
         }
 
         /// <summary>
-        /// row[0] gives the line's row or column, so this needs every level to be non-empty. A
-        /// level with no pieces throws here.
+        /// row[0] gives the line's row or column. A level with no pieces is kept as it is,
+        /// unsorted.
         /// </summary>
         protected override void SortAffectedElements()
         {
@@ -236,14 +247,20 @@ namespace Pelmelio.Core.BoardElement.Effect
                 for (int level = 0; level < rowElements.Count; level++)
                 {
                     var row = rowElements[level];
-                    SortRow(out row, row[0].BoardPosition.row);
+                    if (row.Count > 0)
+                    {
+                        SortRow(out row, row[0].BoardPosition.row);
+                    }
                     tableSortedRow.Add(row);
                 }
 
                 for (int level = 0; level < columnElements.Count; level++)
                 {
                     var col = columnElements[level];
-                    SortColumn(out col, col[0].BoardPosition.col);
+                    if (col.Count > 0)
+                    {
+                        SortColumn(out col, col[0].BoardPosition.col);
+                    }
                     tableSortedCol.Add(col);
                 }
             }
@@ -269,8 +286,8 @@ namespace Pelmelio.Core.BoardElement.Effect
         protected override System.Collections.IEnumerator DestroyAffectedElementsDelayed()
         {
             int levels = Mathf.Max(rowElements.Count, columnElements.Count);
-            int rowElementsCount = FirstRowElementsCount;
-            int colElementsCount = FirstColumnElementsCount;
+            int rowElementsCount = MaxLevelCount(rowElements);
+            int colElementsCount = MaxLevelCount(columnElements);
             for (int i = 0; i < Mathf.Max(rowElementsCount, colElementsCount); i += 2)
             {
                 for (int step = 0; step < levels; step++)
