@@ -125,8 +125,7 @@ namespace Pelmelio.Core.BoardElement.Effect
         }
 
         /// <summary>
-        /// Rows are sorted through a double loop that repeats each level once per offset, so every
-        /// level is sorted 2*affected+1 times.
+        /// Each level is sorted once, from the row or column of its own offset.
         /// </summary>
         protected override void SortAffectedElements()
         {
@@ -143,17 +142,14 @@ namespace Pelmelio.Core.BoardElement.Effect
                 {
                     for (int i = -affected; i <= affected; i++)
                     {
-                        for (int level = 0; level < elements.Count; level++)
+                        int rowForRight = positionCoord.row + i;
+                        List<Match3BoardElement> row = elements[i + affected];
+
+                        if (row.Count > 0)
                         {
-                            int rowForRight = positionCoord.row + i;
-                            List<Match3BoardElement> row = elements[level];
+                            SortRow(out row, rowForRight);
 
-                            if (row.Count > 0)
-                            {
-                                SortRow(out row, rowForRight);
-
-                                tableSorted.Add(row);
-                            }
+                            tableSorted.Add(row);
                         }
                     }
                 }
@@ -165,7 +161,7 @@ namespace Pelmelio.Core.BoardElement.Effect
 
                         if (col.Count > 0)
                         {
-                            SortColumn(out col, BoardElement.BoardPosition.col);
+                            SortColumn(out col, positionCoord.col + i - affected);
 
                             tableSorted.Add(col);
                         }
@@ -191,10 +187,14 @@ namespace Pelmelio.Core.BoardElement.Effect
             destroying = true;
 
             var levels = elements.Count;
-            int elementsCount = elements[0].Count;
+            int elementsCount = 0;
+            foreach (var level in elements)
+            {
+                elementsCount = Mathf.Max(elementsCount, level.Count);
+            }
 
             // Two cells per level are cleared per pass, taken from the centre outward in the
-            // sorted order, and the first level's length sets the number of passes.
+            // sorted order, and the longest level's length sets the number of passes.
             for (int i = 0; i < elementsCount; i += 2)
             {
                 for (int step = 0; step < levels; step++)
