@@ -103,11 +103,15 @@ namespace Pelmelio.Core.BoardElement.Effect
         }
 
         /// <summary>
-        /// Needs effectCandidate to be set and its list to be non-empty. A null prefab entry yields
-        /// no effect.
+        /// Yields no effect when effectCandidate is not set; otherwise its list must be non-empty.
+        /// A null prefab entry yields no effect.
         /// </summary>
         protected virtual AbstractDestroyElementEffect GetEffectForCombo()
         {
+            if (effectCandidate == null)
+            {
+                return null;
+            }
             int candidate = Random.Range(0, effectCandidate.effectsRandomToSpawn.Count);
             AbstractDestroyElementEffect boardEffect = null;
             if (effectCandidate.effectsRandomToSpawn[candidate] != null)
