@@ -114,8 +114,8 @@ namespace Pelmelio.Core.BoardElement
 			set => health = value;
 		}
 		/// <summary>
-		/// Setting IsDestroying also sets activeForMatch to the opposite value. A lock that is
-		/// still held can therefore be overridden when EndHit sets IsDestroying to false.
+		/// Setting IsDestroying also sets activeForMatch to the opposite value. EndHit keeps
+		/// matching disabled after setting IsDestroying to false while a lock is still held.
 		/// </summary>
 		public bool IsDestroying
 		{
@@ -384,8 +384,8 @@ namespace Pelmelio.Core.BoardElement
 			RaiseOnStartElementDestroy();
 
 			// The stored callback replaces any earlier one instead of being added to it.
-			// EndDestroy then calls onFinishDestroy twice, once directly and once through this
-			// stored callback.
+			// EndDestroy calls onFinishDestroy once, through this stored callback, and skips
+			// the direct call when both are the same.
 			LinkElementDestroyedCallbacks(onFinishDestroy);
 
 			if (destroyEffectPrefab != null && useEffect)
@@ -459,7 +459,7 @@ namespace Pelmelio.Core.BoardElement
 
 			Release();
 
-			if (onFinishDestroy != null)
+			if (onFinishDestroy != null && onFinishDestroy != OnElementDestroyedCallback)
 				onFinishDestroy();
 			if (OnElementDestroyedCallback != null)
 				OnElementDestroyedCallback();
@@ -474,6 +474,8 @@ namespace Pelmelio.Core.BoardElement
 		protected virtual void EndHit(Action onFinishHit = null)
 		{
 			IsDestroying = false;
+			if (IsLocked)
+				activeForMatch = false;
 			sourceDestroy = null;
 			Release();
 
