@@ -886,7 +886,7 @@ namespace Pelmelio.Core.BoardElement
 		
 		public string GetFormattedName(int row, int col)
 		{
-			return string.Format("[{0},{1}] {2}", row, col, gameObject.name);
+			return string.Format("[{0},{1}] {2}", row, col, UnformattedName);
 		}
 
 		public virtual bool AllowSpawnTile()
