@@ -60,8 +60,8 @@ namespace Pelmelio.Core.Controller
         /// <returns></returns>
         protected IEnumerator TravelToPoint(List<ShuffleInfo> shuffles, Transform dstPosition)
         {
-            // The counter is decremented by callbacks but never awaited, so the coroutine returns
-            // after launching the tweens rather than when they finish.
+            // The counter is decremented by callbacks and awaited, so the coroutine returns
+            // when the tweens finish.
             int counter = shuffles.Count; // remainingMoves
 
             if(counter <= 0)
@@ -85,6 +85,8 @@ namespace Pelmelio.Core.Controller
 
                 yield return null;
             }
+
+            yield return new WaitUntil(() => counter <= 0);
         }
 
         /// <summary>
@@ -120,6 +122,8 @@ namespace Pelmelio.Core.Controller
 
                 yield return null;
             }
+
+            yield return new WaitUntil(() => remainingMoves <= 0);
         }
 
         private void Travel(Transform element, Vector3 dstPosition, System.Action onFinished = null)
