@@ -98,6 +98,7 @@ namespace Pelmelio.Core.Controller
             }
 
             StopAllCoroutines();
+            destroyingCombos = false;
             ClearAll();
 
             if (null != OnFinalPartySkipped)
@@ -128,7 +129,10 @@ namespace Pelmelio.Core.Controller
 
             yield return new WaitForSeconds(delayToStart);
 
-            yield return StartCoroutine(DestroyRemainingCombos(timeBetweenTilesDestruction));
+            if (destroyRemainingCombosBefore)
+            {
+                yield return StartCoroutine(DestroyRemainingCombos(timeBetweenTilesDestruction));
+            }
             yield return StartCoroutine(SpawnCombosPerMove());
             // Each traveller decrements currentSpawners when it lands, so this waits until every
             // launched traveller has reached its tile.
@@ -370,10 +374,14 @@ namespace Pelmelio.Core.Controller
         }
 
         /// <summary>
-        /// Throws if availableCombos is empty or null, for example after ClearAll.
+        /// Returns TileType.Count if availableCombos is empty or null, for example after ClearAll.
         /// </summary>
         protected TileType GetRandomComboTile()
         {            
+            if (availableCombos == null || availableCombos.Count == 0)
+            {
+                return TileType.Count;
+            }
             return availableCombos[UnityEngine.Random.Range(0, (availableCombos.Count))].TileType;
         }
         
@@ -435,6 +443,13 @@ namespace Pelmelio.Core.Controller
             currentSpawners = 0;
             if (travellers != null)
             {
+                foreach (var pendingTraveller in travellers)
+                {
+                    if (pendingTraveller != null)
+                    {
+                        pendingTraveller.OnBoardpieceReached -= AttachToBoardNewComboTile;
+                    }
+                }
                 travellers.Clear();
             }
         }
