@@ -51,7 +51,7 @@ namespace Pelmelio.Core.Controller
         {
             Match3BoardElement.OnEndElementDestroy += Match3BoardElement_OnEndElementDestroy;
         }
-        protected void UnlinkEvents()
+        public void UnlinkEvents()
         {
             Match3BoardElement.OnEndElementDestroy -= Match3BoardElement_OnEndElementDestroy;
         }
@@ -106,6 +106,7 @@ namespace Pelmelio.Core.Controller
                 Debug.LogError("[TileSpawnConfiguration] ERROR cachedTile NULL");
             }
 
+            UnlinkEvents();
             LinkEvents();
         }
 
@@ -217,6 +218,10 @@ namespace Pelmelio.Core.Controller
 
             TileSpawnerBehaviour.OnTryingSpawnTile -= TileSpawnerBehaviour_OnTryingSpawnTile;
             DefaultTile.OnAnyTileAttachedToBoard -= DefaultTile_OnAnyTileAttachedToBoard;
+            foreach (TileSpawnConfiguration configuration in spawnConfiguration)
+            {
+                configuration.UnlinkEvents();
+            }
 
             base.Clean();
         }
