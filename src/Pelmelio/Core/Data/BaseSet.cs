@@ -108,6 +108,9 @@ namespace Pelmelio.Core.Data {
 
 			for (int i = 0; i < prefabs.Length; i++)
 			{
+				if (prefabs[i] == null)
+					continue;
+
 				T elem = prefabs[i].GetComponent<T>();
 				if (elem  == null)
 					continue;
@@ -126,7 +129,8 @@ namespace Pelmelio.Core.Data {
 			List<string> res = new List<string>();
 
 			for (int i = 0; i < prefabs.Length; i++)
-				res.Add(prefabs[i].gameObject.name);
+				if (prefabs[i] != null)
+					res.Add(prefabs[i].gameObject.name);
 
 			return res;
 		}
@@ -192,8 +196,9 @@ namespace Pelmelio.Core.Data {
 			{
 				// Check with the attached script name
 
-				idToSearch = (gameObject.GetComponent<MonoBehaviour>()).GetType ().Name;
-				t = prefabs.FirstOrDefault(x => x != null && (x.GetComponent<MonoBehaviour>()).GetType ().Name == idToSearch);
+				MonoBehaviour script = gameObject.GetComponent<MonoBehaviour>();
+				idToSearch = script != null ? script.GetType ().Name : null;
+				t = idToSearch == null ? null : prefabs.FirstOrDefault(x => x != null && x.GetComponent<MonoBehaviour>() != null && (x.GetComponent<MonoBehaviour>()).GetType ().Name == idToSearch);
 
 				if (t != null)
 				{
