@@ -399,9 +399,10 @@ namespace Pelmelio.Core.Data {
 		public virtual T GetRandomTilePrefabWithNonZeroProbability<T> (List<TileColorType> excluyentColors = null) where T : DefaultTile {
 			int index = UnityEngine.Random.Range (0, tilesAvailablesWithNonProbabilityZero.Count);
 			DefaultTile tile = (DefaultTile) (tilesAvailablesWithNonProbabilityZero [index].tile as T);
-			// Draws again while the colour is excluded; with two or more entries and every colour
-			// excluded, this recursion never ends.
-			if (excluyentColors != null && excluyentColors.Contains (tile.TileColor) && tilesAvailablesWithNonProbabilityZero.Count >= 2) {
+			// Draws again while the colour is excluded, as long as some entry has a colour that is
+			// not excluded.
+			if (excluyentColors != null && excluyentColors.Contains (tile.TileColor) && tilesAvailablesWithNonProbabilityZero.Count >= 2
+				&& tilesAvailablesWithNonProbabilityZero.Exists (e => !excluyentColors.Contains (e.tile.TileColor))) {
 				return GetRandomTilePrefabWithNonZeroProbability<T> (excluyentColors);
 			}
 			// typeID is written onto the shared prefab, not onto an instance.
