@@ -58,10 +58,11 @@ namespace Pelmelio.Core.Data.Condition
 			}
 			else
 			{
+				conditions.RemoveAll(c => c == this);
 				foreach (AbstractWinCondition cond in conditions)
 				{
-					// A serialized list may still hold this instance, so it is skipped to keep
-					// InitComponent from calling itself without end.
+					// A serialized list may still hold this instance, so it is removed and skipped to
+					// keep the group from calling itself without end.
 					if (cond == this)
 						continue;
 
@@ -235,7 +236,8 @@ namespace Pelmelio.Core.Data.Condition
 
 		public override Match3BoardElement GetConditionTile()
 		{
-			return GetConditionTiles()[UnityEngine.Random.Range(0, GetConditionTiles().Count)];
+			List<Match3BoardElement> tiles = GetConditionTiles();
+			return tiles.Count > 0 ? tiles[UnityEngine.Random.Range(0, tiles.Count)] : null;
 		}
 
 		public override List<TileColorType> GetWinConditionColors()
