@@ -110,6 +110,7 @@ namespace Pelmelio.Core.Data.Condition
                 this.MinTiles = destroyTileWinCondition.MinTiles;
                 this.TileColor = destroyTileWinCondition.TileColor;
                 this.TileType = destroyTileWinCondition.TileType;
+                this.TileGroup = destroyTileWinCondition.TileGroup;
             }
         }
         public override Match3BoardElement GetRandomElementTarget()
