@@ -191,9 +191,12 @@ namespace Pelmelio.Core.Data.Condition
         
         protected DefaultTile GetRandomTileBelow(Match3BoardPiece piece)
         {
-            // The int Range excludes NumRows. When the piece is on the last row the range is empty
-            // and Unity returns the lower bound, which is one row past the board, so the indexer
-            // gets an out-of-range row.
+            // The int Range excludes NumRows. When the piece is on the last row there is no row
+            // below it, so no tile is returned.
+            if (piece.BoardCoord.row + 1 >= Singleton<Match3BoardGameLogic>.Instance.CurrentBoardData.NumRows)
+            {
+                return null;
+            }
             int rowRandom = UnityEngine.Random.Range(piece.BoardCoord.row + 1, Singleton<Match3BoardGameLogic>.Instance.CurrentBoardData.NumRows);
             return Singleton<Match3BoardGameLogic>.Instance.CurrentBoardData[rowRandom, piece.BoardCoord.col].Tile;
         }
