@@ -79,14 +79,20 @@ namespace Pelmelio.Core.Data.Condition
         public override void InitWith(AbstractWinCondition other)
         {
             base.InitWith(other);
-            // This copies only from DestroyBoardPieceLayerWinCondition, so a
-            // HitBoardPieceWinCondition source brings over base state only.
+            // This copies from DestroyBoardPieceLayerWinCondition or HitBoardPieceWinCondition sources.
             if (other != null && other is DestroyBoardPieceLayerWinCondition)
             {
                 DestroyBoardPieceLayerWinCondition destroyBoardPiece = (DestroyBoardPieceLayerWinCondition)other;
                 this.boardPieceType = destroyBoardPiece.boardPieceType;
                 this.CurrentBoardPieceLayersLeft = destroyBoardPiece.CurrentBoardPieceLayersLeft;
                 this.MinBoardPieceLayerToDestroy = destroyBoardPiece.MinBoardPieceLayerToDestroy;
+            }
+            else if (other != null && other is HitBoardPieceWinCondition)
+            {
+                HitBoardPieceWinCondition hitBoardPiece = (HitBoardPieceWinCondition)other;
+                this.boardPieceType = hitBoardPiece.boardPieceType;
+                this.CurrentBoardPieceLayersLeft = hitBoardPiece.CurrentBoardPieceLayersLeft;
+                this.MinBoardPieceLayerToDestroy = hitBoardPiece.MinBoardPieceLayerToDestroy;
             }
         }
         public override Match3BoardElement GetRandomElementTarget()
