@@ -49,13 +49,12 @@ namespace Pelmelio.Core.Data
             else
             {
                 // The fallback compares the class name of the first MonoBehaviour on each side. It
-                // returns that type name rather than a prefab name, so callers get a different
-                // kind of id from this branch.
+                // returns the matched prefab's name, the same kind of id as the first pass.
                 idToSearch = gameObject.GetComponent<MonoBehaviour>().GetType().Name;
                 prefab = this.prefabs.FirstOrDefault(t => t.GetComponent<MonoBehaviour>().GetType().Name == idToSearch);
                 if (prefab != null)
                 {
-                    resultId = idToSearch;
+                    resultId = prefab.gameObject.name;
                 }
             }
             
