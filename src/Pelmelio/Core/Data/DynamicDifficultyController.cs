@@ -257,10 +257,10 @@ namespace Pelmelio.Core.Data {
 					// Picks a random available colour that is not yet in the set and adds it,
 					// until two colours are needed.
 					var exclude = differentRelevantTileColors;
-					var indexsRange = Enumerable.Range(0, nColors - 1).Where(i => !exclude.Contains(provider.GetAvailableColors()[i]));
+					var indexsRange = Enumerable.Range(0, nColors).Where(i => !exclude.Contains(provider.GetAvailableColors()[i])).ToList();
 
 					System.Random random = new System.Random();
-					int randomIndex = random.Next(0, nColors - 1 - exclude.Count);
+					int randomIndex = random.Next(0, indexsRange.Count);
 					differentRelevantTileColors.Add(provider.GetAvailableColors()[indexsRange.ElementAt(randomIndex)]);
 				}
 
