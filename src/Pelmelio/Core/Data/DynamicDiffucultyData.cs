@@ -2,8 +2,8 @@
  * Asset holding dynamic difficulty settings: an enable flag, default values, per-level ranges and
  * a list of excluded levels. GetConfig initialises lazily and then returns the first range that
  * contains the level. Initialisation runs once per loaded instance, because initialized is not
- * serialized. It replaces both lists with a single default range covering levels from 0 up and an
- * empty blacklist.
+ * serialized. When no ranges are configured it supplies a single default range covering levels from
+ * 0 up, and an empty blacklist when none is set.
  */
 using System;
 using System.Collections.Generic;
@@ -61,10 +61,13 @@ namespace Pelmelio.Core.Data {
 		/// </summary>
 		private void Initialize(bool forceInit = false, string data = "") {
 			if (!initialized || forceInit) {
-				allRanges = new List<DDRange>();
-				levelsBlackList = new List<int>();
-
-				InitDefaultValues();
+				if (forceInit || allRanges == null || allRanges.Count == 0) {
+					allRanges = new List<DDRange>();
+					InitDefaultValues();
+				}
+				if (forceInit || levelsBlackList == null) {
+					levelsBlackList = new List<int>();
+				}
 
 				initialized = true;
 			}
