@@ -59,7 +59,13 @@ namespace Pelmelio.Core.Data
                 levels.Add(chapter, newLevels);
             }
 
-            return levels[chapter].GetLevelInfo(index).prefabLevel;
+            var info = levels[chapter].GetLevelInfo(index);
+            if (info == null)
+            {
+                return null;
+            }
+
+            return info.prefabLevel;
         }        
 	}
 }
