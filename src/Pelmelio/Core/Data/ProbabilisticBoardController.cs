@@ -122,6 +122,7 @@ namespace Pelmelio.Core.Data
                 initialized = true;
                 // Subscribes to static events, so OnDisable and OnDestroy must unsubscribe to keep
                 // handlers from outliving this component.
+                UnlinkEvents();
                 LinkEvents();
 
                 //we get the data provider
@@ -130,6 +131,7 @@ namespace Pelmelio.Core.Data
                 tileColorCount = new Dictionary<int, int>();
                 tileColorCountInSession = new Dictionary<int, int>();
                 colorProbability = new Dictionary<int, float>();
+                tilesAvailables.Clear();
 
                 //initialize values with 0 in all dicionaries for the count types
                 for (var i = 0; i < provider.tilesData.Count; i++)
@@ -239,6 +241,15 @@ namespace Pelmelio.Core.Data
             Match3BoardRenderer.OnBoardFinishedSetup -= OnBoardFinishedSetupEvent;
         }
 
+        protected void OnEnable()
+        {
+            if (initialized)
+            {
+                UnlinkEvents();
+                LinkEvents();
+            }
+        }
+
         protected void OnDisable()
         {
             UnlinkEvents();
@@ -272,7 +283,7 @@ namespace Pelmelio.Core.Data
         /// <summary>
         /// Counts on-board tiles per typeID, skipping colourless kinds, and sorts the counts from
         /// most to least. With no win-condition colours it takes the first kind that has any tiles.
-        /// With them, it takes the first key whose cast to TileColorType is not in that list, even
+        /// With them, it takes the first key whose tile colour is not in that list, even
         /// if its count is zero.
         /// </summary>
         public TileColorType GetPredominantColorInBoard(bool includeWinCondColors = true)
@@ -310,7 +321,7 @@ namespace Pelmelio.Core.Data
                 }
                 else
                 {
-                    if (!excluyentColors.Contains((TileColorType)index))
+                    if (!excluyentColors.Contains(provider.GetTilePrebabForIndex<DefaultTile>(index).TileColor))
                     {
                         predominantIndex = index;
                         break;
@@ -319,13 +330,17 @@ namespace Pelmelio.Core.Data
             }
 
             TileColorType predominantColor = TileColorType.None;
-            // When nothing qualifies, it rolls a NORMAL tile excluding None and casts the returned
-            // index to TileColorType.
+            // When nothing qualifies, it rolls a NORMAL tile excluding None and takes the colour of
+            // the returned index, staying None if the roll finds nothing.
             if (predominantIndex < 0)
             {
                 List<TileColorType> exceptions = new List<TileColorType>();
                 exceptions.Add(TileColorType.None);
-                predominantColor = (TileColorType)GetRandomTileColorForType(TileType.NORMAL, exceptions);
+                int randomIndex = GetRandomTileColorForType(TileType.NORMAL, exceptions);
+                if (randomIndex >= 0)
+                {
+                    predominantColor = provider.GetTilePrebabForIndex<DefaultTile>(randomIndex).TileColor;
+                }
             }
             else
             {
@@ -338,20 +353,39 @@ namespace Pelmelio.Core.Data
         #region GetTilePrefab API
         /// <summary>
         /// Draws random nonzero-probability prefabs and recurses until one is under both the
-        /// on-board and total caps, so it does not return while every such prefab is capped.
+        /// on-board and total caps; when every such prefab is capped it returns the drawn one.
         /// </summary>
         public int GetRandomTilePrefabWithoutProb()
         {
             DefaultTile tile = provider.GetRandomTilePrefabWithNonZeroProbability<DefaultTile>(null);
-            if ((tileColorCount[tile.typeID] < provider.GetMaxAppearancesOfTile(tile)) &&
-                     (tileColorCountInSession[tile.typeID] < provider.GetMaxAppearancesOnBoardOfTile(tile)))
+            if ((tileColorCount[tile.typeID] < provider.GetMaxAppearancesOnBoardOfTile(tile)) &&
+                     (tileColorCountInSession[tile.typeID] < provider.GetMaxAppearancesOfTile(tile)))
             {
                 return tile.typeID;
             }
-            else
+            else if (AnyTileUnderCaps())
             {
                 return GetRandomTilePrefabWithoutProb();
             }
+            else
+            {
+                return tile.typeID;
+            }
+        }
+
+        private bool AnyTileUnderCaps()
+        {
+            for (var i = 0; i < tilesAvailables.Count; i++)
+            {
+                DefaultTile t = tilesAvailables[i].tile;
+                if (t != null && provider.GetProbabilityForTile(t) > 0 &&
+                    tileColorCount[i] < provider.GetMaxAppearancesOnBoardOfTile(t) &&
+                    tileColorCountInSession[i] < provider.GetMaxAppearancesOfTile(t))
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         /// <summary>
@@ -399,8 +433,8 @@ namespace Pelmelio.Core.Data
             {
                 if (withProbability)
                 {
-                    if ((tileColorCount[tile.typeID] < provider.GetMaxAppearancesOfTile(tile)) &&
-                       (tileColorCountInSession[tile.typeID] < provider.GetMaxAppearancesOnBoardOfTile(tile)))
+                    if ((tileColorCount[tile.typeID] < provider.GetMaxAppearancesOnBoardOfTile(tile)) &&
+                       (tileColorCountInSession[tile.typeID] < provider.GetMaxAppearancesOfTile(tile)))
                     {
                         {
                             return tile.typeID;
@@ -822,7 +856,7 @@ namespace Pelmelio.Core.Data
         public void SetTileProbability(TileType type, TileColorType color, float probability)
         {
             var index = GetTileProbabilityIndex(type, color);
-            if (index > 0)
+            if (index >= 0)
             {
                 var levelTile = tilesAvailables[index];
                 colorProbability[index] = probability;
@@ -845,7 +879,7 @@ namespace Pelmelio.Core.Data
         {
             var index= GetTileProbabilityIndex(type, color);
 
-            if (index > 0)
+            if (index >= 0)
             {
                 LevelTilesData levelTile = tilesAvailables[index];
                 tilesAvailables[index] = new LevelTilesData()
