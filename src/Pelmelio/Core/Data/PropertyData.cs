@@ -140,22 +140,23 @@ namespace Pelmelio.Core.Data
             {
                 // Empty becomes 0 and a string is parsed, e.g. "42" becomes 42 and "4x" becomes 0;
                 // the result is written back before the cast below.
-                if (ObjectValue == null) ObjectValue = default(int);
-                else if (ObjectValue.GetType() == typeof(string))
+                object current = ObjectValue;
+                if (current == null) ObjectValue = current = default(int);
+                else if (current.GetType() == typeof(string))
                 {
                     int rslt;
 
-                    if (Int32.TryParse(ObjectValue as String, out rslt))
+                    if (Int32.TryParse(current as String, out rslt))
                     {
-                        ObjectValue = rslt;
+                        ObjectValue = current = rslt;
                     }
                     else
                     {
-                        ObjectValue = default(int);
+                        ObjectValue = current = default(int);
                     }
                 }                
 
-                return (int)ObjectValue;
+                return (int)current;
             }
             set { ObjectValue = value; }
         }
@@ -166,37 +167,38 @@ namespace Pelmelio.Core.Data
             {
                 // Empty becomes 0f; strings and doubles are turned into a float and written back,
                 // since the cast below only unboxes a float.
-                if (ObjectValue == null) ObjectValue = default(float);
-                else if (ObjectValue.GetType() == typeof(string))
+                object current = ObjectValue;
+                if (current == null) ObjectValue = current = default(float);
+                else if (current.GetType() == typeof(string))
                 {
                     float rslt;
 
-                    if (float.TryParse(ObjectValue as String, out rslt))
+                    if (float.TryParse(current as String, out rslt))
                     {
-                        ObjectValue = rslt;
+                        ObjectValue = current = rslt;
                     }
                     else
                     {   
-                        ObjectValue = default(float);
+                        ObjectValue = current = default(float);
                     }
                 }
-                else if (ObjectValue.GetType() == typeof(double))
+                else if (current.GetType() == typeof(double))
                 {
                     float rslt;
 
                     // A double goes through its text form, e.g. 0.5 becomes "0.5" and then 0.5f,
                     // falling back to 0 when parsing fails.
-                    if (float.TryParse(ObjectValue.ToString(), out rslt))
+                    if (float.TryParse(current.ToString(), out rslt))
                     {
-                        ObjectValue = rslt;
+                        ObjectValue = current = rslt;
                     }
                     else
                     {
-                        ObjectValue = default(float);
+                        ObjectValue = current = default(float);
                     }
                 }
 
-                return (float)ObjectValue;
+                return (float)current;
             }
             set { ObjectValue = value; }
         }
@@ -277,6 +279,7 @@ namespace Pelmelio.Core.Data
             else if (typeof(T).IsEnum && PropertyType == PropertyType.ENUM)
             {
                 rslt = EnumValue;
+                if (!(rslt is T)) rslt = default(T);
             }
             else
             {
