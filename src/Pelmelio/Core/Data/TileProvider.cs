@@ -66,7 +66,12 @@ namespace Pelmelio.Core.Data
                 if (lista[i].TileColor == tileColor)
                 {
                     var tile = UnityEngine.Object.Instantiate (lista[i]);
-                    return tile.GetComponent<T> ();
+                    var result = tile.GetComponent<T> ();
+                    if (result == null)
+                    {
+                        UnityEngine.Object.Destroy (tile.gameObject);
+                    }
+                    return result;
                 }
             }
             Debug.LogError ("tile type " + tileType + " and color " + tileColor + " not found");
