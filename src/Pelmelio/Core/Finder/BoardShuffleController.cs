@@ -191,9 +191,11 @@ namespace Pelmelio.Core.Finder
                 return;
             }
 
-            // StopCoroutine with a fresh enumerator does not match the one started earlier, so a
-            // run already in progress keeps going.
-            StopCoroutine(CheckBoardLogic(false));
+            // Stops a run that is still in its initial delay, so only one run goes on.
+            if (checkBoardLogicCoroutine != null)
+            {
+                StopCoroutine(checkBoardLogicCoroutine);
+            }
             checkBoardLogicCoroutine = StartCoroutine(CheckBoardLogic(true, onFinishReshuffle));
         }
 
@@ -207,7 +209,10 @@ namespace Pelmelio.Core.Finder
                 return;
             }
 
-            StopCoroutine(CheckBoardLogic());
+            if (checkBoardLogicCoroutine != null)
+            {
+                StopCoroutine(checkBoardLogicCoroutine);
+            }
             checkBoardLogicCoroutine = StartCoroutine(CheckBoardLogic());
         }
 
@@ -556,7 +561,7 @@ namespace Pelmelio.Core.Finder
 
                 changedPieces.Add(tile1.BoardPiece);
                 changedPieces.Add(tile2.BoardPiece);
-                ChangeTiles(tile1.BoardPiece, tile2.BoardPiece);
+                ChangeTiles(tile1.BoardPiece, tile2.BoardPiece, immediate);
             }
 
             return changedPieces;
