@@ -86,13 +86,19 @@ namespace Pelmelio.Core.Finder
             else
             {
                 // When the combination yields a tile and no effect, the method ends here and the
-                // pieces stay locked.
+                // pieces are unlocked after the delay.
                 this.DestroyComboTiles(tileList);
                 if (!this.shouldInstanceEffect)
+                {
+                    this.LockElements(delay, false, comboTilesToCombine);
                     return;
+                }
                 Pelmelio.Core.BoardElement.Effect.AbstractDestroyElementEffect effectForCombo = this.GetEffectForCombo(tileList);
                 if (!((UnityEngine.Object)effectForCombo != (UnityEngine.Object)null))
+                {
+                    this.LockElements(delay, false, comboTilesToCombine);
                     return;
+                }
                 effectForCombo.gameObject.SetActive(true);
                 effectForCombo.transform.position = boardPieceMovedByInput.transform.position;
                 effectForCombo.Init(tileList);
