@@ -119,6 +119,10 @@ namespace Pelmelio.Core.Finder
         /// </summary>
         public override List<MatchData> FindMatchesFromTiles(List<DefaultTile> pieces, bool enableSpecials = true)
         {
+            if (!initialized)
+            {
+                Init();
+            }
             matchAdvancedData.Clear();
 
             matchesBatch.Clear();
@@ -334,7 +338,8 @@ namespace Pelmelio.Core.Finder
         /// <summary>
         /// For each match, gathers every match that shares a tile with it and unites their tiles
         /// under the best rule among them. A group whose tiles overlap nothing already kept is
-        /// added as new; otherwise its tiles are added to the first kept match that overlaps it.
+        /// added as new; otherwise its tiles are added to the first kept match that overlaps it,
+        /// which keeps the better of the two rules.
         /// The caller's list is cleared and then replaced by the filtered list through ref.
         /// </summary>
         protected void FilterAllMatches(ref List<MatchData> matchesCollection)
@@ -370,6 +375,8 @@ namespace Pelmelio.Core.Finder
                     else
                     {
                         UpdateTilesInMatch(matchesFiltered, newTiles);
+                        MatchData keptMatch = GetMatchesWithTiles(matchesFiltered, newTiles)[0];
+                        keptMatch.rule = GetBestRuleOfMatches(new List<MatchData> { keptMatch, new MatchData { rule = newRule } });
                     }
                 }
             }
@@ -1041,13 +1048,19 @@ namespace Pelmelio.Core.Finder
         }
 
         /// <summary>
-        /// Gives each square tile a count of at least 1 toward its two square neighbours, based on
-        /// its position in the list (0 top-left, 1 top-right, 2 bottom-left, 3 bottom-right in
+        /// Sorts the list into grid order, then gives each square tile a count of at least 1 toward
+        /// its two square neighbours, based on its position in the sorted list (0 top-left, 1
+        /// top-right, 2 bottom-left, 3 bottom-right in
         /// Right/Down terms). Larger counts from line passes are kept. The target collection must
         /// not be null.
         /// </summary>
         protected void CollectQuadNewFoundMatches(List<DefaultTile> newMatches, MatchRuleBase rule, List<MatchData> matchesBatchCollection = null)
         {
+            newMatches.Sort((DefaultTile tileA, DefaultTile tileB) =>
+            {
+                int rowOrder = tileA.BoardPiece.BoardPosition.row.CompareTo(tileB.BoardPiece.BoardPosition.row);
+                return rowOrder != 0 ? rowOrder : tileA.BoardPiece.BoardPosition.col.CompareTo(tileB.BoardPiece.BoardPosition.col);
+            });
             for (int i = 0; i < newMatches.Count; i++)
             {
                 if (i == 0)
