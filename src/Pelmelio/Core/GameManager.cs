@@ -81,8 +81,8 @@ namespace Pelmelio.Core {
         }
 
         /// <summary>
-        /// This method name is not Unity's OnDisable, so the engine never calls it by itself and
-        /// the OnEnable subscriptions stay until it is called directly.
+        /// This method name is not Unity's OnDisable, so the engine never calls it by itself;
+        /// OnDisable below releases the static win/lose handlers that OnEnable adds.
         /// </summary>
         protected virtual void OnDisabled () {
             Match3BoardGameLogic.OnWinFinished -= HandleOnWinFinished;
@@ -91,6 +91,11 @@ namespace Pelmelio.Core {
            if(Match3BoardGameLogic.Instance.CurrentLoseCondition!=null){
                 Match3BoardGameLogic.Instance.CurrentLoseCondition.OnNewMove -= HandleOnNewMove;
             }
+        }
+
+        protected virtual void OnDisable () {
+            Match3BoardGameLogic.OnWinFinished -= HandleOnWinFinished;
+            Match3BoardGameLogic.OnLoseFinished -= HandleOnLoseFinished;
         }
 
         protected virtual void HandleOnLoseFinished () {
