@@ -97,7 +97,7 @@ namespace Pelmelio.Core
             yield return new WaitForEndOfFrame();
             yield return new WaitForEndOfFrame();
 
-            if (owner != null && lockObjets.ContainsKey(owner))
+            if (!ReferenceEquals(owner, null) && lockObjets.ContainsKey(owner))
             {
                 Debug.LogError("Warning, object " + owner + " is being clening pending locks: " + lockObjets[owner]);
                 lockObjets[owner] = 0;
