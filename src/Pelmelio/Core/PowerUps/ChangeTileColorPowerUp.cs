@@ -61,6 +61,7 @@ namespace Pelmelio.Core.PowerUps
                 // pieces.
                 Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(LayerMask.NameToLayer("BoardTile"), false);
                 Singleton<AbstractTileInput>.Instance.SetInputCollisionLayers(LayerMask.NameToLayer("BoardPiece"), true);
+                AbstractTileInput.OnTapGestureRecognized -= HandleOnTapGestureRecognized;
                 AbstractTileInput.OnTapGestureRecognized += HandleOnTapGestureRecognized;
             }
         }
