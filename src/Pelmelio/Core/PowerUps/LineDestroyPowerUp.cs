@@ -82,9 +82,9 @@ namespace Pelmelio.Core.PowerUps
             tileSelected = boardPiece.Tile;
             effectPosition = boardPiece.transform;
 
-            // tileSelected is used without a null check, so an empty piece is expected never to be
-            // tapped.
-            if (!tileSelected.IsMoving && tileSelected.IsDestructible && !tileSelected.IsDestroying)
+            // An empty piece is not a valid selection, so the power-up keeps waiting for another
+            // tap.
+            if (tileSelected != null && !tileSelected.IsMoving && tileSelected.IsDestructible && !tileSelected.IsDestroying)
             {
                 validSelection = true;
             }
