@@ -425,9 +425,9 @@ namespace Pelmelio.Core.Utils {
                 List<TileCornerDirection> cornerDirections = Enum.GetValues(typeof(TileCornerDirection)).Cast<TileCornerDirection>().ToList();
                 cornerDirections.Remove(TileCornerDirection.None);
                 for(int j = 0; j < cornerDirections.Count; j++){
-                    var cornerColorsColors = Get2x2SquareNeighborsColors(neighborTile, cornerDirections[j]);
-                    // Requires all three cells to be present; colours are de-duplicated here, so a
-                    // single remaining colour means all three are the same.
+                    var cornerColorsColors = GetTilesColorsFromTiles(Get2x2SquareNeighborsTiles(neighborTile, cornerDirections[j]), true);
+                    // Requires all three cells to be present; repeats are kept here, so a single
+                    // distinct colour means all three are the same.
                     if(cornerColorsColors.Count!=3)continue;
                     if(cornerColorsColors.Distinct().Count() == 1 && cornerColorsColors.Contains(tileColor)){
                         boardPiecesMatching.Add(neighborTile.BoardPiece);
