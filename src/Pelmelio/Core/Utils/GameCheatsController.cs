@@ -892,14 +892,14 @@ namespace Pelmelio.Core.Utils
         private void GetBoardPieceBounds(Match3BoardPiece boardPiece, out Vector3 min, out Vector3 max)
         {
             BoxCollider boardPieceCollider = boardPiece.GetComponent<BoxCollider>();
-            // max is built from the collider's local size added to the world min, so it ignores
-            // the piece's scale. If that sum is exactly zero, the world bounds size is used
-            // instead.
+            // Both corners come from the collider's world bounds, so the piece's scale is
+            // included. If the max corner is exactly zero, it is rebuilt from the min corner and
+            // the world bounds size.
             min = boardPieceCollider.bounds.min;
-            max = min + boardPieceCollider.size;
+            max = boardPieceCollider.bounds.max;
             if(max == Vector3.zero)
             {
-                max = boardPieceCollider.bounds.size;
+                max = min + boardPieceCollider.bounds.size;
             }            
         }
 
@@ -1168,7 +1168,7 @@ namespace Pelmelio.Core.Utils
             GUILayout.Space(padding);
             GUILayout.Label("Prefabs:");
             GUILayout.BeginVertical();
-            for (int i = 0; i < powerUps.Count; i++)
+            for (int i = 0; powerUps != null && i < powerUps.Count; i++)
             {
                 DrawPU(powerUps[i]);
             }
@@ -1380,6 +1380,7 @@ namespace Pelmelio.Core.Utils
             // Crop out just the sprite rect, because a packed texture can hold many sprites.
             Texture2D spriteTex = new Texture2D((int)sp.textureRect.width, (int)sp.textureRect.height);
             Color[] colors = texture.GetPixels((int)sp.textureRect.x, (int)sp.textureRect.y, (int)sp.textureRect.width, (int)sp.textureRect.height);
+            Destroy(texture);
             spriteTex.SetPixels(colors);
             spriteTex.Apply();
 
