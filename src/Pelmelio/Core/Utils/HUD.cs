@@ -52,10 +52,16 @@ namespace Pelmelio.Core.Utils
 
         private void OnDestroy()
         {
+            Match3BoardGameLogic.OnInitialized -= HandleOnInitialized;
+            Match3BoardGameLogic.OnChangeBoard -= HandleChangeBoard;
             if (loseConditions != null)
             {
                 loseConditions.OnLoseChecked -= HandleOnLoseChecked;
                 loseConditions.OnNewMove -= HandleOnNewMove;
+            }
+            if (winConditions != null)
+            {
+                winConditions.OnWinChecked -= HandleOnWinChecked;
             }
         }
 
