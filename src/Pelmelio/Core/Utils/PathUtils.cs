@@ -39,7 +39,7 @@ namespace Pelmelio.Core.Utils
                 resultPath = path.Replace("\\", "/");
                 // Each trim removes at most one slash, and backslashes were converted first, so a
                 // trailing backslash also counts.
-                if (removeLastSeparator)
+                if (removeLastSeparator && resultPath.Length > 0)
                 {
                     string lastChar  = resultPath.Substring(resultPath.Length -1);
                     if(lastChar.Equals("/"))
@@ -48,7 +48,7 @@ namespace Pelmelio.Core.Utils
                     }
                 }
 
-                if(removeFirstSeparator)
+                if(removeFirstSeparator && resultPath.Length > 0)
                 {
                     string firstChar  = resultPath.Substring(0, 1);
                     if(firstChar.Equals("/"))
