@@ -18,7 +18,8 @@ namespace Pelmelio.Core.Utils
 
             // middle point
             Vector3 middlePos = Vector3.Lerp(startPos, endPos, middlePointPos);
-            middlePos -= new Vector3(middlePos.y, middlePos.x, middlePos.z).normalized * curveOffset;
+            Vector3 moveDir = endPos - startPos;
+            middlePos -= new Vector3(moveDir.y, -moveDir.x, 0f).normalized * curveOffset;
             middlePos -= Vector3.forward * 1.0f;
 
             Vector3[] pathArray = new Vector3[] { startPos, middlePos, endPos };
