@@ -413,9 +413,9 @@ namespace Pelmelio.Serialization
 
             AbstractBoardController booardController = GameObject.Instantiate (boardControllerPrefab) as AbstractBoardController;
             booardController.transform.SetParent (boardControllerContainer.transform, false);
-            // Each instance is moved to the front, so after loading, the controllers sit in
-            // reverse of their saved order.
-            booardController.transform.SetAsFirstSibling ();
+            // Each instance is moved to the back, so after loading, the controllers keep
+            // their saved order.
+            booardController.transform.SetAsLastSibling ();
             boardControllerSO.Deserialize (booardController);
         }
     }
