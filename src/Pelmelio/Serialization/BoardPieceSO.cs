@@ -183,10 +183,14 @@ namespace Pelmelio.Serialization
 			// live rule's own entries are kept.
 			var ruleEntries = GenerateRulesEntriesInfoFromBoardPiece(boardPiece);
 
-			// initialTileSpawnRule is null when the piece has no initial rule, so child tiles
-			// found in that case would hit a null reference here.
+			// initialTileSpawnRule is null when the piece has no initial rule, so a default rule
+			// is created in that case to hold the child tiles.
 			if (ruleEntries != null && ruleEntries.Count > 0)
+			{
+				if (initialTileSpawnRule == null)
+					initialTileSpawnRule = SerializeTileSpawnRule(new TileSpawnRule());
 				initialTileSpawnRule.ruleEntries = ruleEntries;
+			}
 
 			if (boardPiece.IsTileSpawner)
 			{
