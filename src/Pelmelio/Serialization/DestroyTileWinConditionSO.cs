@@ -83,6 +83,7 @@ namespace Pelmelio.Serialization
             destroyTilesCondition.MinTiles = minTiles;
             destroyTilesCondition.TileGroup = groupColor;
             destroyTilesCondition.CheckTileColor = checkTileColor;
+            destroyTilesCondition.CheckTileType = checkTileType;
         }
 
         #region Editor Properties
