@@ -66,12 +66,14 @@ namespace Pelmelio.Serialization
       // Never creates a GameObject; it only fills components on one that already exists.
       if (existingValue == null)
       {
+        reader.Skip();
         return null;
       }
 
       GameObject existingGO = existingValue as GameObject;
       if (existingGO == null)
       {
+        reader.Skip();
         return null;
       }
 
@@ -83,6 +85,7 @@ namespace Pelmelio.Serialization
       Component[] existingComponents = existingGO.GetComponents<Component>();
       if (existingComponents == null || (existingComponents.Length == 0))
       {
+        reader.Skip();
         return null;
       }
 
@@ -159,9 +162,10 @@ namespace Pelmelio.Serialization
         return -1;
       }
 
-      // Type.GetType may return null for names outside the loaded assemblies; that entry then
+      // A name found in none of the loaded assemblies gives null; that entry then
       // never matches and is skipped.
-      type = Type.GetType(array[2]);
+      type = Type.GetType(array[2]) ?? AppDomain.CurrentDomain.GetAssemblies()
+        .Select(a => a.GetType(array[2])).FirstOrDefault(t => t != null);
       return int.Parse(array[1]);
     }
 
