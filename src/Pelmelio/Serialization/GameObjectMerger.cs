@@ -260,12 +260,13 @@ namespace Pelmelio.Serialization
                 }
                 else if (valueInOrig is Dictionary<string, object>)
                 {
-                    // Nested dictionaries keep only changed keys. A null subdiff, meaning a
+                    // A changed nested dictionary is stored whole, since PopulateObject rebuilds
+                    // struct members. A null subdiff, meaning a
                     // structural mismatch below, is dropped as if equal.
                     Dictionary<string, object> subDictDiff = GetDiffOfDictionaries(valueInOrig as Dictionary<string, object>, valueInCompared as Dictionary<string, object>);
                     if (subDictDiff != null && (subDictDiff.Count > 0))
                     {
-                        dictDiff.Add(paramName, subDictDiff);
+                        dictDiff.Add(paramName, valueInCompared);
                     }
                 }
                 else
@@ -344,6 +345,10 @@ namespace Pelmelio.Serialization
         private static bool AreEqualObjects(object valueInComponentOrig, object valueInComponentCompared)
         {
             // return true if both objects are null references or both are different objects but are equals
+            if (valueInComponentOrig is JToken && valueInComponentCompared is JToken)
+            {
+                return JToken.DeepEquals((JToken)valueInComponentOrig, (JToken)valueInComponentCompared);
+            }
 
             return (valueInComponentOrig == null && valueInComponentCompared == null) ||
               (valueInComponentOrig != null && valueInComponentOrig.Equals(valueInComponentCompared));
