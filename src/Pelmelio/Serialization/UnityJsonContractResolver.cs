@@ -75,7 +75,7 @@ namespace Pelmelio.Serialization
         // Replace makes a merged list overwrite the old one instead of appending to it.
         property.ObjectCreationHandling = ObjectCreationHandling.Replace;
       }
-      else if (property.PropertyType == typeof(ScriptableObject))
+      else if (typeof(ScriptableObject).IsAssignableFrom(property.PropertyType))
       {
         property.Converter = new UnityEngineJsonConverter();
       }
