@@ -95,7 +95,7 @@ public class Pool : MonoBehaviour
 			{
 				// Takes the least recently handed out element even though it is still active, so a
 				// user of that element loses it.
-				case Poolable.ACTION_WHEN_EMPTY.RETURN_OLDEST: element = pooledElements.First.Value; break;
+				case Poolable.ACTION_WHEN_EMPTY.RETURN_OLDEST: element = pooledElements.First != null ? pooledElements.First.Value : null; break;
 				case Poolable.ACTION_WHEN_EMPTY.CREATE_NEW: element = AddNewInstance(); break;
 				case Poolable.ACTION_WHEN_EMPTY.RETURN_NULL: break;
 			}
