@@ -71,14 +71,16 @@ public class PoolManager : MonoBehaviour
 
 	public static GameObject Get(GameObject _prefab, Vector3 _position = default(Vector3), Quaternion _rotation = default(Quaternion))
 	{
-		// Registers the prefab on first use. The default rotation is all zeros rather than the
+		// Registers the prefab on first use. An all-zero default rotation is treated as the
 		// identity.
+		if (_rotation.Equals(default(Quaternion))) _rotation = Quaternion.identity;
 		Poolable p = PoolManager.Instance.GetPool(_prefab).GetElement(_position, _rotation);
 		return p ? p.gameObject : null;
 	}
 
 	public static T Get<T>(GameObject _prefab, Vector3 _position = default(Vector3), Quaternion _rotation = default(Quaternion)) where T : Component
 	{
+		if (_rotation.Equals(default(Quaternion))) _rotation = Quaternion.identity;
 		Poolable p = PoolManager.Instance.GetPool(_prefab).GetElement(_position, _rotation);
 		return p ? p.GetComponent<T>() : null;
 	}
