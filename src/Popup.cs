@@ -39,7 +39,7 @@ public class Popup : MonoBehaviour
 	{
 		// The back key closes the popup only when background closing is enabled and no animation
 		// is running.
-		if (Input.GetKeyUp(KeyCode.Escape) && this.state == State.Idle && closeOnBackgroundClicked)
+		if (Input.GetKeyUp(KeyCode.Escape) && this.state == State.Idle && closeOnBackgroundClicked && !InBackground)
 		{
 			OnPopupPanelButtonClick("close");
 		}
