@@ -16,6 +16,7 @@ public class PopupManager : MonoBehaviour
 	private TweenerCore<float, float, DG.Tweening.Plugins.Options.FloatOptions> bgTween;
 	private static PopupManager instance;
 	private List<Popup> popups = new List<Popup>();
+	private Dictionary<Popup, Action> pendingHideCallbacks = new Dictionary<Popup, Action>();
 
 	public bool IsShowingPopups
 	{
@@ -86,9 +87,13 @@ public class PopupManager : MonoBehaviour
 					frontPopup.state = Popup.State.AnimatingIn;
 					OnPopupShow.SafeInvoke(frontPopup);
 
-					frontPopup.AnimateIn(() =>
+					Popup shownPopup = frontPopup;
+					shownPopup.AnimateIn(() =>
 						{
-							frontPopup.state = Popup.State.Idle;
+							if (shownPopup.state == Popup.State.AnimatingIn)
+							{
+								shownPopup.state = Popup.State.Idle;
+							}
 						});
 				}
 			}
@@ -105,31 +110,37 @@ public class PopupManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A second call while the popup is already animating out is ignored, but the destroy flag
-	/// still accumulates.
+	/// A second call while the popup is already animating out starts no second animation: the
+	/// destroy flag accumulates and its callback runs when the running one ends.
 	/// </summary>
 	private void Hide(Popup _popup, Action _onDone, bool _destroy = false)
 	{
 		_popup.destroyAfterAnim |= _destroy;
 
-		if (_popup.state != Popup.State.AnimatingOut)
+		//hide background if its the last!
+		if (popups.Count == 0)
 		{
-			//hide background if its the last!
-			if (popups.Count == 0)
-			{
-				bg.DoAfterAnimation("PopupBGIn", -1f, () =>
-					{
-						bg.gameObject.SetActive(false);
-					});
-			}
+			bg.DoAfterAnimation("PopupBGIn", -1f, () =>
+				{
+					bg.gameObject.SetActive(false);
+				});
+		}
 
+		if (_popup.state == Popup.State.AnimatingOut)
+		{
+			Action pending;
+			pendingHideCallbacks.TryGetValue(_popup, out pending);
+			pendingHideCallbacks[_popup] = pending + _onDone;
+		}
+		else
+		{
 			_popup.state = Popup.State.AnimatingOut;
 
 			_popup.AnimateOut(() =>
 				{
 					_popup.state = Popup.State.Hidden;
 
-					if (_destroy)
+					if (_popup.destroyAfterAnim)
 					{
 						Destroy(_popup.gameObject);
 					}
@@ -145,6 +156,13 @@ public class PopupManager : MonoBehaviour
 
 					OnPopupHide.SafeInvoke(_popup);
 					_onDone.SafeInvoke();
+
+					Action pendingDone;
+					if (pendingHideCallbacks.TryGetValue(_popup, out pendingDone))
+					{
+						pendingHideCallbacks.Remove(_popup);
+						pendingDone.SafeInvoke();
+					}
 
 					//show last popup anyway. Using this not to 
 					//create empty space on the list;
