@@ -91,6 +91,7 @@ public class SpeechBubble : MonoBehaviour
         if (stopSayingWait != null)
         {
             StopCoroutine(stopSayingWait);
+            stopSayingWait = null;
         }
 
         System.Action onComplete = () =>
