@@ -21,9 +21,9 @@ public class TC_BoardAnimations : BoardAnimations
 
     private void DefaultTileOnOnStartElementDestroy(Match3BoardElement element)
     {
-        // The cast assumes every destroyed element is a DefaultTile; any other element type gives
-        // null and throws on BoardPiece.
-        if (element != null && (element as DefaultTile).BoardPiece != null)
+        // Only a destroyed DefaultTile has a BoardPiece to update; other element types are
+        // skipped.
+        if (element is DefaultTile && (element as DefaultTile).BoardPiece != null)
         {
             (element as DefaultTile).BoardPiece.TurnTileDestroyedBackground();
         }
