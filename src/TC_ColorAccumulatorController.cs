@@ -125,8 +125,7 @@ public class TC_ColorAccumulatorController : BoardPiecesBoardController
             if (accFilled != null)
             {
                 // An accumulator with no hits left is retired, and the first inactive one of that
-                // colour takes the tile. It stays in the inactive set, since only the rescan
-                // clears it.
+                // colour with hits left takes the tile. It leaves the inactive set when promoted.
                 if (accFilled.hits > 0)
                 {
                     accFilled.FillColorAccumulator(tile);
@@ -135,8 +134,9 @@ public class TC_ColorAccumulatorController : BoardPiecesBoardController
                     activeAccumulators.Remove(accFilled);
                     foreach (var acc in inactiveAccumulators)
                     {
-                        if (acc.currentColor == accFilled.currentColor)
+                        if (acc.currentColor == accFilled.currentColor && acc.hits > 0)
                         {
+                            inactiveAccumulators.Remove(acc);
                             activeAccumulators.Add(acc);
                             acc.Activate();
                             acc.FillColorAccumulator(tile);
