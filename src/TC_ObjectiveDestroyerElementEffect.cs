@@ -275,6 +275,8 @@ public class TC_ObjectiveDestroyerElementEffect : AbstractDestroyElementEffect
 		for (int i = 0; i < auxObjectiveList.Count; i++)
         {
 			DefaultTile objective = auxObjectiveList[i];
+			if (objective == null)
+				actionsFinished++;
 			if(objective != null)
             {
 				GameObject objectToAnimate = Instantiate(flyingEffect);
@@ -367,7 +369,7 @@ public class TC_ObjectiveDestroyerElementEffect : AbstractDestroyElementEffect
 				{
 					Match3BoardPiece customBoardPieceToGo = Singleton<Match3BoardGameLogic>.Instance.CurrentBoardData[customObjectiveToGo];
 
-					if (customBoardPieceToGo != null)
+					if (customBoardPieceToGo != null && !objectiveTiles.Contains(customBoardPieceToGo.Tile))
 					{
 						targetCandidate = customBoardPieceToGo.Tile;
 					}
