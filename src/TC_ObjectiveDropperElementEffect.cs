@@ -92,13 +92,15 @@ public class TC_ObjectiveDropperElementEffect : TC_ObjectiveDestroyerElementEffe
     {
         yield return new WaitForSeconds(0.5f);
         var dropEffect = GetEffectForCombo();
+        // GetEffectForCombo gives null when the chosen prefab slot is empty or when Init found no
+        // matching type; then nothing is dropped.
+        if (dropEffect == null)
+            yield break;
         // Placed on the first objective tile and moved 0.3 toward the camera on z so it draws in
         // front of the board piece. objectiveTiles must hold at least one tile.
         dropEffect.transform.position = objectiveTiles.ToArray()[0].BoardPiece.transform.position + Vector3.forward * -0.3f;
         dropEffect.transform.rotation = Quaternion.identity;
         
-        // GetEffectForCombo can return null when the chosen prefab slot is empty, and
-        // effectCandidate is null when Init found no matching type.
         dropEffect.Init(null);
         dropEffect.Execute(objectiveTiles.ToArray()[0].BoardPiece, null);
     }
@@ -139,6 +141,8 @@ public class TC_ObjectiveDropperElementEffect : TC_ObjectiveDestroyerElementEffe
     {
         // Random.Range with ints excludes the upper bound, so every index is valid. An empty list
         // still gives 0, and that index then fails.
+        if (effectCandidate == null)
+            return null;
         var _select = UnityEngine.Random.Range(0, effectCandidate.effectsRandomToSpawn.Count);
         AbstractDestroyElementEffect _spawnedEffect = null;
         if (effectCandidate.effectsRandomToSpawn[_select] != null)
