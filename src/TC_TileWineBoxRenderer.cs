@@ -107,8 +107,13 @@ public class TC_TileWineBoxRenderer : TC_TileView {
             });
         }
         
-        // Decremented even when nothing is animated. In that case onDone never runs, so the crate
-        // is not destroyed and the win/lose hold is never released.
+        // Decremented even when nothing is animated. In that case onDone runs right away, so the
+        // bottle still counts as the crate's hit and the win/lose hold is released.
         currentLayers--;
+
+        if (renderer == null || nextPivot == null)
+        {
+            onDone?.Invoke();
+        }
     }
 }
