@@ -13,15 +13,15 @@ public class TaskNode : SequenceBaseNode {
   /// </summary>
   protected override void PlayImp(Action _onComplete) {
     Action<Task> onCompleted = null;
+    UnityAction<Scene> onSceneUnloaded = null;
 
     onCompleted = (_t) => {
       task.OnCompleted -= onCompleted;
+      SceneManager.sceneUnloaded -= onSceneUnloaded;
       _onComplete.SafeInvoke();
     };
 
     task.OnCompleted += onCompleted;
-
-    UnityAction<Scene> onSceneUnloaded = null;
 
     // If the scene unloads first, the completion handler is dropped so a leftover task event
     // cannot call back into a dead sequence.
