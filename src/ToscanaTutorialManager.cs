@@ -23,6 +23,7 @@ public class ToscanaTutorialManager : SceneSingleton<ToscanaTutorialManager>
 
     private HintsController hintsController = null;
     private TC_BoostersController boostersController;
+    private Action handleOnStartGame = null;
 
     public static Action<int> OnStartAnyAction;
     public static Action OnFinishAllActions;
@@ -65,7 +66,6 @@ public class ToscanaTutorialManager : SceneSingleton<ToscanaTutorialManager>
             dialogManagerSelectorPrefab = GameFSM.Instance.tutorialsHighlight.GetComponentInChildren<DialogManagerSelector>(true).gameObject;
             dialogManagerSelectorPrefab.SetActive(false);
 
-            Action handleOnStartGame = null;
             handleOnStartGame = () =>
             {
                 // Unsubscribes on the first call so that a restarted game won't run the tutorials
@@ -87,6 +87,8 @@ public class ToscanaTutorialManager : SceneSingleton<ToscanaTutorialManager>
     //------------------------------------------------
     void OnDestroy()
     {
+        if (this.handleOnStartGame != null)
+            Match3BoardGameLogic.OnStartGame -= this.handleOnStartGame;
         if (SceneSingleton<GameFSM>.Instance != null &&
             SceneSingleton<GameFSM>.Instance.tutorialsHighlight != null &&
             SceneSingleton<GameFSM>.Instance.tutorialsHighlight.transform.parent != null)
