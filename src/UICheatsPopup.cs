@@ -48,6 +48,8 @@ public class UICheatsPopup : Popup
         {
             PopupManager.Instance.Done(this, () =>
             {
+                if (onClose != null)
+                    onClose();
             });
         });
 
