@@ -22,7 +22,7 @@ public class WWiseSoundManager : SoundManager
     /// </summary>
     void OnDestroy()
     {
-        AkBankManager.UnloadBank(defaultSoundBank);
+        AkBankManager.UnloadBank(ToscanaTools.GetSoundEvent(defaultSoundBank));
     }
 
     public override void Init()
