@@ -173,8 +173,8 @@ namespace Pelmelio.Core.Data {
 		/// <summary>
 		/// Tries the GameObject's name first, then the type name of its first MonoBehaviour.
 		/// Example: a scene object renamed "Bomb_3" whose first component is BombTile matches a
-		/// prefab whose first MonoBehaviour is BombTile and returns "BombTile". Returns null when
-		/// neither matches.
+		/// prefab whose first MonoBehaviour is BombTile and returns that prefab's name. Returns null
+		/// when neither matches.
 		/// </summary>
 		public virtual string GetPrefabId(GameObject gameObject)
 		{
@@ -202,7 +202,7 @@ namespace Pelmelio.Core.Data {
 
 				if (t != null)
 				{
-					prefabId = idToSearch;
+					prefabId = t.gameObject.name;
 				}
 			}
 
