@@ -41,7 +41,7 @@ namespace Pelmelio.Core.Data
             // the first prefab whose name appears inside UnformattedName wins. For example "Wall"
             // would match "WallCorner" if it came earlier in the array.
             string idToSearch = boardPiece.UnformattedName;
-            Transform prefab = this.prefabs.FirstOrDefault(t => idToSearch.Contains(t.gameObject.name));
+            Transform prefab = this.prefabs.FirstOrDefault(t => t != null && idToSearch.Contains(t.gameObject.name));
             if (prefab != null)
             {
                 resultId = prefab.gameObject.name;
@@ -51,7 +51,7 @@ namespace Pelmelio.Core.Data
                 // The fallback compares the class name of the first MonoBehaviour on each side. It
                 // returns the matched prefab's name, the same kind of id as the first pass.
                 idToSearch = gameObject.GetComponent<MonoBehaviour>().GetType().Name;
-                prefab = this.prefabs.FirstOrDefault(t => t.GetComponent<MonoBehaviour>().GetType().Name == idToSearch);
+                prefab = this.prefabs.FirstOrDefault(t => t != null && t.GetComponent<MonoBehaviour>() != null && t.GetComponent<MonoBehaviour>().GetType().Name == idToSearch);
                 if (prefab != null)
                 {
                     resultId = prefab.gameObject.name;
@@ -129,11 +129,11 @@ namespace Pelmelio.Core.Data
             Transform prefab = null;
             if (color == TileColorType.None)
             {
-                prefab = prefabs.FirstOrDefault(t => t.GetComponent<DefaultTile>().TileType==tileType);
+                prefab = prefabs.FirstOrDefault(t => t != null && t.GetComponent<DefaultTile>().TileType==tileType);
             }
             else
             {
-                prefab = prefabs.FirstOrDefault(t => t.GetComponent<DefaultTile>().TileType==tileType && t.GetComponent<DefaultTile>().TileColor==color);
+                prefab = prefabs.FirstOrDefault(t => t != null && t.GetComponent<DefaultTile>().TileType==tileType && t.GetComponent<DefaultTile>().TileColor==color);
             }
             
             if (prefab == null)
