@@ -397,8 +397,8 @@ namespace Pelmelio.Core.Data
             DefaultTile tile = provider.GetRandomTilePrefabOfColor<DefaultTile>(color);
 
             if ((tile != null) &&
-               (tileColorCount[tile.typeID] < provider.GetMaxAppearancesOfTile(tile)) &&
-               (tileColorCountInSession[tile.typeID] < provider.GetMaxAppearancesOnBoardOfTile(tile)))
+               (tileColorCount[tile.typeID] < provider.GetMaxAppearancesOnBoardOfTile(tile)) &&
+               (tileColorCountInSession[tile.typeID] < provider.GetMaxAppearancesOfTile(tile)))
             {
                 {
                     return tile.typeID;
@@ -414,8 +414,8 @@ namespace Pelmelio.Core.Data
         public int GetRandomTilePrefabWithoutProb(TileType type)
         {
             DefaultTile tile = provider.GetRandomTilePrefabOfType<DefaultTile>(type);
-            if ((tile != null) && (tileColorCount[tile.typeID] < provider.GetMaxAppearancesOfTile(tile)) &&
-                (tileColorCountInSession[tile.typeID] < provider.GetMaxAppearancesOnBoardOfTile(tile)))
+            if ((tile != null) && (tileColorCount[tile.typeID] < provider.GetMaxAppearancesOnBoardOfTile(tile)) &&
+                (tileColorCountInSession[tile.typeID] < provider.GetMaxAppearancesOfTile(tile)))
             {
                 return tile.typeID;
             }
