@@ -152,7 +152,9 @@ namespace Pelmelio.Core.Finder {
                 //remove this model because match will be scouted new and adavanced way
                 allMatchDataModels.Remove(foundModel);
                 //modify
-                thisRuleTileList.AddRange(foundModel.tiles);
+                foreach (var aTile in foundModel.tiles) {
+                    if (!thisRuleTileList.Contains(aTile)) thisRuleTileList.Add(aTile);
+                }
             }
         }
     }
