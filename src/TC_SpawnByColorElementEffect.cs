@@ -22,7 +22,7 @@ public class TC_SpawnByColorElementEffect : TC_DestroyByColorElementEffect
 		base.Init(tileList);
 
 		// The first tile in tileList whose type has an entry picks the spawn set. If none match,
-		// effectCandidate stays empty and SpawnComboInPosition fails.
+		// effectCandidate stays empty and SpawnComboInPosition spawns nothing.
 		foreach (var t in tileList)
 		{
 			if (effectsToSpawn.Count > 0)
@@ -41,6 +41,8 @@ public class TC_SpawnByColorElementEffect : TC_DestroyByColorElementEffect
 
 	protected override DefaultTile SpawnComboInPosition(Match3BoardElement element)
 	{
+		if (effectCandidate == null)
+			return null;
 		// Picks an index uniformly from 0 to Count-1. An empty list throws.
 		var n = Random.Range(0, effectCandidate.effectsRandomToSpawn.Count);
 		DefaultTile obj = null;
