@@ -41,10 +41,13 @@ public class TC_DirectionalDestroyElementEffect : LineDestroyElementEffect
     // Matrix destroy
     protected override IEnumerator DestroyAffectedElementsDelayed()
     {
-        // elements[0] sets the wave count for every line, so the first line must be non-null and
-        // at least as long as the others.
+        // The longest line sets the wave count, so a shorter first line cuts no other line short.
         int levels = elements.Count;
-        int elementsCount = elements[0].Count;
+        int elementsCount = 0;
+        foreach (var level in elements)
+        {
+            elementsCount = Mathf.Max(elementsCount, level.Count);
+        }
         // For a row sweep the position along the line is the column, and for a column sweep it is
         // the row.
         int currentPos = destroyRow ? BoardElement.BoardPosition.col : BoardElement.BoardPosition.row;
