@@ -658,7 +658,7 @@ namespace Pelmelio.Core.Finder
             List<TileColorType> rectangleColors;
             for (int i = 0; i < validDirections.Count; i++)
             {
-                rectangleColors = GM3Utils.Get2x2SquareNeighborsColors(tile, validDirections[i]);
+                rectangleColors = GM3Utils.GetTilesColorsFromTiles(GM3Utils.Get2x2SquareNeighborsTiles(tile, validDirections[i]), true);
                 // Three neighbours of one colour in a 2x2 block would complete the square if this
                 // tile took that colour.
                 if (rectangleColors.Count != 3)
