@@ -1187,7 +1187,7 @@ namespace Pelmelio.Core.Utils
             GUILayout.Space(padding);
             GUILayout.Label("Prefabs:");
             GUILayout.BeginVertical();
-            for (int i = 0; i < newPowerUps.Count; i++)
+            for (int i = 0; newPowerUps != null && i < newPowerUps.Count; i++)
             {
                 DrawNewPU(newPowerUps[i]);
             }
