@@ -70,6 +70,8 @@ namespace Game.Tests
             var output = Map("wait 1;click yard;wait 1;screen;click BtnDone;wait 2;click BtnTasks;wait 1;screen", data);
             var screens = Screens(output);
             Assert.Contains("Notes/Title: Plain benches", screens[0]);
+            // The notes show the selected skin's price: the plain benches cost nothing.
+            Assert.DoesNotContain("Notes/Cost", screens[0]);
             Assert.DoesNotContain("BtnCancel", screens[0]);
             Assert.Contains("Task_fountain/Description: Fix the fountain", screens[1]);
             Assert.Contains("firstChoice {taskChoice=0_Yard_Benches", output);
