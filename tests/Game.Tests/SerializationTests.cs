@@ -84,13 +84,13 @@ namespace Game.Tests
             Assert.False(((TC_DefaultTile)loaded[3, 3].Tile).flyToObjective);
             Assert.True(((TC_DefaultTile)loaded[3, 4].Tile).flyToObjective);
 
-            // Every level of the game, saved after it has run, loads again into what it saved. Loading puts a board's
-            // controllers in reverse order, so the text comes back after two round trips.
+            // Every level of the game, saved after it has run, loads again into what it saved, its board's
+            // controllers in their saved order.
             string RoundTrip(string json) => Engine.Save(engine.Game(() => LevelGameObjectSerializer.DeserializeLevelDataToGameObjectFromStringText(json)));
             foreach (var file in System.IO.Directory.GetFiles(System.IO.Path.Combine(AppContext.BaseDirectory, "Resources", "Levels")))
             {
                 var level = RoundTrip(System.IO.File.ReadAllText(file));
-                Assert.Equal(level, RoundTrip(RoundTrip(level)));
+                Assert.Equal(level, RoundTrip(level));
             }
         }
 
