@@ -295,6 +295,11 @@ namespace Game.Tests
             screen = game.Do("wait 2");
             Assert.Contains("We actually lost", screen);
             Assert.Contains("LosePanel", screen);
+            // Played again, the level's next loss is told once: the left Game scene's GameManager no longer hears it.
+            screen = game.Do("wait 3;click ButtonClose;wait 3;click ButtonPlay;wait 6");
+            for (int i = 0; i < 6; i++) screen = game.TapIsland(screen);
+            screen = game.Do("wait 3");
+            Assert.Equal(2, Regex.Matches(game.Log.ToString(), @"\[GameManager\] OnLoseFinished").Count);
         }
     }
 }
