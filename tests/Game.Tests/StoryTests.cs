@@ -33,6 +33,10 @@ namespace Game.Tests
             Assert.Contains("DialogOptionsUI/rightAnswer/Text: Oink oink... (Maybe.)", screens[3]);
             Assert.Contains("popups: NamePiggyPopup", screens[4]);
             Assert.DoesNotContain("DialogOptionsUI", screens[4]);
+            // A phrase tapped through before its hint shows leaves no hint on the next one while that types.
+            var next = Story("day1_dialog", "wait 1.5;click DialogBG;click DialogBG;wait 0.6;screen")[0];
+            Assert.Contains("DialogUI/Speaker3/NameBox/Name: Piggy", next);
+            Assert.DoesNotContain("TapToContinue", next);
         }
 
         [Fact]
