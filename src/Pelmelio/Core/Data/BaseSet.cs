@@ -108,6 +108,9 @@ namespace Pelmelio.Core.Data {
 
 			for (int i = 0; i < prefabs.Length; i++)
 			{
+				if (prefabs[i] == null)
+					continue;
+
 				T elem = prefabs[i].GetComponent<T>();
 				if (elem  == null)
 					continue;
@@ -126,7 +129,8 @@ namespace Pelmelio.Core.Data {
 			List<string> res = new List<string>();
 
 			for (int i = 0; i < prefabs.Length; i++)
-				res.Add(prefabs[i].gameObject.name);
+				if (prefabs[i] != null)
+					res.Add(prefabs[i].gameObject.name);
 
 			return res;
 		}
@@ -169,8 +173,8 @@ namespace Pelmelio.Core.Data {
 		/// <summary>
 		/// Tries the GameObject's name first, then the type name of its first MonoBehaviour.
 		/// Example: a scene object renamed "Bomb_3" whose first component is BombTile matches a
-		/// prefab whose first MonoBehaviour is BombTile and returns "BombTile". Returns null when
-		/// neither matches.
+		/// prefab whose first MonoBehaviour is BombTile and returns that prefab's name. Returns null
+		/// when neither matches.
 		/// </summary>
 		public virtual string GetPrefabId(GameObject gameObject)
 		{
@@ -192,12 +196,13 @@ namespace Pelmelio.Core.Data {
 			{
 				// Check with the attached script name
 
-				idToSearch = (gameObject.GetComponent<MonoBehaviour>()).GetType ().Name;
-				t = prefabs.FirstOrDefault(x => x != null && (x.GetComponent<MonoBehaviour>()).GetType ().Name == idToSearch);
+				MonoBehaviour script = gameObject.GetComponent<MonoBehaviour>();
+				idToSearch = script != null ? script.GetType ().Name : null;
+				t = idToSearch == null ? null : prefabs.FirstOrDefault(x => x != null && x.GetComponent<MonoBehaviour>() != null && (x.GetComponent<MonoBehaviour>()).GetType ().Name == idToSearch);
 
 				if (t != null)
 				{
-					prefabId = idToSearch;
+					prefabId = t.gameObject.name;
 				}
 			}
 
