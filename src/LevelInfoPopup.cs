@@ -28,13 +28,13 @@ public class LevelInfoPopup : Popup {
         levelData = levelInfo.GetComponentInChildren<BoardData>();
 
         var savegame = ToscanaBlackboard.Instance.savegame;
-        var twoFiveZero = Singleton<Analytics>.Instance;
+        var analytics = Singleton<Analytics>.Instance;
 
         // The level counts as a tutorial when the player is in normal progression and a tutorial
         // level asset exists for the next level number.
         var isTutorial = savegame.CurrentGameContext == Savegame.GameContext.NormalProgression &&
             Resources.Load("Levels/Tutorials/Tutorial_Level_" + savegame.GetNextLevel(Savegame.GameContext.NormalProgression)) != null;
-        twoFiveZero.Log("missionOpened", new Dictionary<string, object> {
+        analytics.Log("missionOpened", new Dictionary<string, object> {
             {"context", savegame.CurrentGameContext.ToString()},
             {"missionName", Analytics.NextLevelAnalyticsName},
             {"realMissionName", Analytics.NextRealLevelAnalyticsName},
