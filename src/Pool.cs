@@ -30,7 +30,7 @@ public class Pool : MonoBehaviour
 	{
 		// Instantiating under the inactive pivot keeps the prefab's Awake and OnEnable from
 		// running before SetActive(false).
-		GameObject go = (GameObject)GameObject.Instantiate(prefab, Vector3.zero, Quaternion.identity, PoolManager.Instance.disabledGO.transform);
+		GameObject go = GameObject.Instantiate(prefab, Vector3.zero, Quaternion.identity, PoolManager.Instance.disabledGO.transform);
 		
 		go.gameObject.SetActive(false);
 		Poolable poolable = go.GetComponent<Poolable>();
