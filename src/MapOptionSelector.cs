@@ -149,7 +149,7 @@ public class MapOptionSelector : MonoBehaviour
         {
             if (tag.Equals(cItem.name))
             {
-                GameObject transformParent = ((Component)button).gameObject.transform.parent.gameObject;
+                GameObject transformParent = button.gameObject.transform.parent.gameObject;
                 for (int i = 0; i < allPivots.Count; i++)
                 {
                     GameObject pivot = allPivots[i];
