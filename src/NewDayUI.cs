@@ -54,7 +54,7 @@ public class NewDayUI : MonoBehaviour
         {
             // The name text may have child copies, such as shadows. Every copy gets the same
             // upper-case string.
-            text.text = string.Format(LocalizationManager.Instance.GetText(string.Format("CHAPTER_{0}_NAME", chapterIdx)), new object[0]).ToUpper();
+            text.text = string.Format(LocalizationManager.Instance.GetText(string.Format("CHAPTER_{0}_NAME", chapterIdx))).ToUpper();
         }
         var texts2 = chapterIdxLabel.GetComponentsInChildren<Text>(true);
         foreach (var text in texts2)
