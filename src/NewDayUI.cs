@@ -56,8 +56,8 @@ public class NewDayUI : MonoBehaviour
             // upper-case string.
             text.text = string.Format(LocalizationManager.Instance.GetText(string.Format("CHAPTER_{0}_NAME", chapterIdx))).ToUpper();
         }
-        var texts2 = chapterIdxLabel.GetComponentsInChildren<Text>(true);
-        foreach (var text in texts2)
+        var idxTexts = chapterIdxLabel.GetComponentsInChildren<Text>(true);
+        foreach (var text in idxTexts)
         {
             text.text = string.Format(LocalizationManager.Instance.GetText("CHAPTER_IDX"), chapterIdx).ToUpper();
         }
