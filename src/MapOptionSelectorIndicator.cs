@@ -60,9 +60,9 @@ public class MapOptionSelectorIndicator : MonoBehaviour
     }
 
 
-    private void UIButtonClick_onAnyButtonClick(string arg1, UIButtonClick arg2)
+    private void UIButtonClick_onAnyButtonClick(string tag, UIButtonClick button)
     {
-        if (arg1 == "BtnDone")
+        if (tag == "BtnDone")
         {
             if (activateCoroutine != null)
             {
