@@ -104,7 +104,7 @@ public class MapOptionSelectorIndicator : MonoBehaviour
         activateCoroutine = null;
     }
 
-    private void OptionSelector_OnOptionChanged(MapOptionSelector obj)
+    private void OptionSelector_OnOptionChanged(MapOptionSelector selector)
     {
         // Reacts only while the first hint is visible, so later option changes do not bring the
         // done arrow up again.
