@@ -110,7 +110,7 @@ public class MiniGamesUI : MonoBehaviour
         });
     }
 
-    private void SeqPlayerOnOnSequenceGraphStarted(SequencePlayer obj)
+    private void SeqPlayerOnOnSequenceGraphStarted(SequencePlayer _player)
     {
         PrepareUIForDialogs(true);
     }
