@@ -322,17 +322,17 @@ public class ObjectiveDisplayer : MonoBehaviour
         }
 
         Vector3 startPosition = pivot.transform.position;
-        Vector3 midPosition = currentTargetPivot.transform.position;
+        Vector3 targetPosition = currentTargetPivot.transform.position;
 
         // The curve bends at 30% of the way, pushed sideways along the perpendicular and shifted
         // randomly by up to 0.5 down and left.
-        Vector3 middleFly = (midPosition - startPosition) * 0.3f;
+        Vector3 middleFly = (targetPosition - startPosition) * 0.3f;
         Vector3 forward = Vector3.forward;
         // Moves everything 3 units toward the camera so the clone draws over the UI.
         forward *= -3f;
         pivot.transform.position += forward;
         startPosition += forward;
-        midPosition += forward;
+        targetPosition += forward;
         middleFly += forward;
         var flyRandom = -1.2f;
         middleFly = startPosition + middleFly * 0.8f + new Vector3(middleFly.y, -middleFly.x, middleFly.z).normalized * flyRandom;
@@ -357,7 +357,7 @@ public class ObjectiveDisplayer : MonoBehaviour
         sequence.Append(pivot.DOScale(new Vector3(0.85f, 0.85f, 0.85f), time - 0.4f));
         sequence.Play();
 
-        pivot.DOPath(new Vector3[] { startPosition, middleFly, midPosition }, time, PathType.CatmullRom, PathMode.Full3D, 10).SetEase(flyCurve).OnComplete(() =>
+        pivot.DOPath(new Vector3[] { startPosition, middleFly, targetPosition }, time, PathType.CatmullRom, PathMode.Full3D, 10).SetEase(flyCurve).OnComplete(() =>
         {
             GameObject.Destroy(pivot.gameObject);
 
