@@ -101,11 +101,11 @@ public class SpeechBubble : MonoBehaviour
             _onDone?.SafeInvoke();
         };
 
-        Vector3 fullScale = Vector3.zero;
+        Vector3 hiddenScale = Vector3.zero;
 
         if (_animated)
         {
-            hideTween = bgPivot.DOScale(fullScale, 0.15f)
+            hideTween = bgPivot.DOScale(hiddenScale, 0.15f)
                 .OnComplete(() =>
                 {
                     hideTween = null;
@@ -114,7 +114,7 @@ public class SpeechBubble : MonoBehaviour
         }
         else
         {
-            bgPivot.localScale = fullScale;
+            bgPivot.localScale = hiddenScale;
             onComplete();
         }
 
