@@ -29,7 +29,7 @@ public class TC_HoneyTileRenderer : TC_LayeredBlockerRenderer
     public override void DestroyView(object sourceDestroy, bool useEffect, System.Action<BoardElementComponent> endCallback)
 	{
         SoundManager.Instance.PlaySound(SoundEvents.TILE_HONEY_BREAK);
-        GameObject newDestroyEffect = (GameObject) GameObject.Instantiate(this.destroyEffect);
+        GameObject newDestroyEffect = GameObject.Instantiate(this.destroyEffect);
         // The effect is placed in world space at a fixed z rather than parented, so it outlives
         // the tile shrinking to zero.
         newDestroyEffect.transform.position = new Vector3(this.transform.position.x, this.transform.position.y, -3.52f);
