@@ -55,12 +55,12 @@ public class TC_HoneyTileRenderer : TC_LayeredBlockerRenderer
 
         // Health must be at least 1 here, otherwise the index is negative. The cover is detached,
         // given physics to fall, and cleaned up after 5 seconds.
-        GameObject obj = this.covers[this.ownerElement.Health - 1];
-        obj.transform.parent = null;
-        Autodestroy ac = obj.AddComponent<Autodestroy>();
+        GameObject cover = this.covers[this.ownerElement.Health - 1];
+        cover.transform.parent = null;
+        Autodestroy ac = cover.AddComponent<Autodestroy>();
         ac.lifeTime = 5f;
 
-        PhysicsComponent rb = obj.GetComponent<PhysicsComponent>();
+        PhysicsComponent rb = cover.GetComponent<PhysicsComponent>();
         rb.ActivatePhysics();
 
 		// The callback runs at once without waiting for the falling cover.
