@@ -69,9 +69,9 @@ public class TC_HoneyTileRenderer : TC_LayeredBlockerRenderer
 
 	private void HideCovers()
 	{
-		foreach (GameObject gameObject in this.covers)
+		foreach (GameObject cover in this.covers)
 		{
-			gameObject.SetActive(false);
+			cover.SetActive(false);
 		}
 	}
 }
