@@ -14,9 +14,9 @@ public class TC_HoneyBoardPieceView : TC_DefaultBoardPieceView
 	public override void Init(object element = null, bool forceInit = false)
 	{
 		base.Init(element, forceInit);
-		foreach (GameObject gameObject in honeyLayers)
+		foreach (GameObject layer in honeyLayers)
 		{
-			gameObject.SetActive(false);
+			layer.SetActive(false);
 		}
 	}
 
