@@ -51,12 +51,12 @@ public class TC_HoneyBoardPieceView : TC_DefaultBoardPieceView
         go.transform.localPosition = Vector3.forward * 0.065f;
 		// Hides the layer at index _limit - _counter, clamped at 0. With _limit 3 and _counter 1
 		// that is index 2; any _counter above _limit still hides index 0.
-		int num = _limit - _counter;
-		if (num < 0)
+		int layerIndex = _limit - _counter;
+		if (layerIndex < 0)
 		{
-			num = 0;
+			layerIndex = 0;
 		}
-		this.honeyLayers[num].transform.localScale = Vector3.zero;
-		this.honeyLayers[num].SetActive(false);
+		this.honeyLayers[layerIndex].transform.localScale = Vector3.zero;
+		this.honeyLayers[layerIndex].SetActive(false);
 	}
 }
