@@ -32,8 +32,8 @@ public class TC_HoneyDestroyElementEffect : BaseDestroyElementEffect
 					int col2 = col + k;
 					// Only cells exactly i steps away join ring i, so each cell lands in one ring
 					// even though the loop scans the whole square.
-					int num = Mathf.Abs(k) + Mathf.Abs(j);
-					if (num == i && Match3BoardGameLogic.Instance.CurrentBoardData.IsValidCoord(row2, col2))
+					int distance = Mathf.Abs(k) + Mathf.Abs(j);
+					if (distance == i && Match3BoardGameLogic.Instance.CurrentBoardData.IsValidCoord(row2, col2))
 					{
 						TC_HoneyBoardPiece tc_HoneyBoardPiece = Match3BoardGameLogic.Instance.CurrentBoardData[row2, col2] as TC_HoneyBoardPiece;
 						if (tc_HoneyBoardPiece != null)
