@@ -28,14 +28,14 @@ public class TC_HoneyDestroyElementEffect : BaseDestroyElementEffect
 			{
 				for (int k = -i; k <= i; k++)
 				{
-					int row2 = row + j;
-					int col2 = col + k;
+					int newRow = row + j;
+					int newCol = col + k;
 					// Only cells exactly i steps away join ring i, so each cell lands in one ring
 					// even though the loop scans the whole square.
 					int distance = Mathf.Abs(k) + Mathf.Abs(j);
-					if (distance == i && Match3BoardGameLogic.Instance.CurrentBoardData.IsValidCoord(row2, col2))
+					if (distance == i && Match3BoardGameLogic.Instance.CurrentBoardData.IsValidCoord(newRow, newCol))
 					{
-						TC_HoneyBoardPiece tc_HoneyBoardPiece = Match3BoardGameLogic.Instance.CurrentBoardData[row2, col2] as TC_HoneyBoardPiece;
+						TC_HoneyBoardPiece tc_HoneyBoardPiece = Match3BoardGameLogic.Instance.CurrentBoardData[newRow, newCol] as TC_HoneyBoardPiece;
 						if (tc_HoneyBoardPiece != null)
 						{
 							this.AffectedElements.Add(tc_HoneyBoardPiece);
