@@ -212,7 +212,7 @@ public class TC_ObjectiveDestroyerElementEffect : AbstractDestroyElementEffect
 
     protected virtual void ShockwaveAffectedElement(Match3BoardElement element)
     {
-		DefaultTile defaultTile = (element as Match3BoardPiece)?.Tile as DefaultTile;
+		DefaultTile defaultTile = (element as Match3BoardPiece)?.Tile;
 		if (defaultTile != null && defaultTile.view != null)
 		{
 			defaultTile.view.AffectedByShockwave(this.BoardElement.transform.localPosition);
