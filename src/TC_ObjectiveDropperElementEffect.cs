@@ -107,11 +107,11 @@ public class TC_ObjectiveDropperElementEffect : TC_ObjectiveDestroyerElementEffe
 
     protected override void ShockwaveAffectedElement(Match3BoardElement element)
     {
-        var tmp = element is Match3BoardPiece ? (element as Match3BoardPiece).Tile : null;
+        var defaultTile = element is Match3BoardPiece ? (element as Match3BoardPiece).Tile : null;
 
-        if (tmp != null && tmp.view != null)
+        if (defaultTile != null && defaultTile.view != null)
         {
-            tmp.view.AffectedByShockwave(BoardElement.transform.localPosition);
+            defaultTile.view.AffectedByShockwave(BoardElement.transform.localPosition);
         }
     }
     
