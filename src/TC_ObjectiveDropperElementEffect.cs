@@ -147,8 +147,7 @@ public class TC_ObjectiveDropperElementEffect : TC_ObjectiveDestroyerElementEffe
         AbstractDestroyElementEffect _spawnedEffect = null;
         if (effectCandidate.effectsRandomToSpawn[_select] != null)
         {
-            var spawnedEffect = Instantiate(effectCandidate.effectsRandomToSpawn[_select]).transform;
-            _spawnedEffect = spawnedEffect.GetComponent<AbstractDestroyElementEffect>();
+            _spawnedEffect = Instantiate(effectCandidate.effectsRandomToSpawn[_select]).transform.GetComponent<AbstractDestroyElementEffect>();
         }
 
         return _spawnedEffect;
