@@ -45,16 +45,16 @@ public class TC_SpawnByColorElementEffect : TC_DestroyByColorElementEffect
 			return null;
 		// Picks an index uniformly from 0 to Count-1. An empty list throws.
 		var n = Random.Range(0, effectCandidate.effectsRandomToSpawn.Count);
-		DefaultTile obj = null;
+		DefaultTile spawnedTile = null;
 		if (effectCandidate.effectsRandomToSpawn[n] != null){
 			
 			Match3BoardRenderer renderer = Match3BoardGameLogic.Instance.CurrentBoardData.BoardRenderer;
 			DefaultTile newTile = effectCandidate.effectsRandomToSpawn[n].GetComponent<DefaultTile>();
 
 			// Spawns a colourless special of the prefab's tile type.
-			obj = renderer.SpawnSpecificTileAt(element.BoardPosition, newTile.TileType, Pelmelio.Core.Types.TileColorType.None, null, false);
+			spawnedTile = renderer.SpawnSpecificTileAt(element.BoardPosition, newTile.TileType, Pelmelio.Core.Types.TileColorType.None, null, false);
 		}
-		return obj;
+		return spawnedTile;
 	}
 
 	public override void GetAffectedElements()
