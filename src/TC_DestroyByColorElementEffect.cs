@@ -108,8 +108,8 @@ public class TC_DestroyByColorElementEffect : AbstractDestroyElementEffect
             // bomb.
             gObj.GetComponentInChildren<TrailRenderer>().Clear();
             var duration = 0.6F;
-            var delay = 0.5F;
-            var anim = gObj.transform.MoveTweenActionWithPath(element.transform.position, duration, delay, 0.5F,
+            var curveOffset = 0.5F;
+            var anim = gObj.transform.MoveTweenActionWithPath(element.transform.position, duration, curveOffset, 0.5F,
 				                                                 () => { Destroy(gObj, 0.6F); });
             anim.SetEase(DG.Tweening.Ease.InOutQuad);
         }
