@@ -30,7 +30,6 @@ public class testanim : MonoBehaviour
 
     void Travel(Transform element, Vector3 dstPosition, System.Action onFinished = null)
     {
-        float timeTravel = this.timeTravel;
         float curveOffset = 0.5f;
         // The wrapper lambda lets onFinished stay null without a null check inside the tween.
         var move = element.MoveTweenActionWithPath(dstPosition, timeTravel, curveOffset, 0.5f, () => onFinished?.Invoke());
