@@ -29,11 +29,8 @@ public static class TC_Utils
                 {
                     for (int rowOffset = -explosionRatio; rowOffset <= explosionRatio; rowOffset++)
                     {
-                        // The names are swapped: rowDistance holds the column offset and
-                        // colDistance the row offset. Only their maximum is used, so the result is
-                        // unaffected.
-                        rowDistance = Math.Abs(colOffset);
-                        colDistance = Math.Abs(rowOffset);
+                        rowDistance = Math.Abs(rowOffset);
+                        colDistance = Math.Abs(colOffset);
                         // Only the four cells at full ratio on both axes are skipped, so with
                         // ratio 2 the 5x5 square loses its corners and covers up to 21 cells.
                         if (rowDistance == colDistance && Math.Abs(colOffset) == Math.Abs(explosionRatio)) continue;//Excluded corners
