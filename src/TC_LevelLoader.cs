@@ -20,9 +20,7 @@ public class TC_LevelLoader : LevelLoader
         // A missing resource leaves level null and throws on level.text; the path comes from the
         // blackboard.
         TextAsset level = Resources.Load<TextAsset>(pathLevel);
-        GameObject go = Pelmelio.Serialization.LevelGameObjectSerializer.DeserializeLevelDataToGameObjectFromStringText(level.text);
-
-        return go;
+        return Pelmelio.Serialization.LevelGameObjectSerializer.DeserializeLevelDataToGameObjectFromStringText(level.text);
     }
 
 }
