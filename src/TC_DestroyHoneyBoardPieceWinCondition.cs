@@ -67,8 +67,7 @@ public class TC_DestroyHoneyBoardPieceWinCondition : AbstractWinCondition
 
     public override string GetLevelType(AbstractLoseCondition loseConditions)
     {
-        string loc = GetWinCondTypeDescription();
-        return loc;
+        return GetWinCondTypeDescription();
     }
 
     public override string GetWinCondTypeDescription()
