@@ -26,8 +26,7 @@ public class TC_DefaultTile : DefaultTile
     protected override void ElementDestroy(bool useEffect, Action onFinishDestroy)
     {
         SoundManager.Instance.PlaySound(SoundEvents.TILE_DESTROY_NORMAL);
-        var destructionInstance = useEffect && this.ShouldUseDestructionEffect();
-        base.ElementDestroy(destructionInstance, onFinishDestroy);
+        base.ElementDestroy(useEffect && this.ShouldUseDestructionEffect(), onFinishDestroy);
     }
 
     /// <summary>
