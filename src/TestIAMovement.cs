@@ -42,8 +42,7 @@ public class TestIAMovement : MonoBehaviour
                 // Coordinates are cast to int, which truncates, so (2.7, 1.9) addresses cell 2, 1;
                 // all moves are issued one after another in the same frame.
                 DefaultTile tile = Singleton<Match3BoardGameLogic>.Instance.CurrentBoardData[(int)iMovement.tileToMove.x, (int)iMovement.tileToMove.y].Tile;
-                DefaultTile anotherTile = tile;
-                Singleton<Match3BoardGameLogic>.Instance.TryToMoveTile(anotherTile, iMovement.direction);
+                Singleton<Match3BoardGameLogic>.Instance.TryToMoveTile(tile, iMovement.direction);
             }
         }
 
