@@ -85,9 +85,8 @@ public class TC_TileWineBoxRenderer : TC_TileView {
             bottle.view = null;
             renderer.KillShockwave();
             renderer.transform.parent = null;
-            Vector3 localPos = nextPivot.position;
             
-            renderer.FlyToBox(localPos, () =>
+            renderer.FlyToBox(nextPivot.position, () =>
             {
                 Destroy(renderer.gameObject);
 
