@@ -49,7 +49,7 @@ public class ToscanaTutorialManager : SceneSingleton<ToscanaTutorialManager>
         this.boostersController.throwLock.Lock();
 
         // Actions run in the order their components sit on this GameObject.
-        actions = GetComponents<ToscanaTutorialBase>() as ToscanaTutorialBase[];
+        actions = GetComponents<ToscanaTutorialBase>();
 
         if (actions.Length > 0)
         {
