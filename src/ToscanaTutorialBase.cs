@@ -17,8 +17,8 @@ public class ToscanaTutorialJustTap : ToscanaTutorialBase
     public override void Go(ToscanaTutorialManager _manager, Action _onDone)
     {
         // Needs a ToscanaTutorialPanel in the scene; otherwise this throws.
-        var continueText = GameObject.FindObjectOfType<ToscanaTutorialPanel>();
-        continueText.continueText.enabled = true;
+        var tutorialPanel = GameObject.FindObjectOfType<ToscanaTutorialPanel>();
+        tutorialPanel.continueText.enabled = true;
         this.onDone = _onDone;
     }
 
