@@ -63,26 +63,26 @@ public class ToscanaTutorialMovePiece : ToscanaTutorialBase
     //------------------------------------------------
     private BoardPieceRef GetPieceToMoveDestination()
     {
-        var f = new BoardPieceRef();
-        f.pos = pieceToMove.pos;
+        var destination = new BoardPieceRef();
+        destination.pos = pieceToMove.pos;
 
         switch (this.swipeDirection)
         {
             case SwipeDirection.Up:
-                f.pos.y--;
+                destination.pos.y--;
                 break;
             case SwipeDirection.Down:
-                f.pos.y++;
+                destination.pos.y++;
                 break;
             case SwipeDirection.Right:
-                f.pos.x++;
+                destination.pos.x++;
                 break;
             case SwipeDirection.Left:
-                f.pos.x--;
+                destination.pos.x--;
                 break;
         }
 
-        return f;
+        return destination;
     }
     //------------------------------------------------
     public override void Go(ToscanaTutorialManager manager, Action _onDone)
