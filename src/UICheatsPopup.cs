@@ -30,7 +30,7 @@ public class UICheatsPopup : Popup
                 if(SceneManager.GetActiveScene().name.Equals("Map"))
                     continue;
             }
-            var clone = Instantiate(cheatItem, grid.transform) as GameObject;
+            var clone = Instantiate(cheatItem, grid.transform);
             var itemScript = clone.GetComponent<CheatItem>();
             itemScript.itemName.text = actCheat.nameAction;
             itemScript.cheatTag = actCheat.tagAction;
