@@ -64,7 +64,7 @@ public class UIAutomationGamePlayer : MonoBehaviour
         }
     }
 
-    private void FsmOnOnStateChanged(FSM arg1, FSM.StateI arg2, FSM.StateI arg3)
+    private void FsmOnOnStateChanged(FSM fsm, FSM.StateI prevState, FSM.StateI newState)
     {
         // Only one state coroutine runs at a time; a new state cancels the previous one's waits.
         if (stateCoroutine != null)
@@ -72,15 +72,15 @@ public class UIAutomationGamePlayer : MonoBehaviour
             StopCoroutine(stateCoroutine);
         }
 
-        if (arg3 != null)
+        if (newState != null)
         {
             // States are matched by their ToString() name, so renaming a state class breaks this
             // match.
-            if (arg3.ToString() == nameof(GameFSMStateRunning))
+            if (newState.ToString() == nameof(GameFSMStateRunning))
             {
                 stateCoroutine = StartCoroutine(StateRunningWinCoroutine());
             }
-            else if (arg3.ToString() == nameof(GameFSMStateWin))
+            else if (newState.ToString() == nameof(GameFSMStateWin))
             {
                 stateCoroutine = StartCoroutine(StateWinCorotuine());
             }
