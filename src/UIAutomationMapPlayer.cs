@@ -37,23 +37,23 @@ public class UIAutomationMapPlayer : MonoBehaviour
         }
     }
 
-    private void FsmOnOnStateChanged(FSM arg1, FSM.StateI arg2, FSM.StateI arg3)
+    private void FsmOnOnStateChanged(FSM fsm, FSM.StateI prevState, FSM.StateI newState)
     {
         if (stateCoroutine != null)
         {
             StopCoroutine(stateCoroutine);
         }
 
-        // arg3 is not null-checked here, unlike in the game player, so a null state throws.
-        if (arg3.ToString() == nameof(MapFSMStateSequence))
+        // newState is not null-checked here, unlike in the game player, so a null state throws.
+        if (newState.ToString() == nameof(MapFSMStateSequence))
         {
             stateCoroutine = StartCoroutine(StateSequenceCoroutine());
         }
-        else if (arg3.ToString() == nameof(MapFSMStateIdle))
+        else if (newState.ToString() == nameof(MapFSMStateIdle))
         {
             stateCoroutine = StartCoroutine(StateIdleCoroutine());
         }
-        else if (arg3.ToString() == nameof(MapFSMStateEdit))
+        else if (newState.ToString() == nameof(MapFSMStateEdit))
         {
             stateCoroutine = StartCoroutine(StateEditCoroutine());
         }
