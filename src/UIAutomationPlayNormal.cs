@@ -86,18 +86,18 @@ public class UIAutomationPlayNormal : MonoBehaviour
         }
     }
 
-    private void SceneManagerOnSceneLoaded(Scene arg0, LoadSceneMode arg1)
+    private void SceneManagerOnSceneLoaded(Scene scene, LoadSceneMode mode)
     {
         // SceneManagerOnSceneLoaded is only subscribed in Start, so players stay null until
         // StartTest; the first call is safe only because StartTest runs before any load.
         DisableAllPlayers();
 
         // Scenes are matched by name prefix; any other scene leaves both players off.
-        if (arg0.name.StartsWith("Map"))
+        if (scene.name.StartsWith("Map"))
         {
             mapPlayer.enabled = true;
         }
-        else if (arg0.name.StartsWith("Game"))
+        else if (scene.name.StartsWith("Game"))
         {
             gamePlayer.enabled = true;
         }
