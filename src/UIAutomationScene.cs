@@ -18,17 +18,17 @@ public class UIAutomationScene : MonoBehaviour
     /// <summary>
     /// Reacts to buttons by their id, which is the GameObject name unless id is set.
     /// </summary>
-    private void UiButtonClickOnOnAnyButtonClick(string arg1, UIButtonClick arg2)
+    private void UiButtonClickOnOnAnyButtonClick(string id, UIButtonClick button)
     {
-        if (arg1 == "AutomatorPlayNormal")
+        if (id == "AutomatorPlayNormal")
         {
             automatorPlayNormal.StartTest();            
         }
-        else if (arg1 == "OpenCheats")
+        else if (id == "OpenCheats")
         {
             UICheatsPopup.Show(null);
         }
-        else if (arg1 == "RunNormal")
+        else if (id == "RunNormal")
         {
             SceneLoader.LoadScene("Home", false, null);
         }
