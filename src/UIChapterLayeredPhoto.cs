@@ -25,12 +25,12 @@ public class UIChapterLayeredPhoto : MonoBehaviour
             if (node is SequenceLoaderNode)
             {
                 // Iterate over sequence's nodes
-                foreach (var node2 in (node as SequenceLoaderNode).sequenceGraph.nodes)
+                foreach (var sequenceNode in (node as SequenceLoaderNode).sequenceGraph.nodes)
                 {
-                    if (node2 is CustomizeItemNode)
+                    if (sequenceNode is CustomizeItemNode)
                     {
                         // Take the item
-                        CustomizableItem item = (node2 as CustomizeItemNode).Item;
+                        CustomizableItem item = (sequenceNode as CustomizeItemNode).Item;
                         if (item.HasMultipleSkins)
                         {
                             // Search this customizable item in the photo
