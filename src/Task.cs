@@ -106,10 +106,10 @@ public class Task {
     /// A missing pivot only logs an error and leaves the array as it was, which may be null.
     /// </summary>
     private void FillInfo(Transform _rootNode, string _pivotName, ref Transform[] _aggregate) {
-      var tmp = _rootNode.Find(_pivotName);
-      if (tmp != null) {
-        var list = new List<Transform>(tmp.childCount);
-        foreach (var child in tmp) {
+      var pivot = _rootNode.Find(_pivotName);
+      if (pivot != null) {
+        var list = new List<Transform>(pivot.childCount);
+        foreach (var child in pivot) {
           if (child != null) {
             list.Add(child as Transform);
           }
