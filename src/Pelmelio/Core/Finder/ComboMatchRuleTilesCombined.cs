@@ -78,7 +78,7 @@ namespace Pelmelio.Core.Finder
             this.LockElements(0.0f, true, comboTilesToCombine);
             float delay = resultForCombination.delayToUnlockSources;
             Pelmelio.Core.BoardElement.Match3BoardPiece boardPieceMovedByInput = this.GetBoardPieceMovedByInput(comboTilesToCombine);
-            if ((UnityEngine.Object)boardPieceMovedByInput == (UnityEngine.Object)null)
+            if (boardPieceMovedByInput == null)
             {
                 Debug.LogError((object)("trying to combine combos: " + comboTilesToCombine.Count + " failed"));
                 this.LockElements(delay, false, comboTilesToCombine);
@@ -94,7 +94,7 @@ namespace Pelmelio.Core.Finder
                     return;
                 }
                 Pelmelio.Core.BoardElement.Effect.AbstractDestroyElementEffect effectForCombo = this.GetEffectForCombo(tileList);
-                if (!((UnityEngine.Object)effectForCombo != (UnityEngine.Object)null))
+                if (!(effectForCombo != null))
                 {
                     this.LockElements(delay, false, comboTilesToCombine);
                     return;
@@ -110,15 +110,15 @@ namespace Pelmelio.Core.Finder
         private bool BothTilesAreCombinable(List<DefaultTile> tileList)
         {
             bool combinable = false;
-            if ((UnityEngine.Object)tileList[0] != (UnityEngine.Object)null && (UnityEngine.Object)tileList[1] != (UnityEngine.Object)null)
+            if (tileList[0] != null && tileList[1] != null)
             {
                 ComboTilesResult resultForCombination = this.GetResultForCombination(tileList[0].TileType, tileList[1].TileType);
-                if (resultForCombination != null && ((UnityEngine.Object)resultForCombination.effectResultPrefab != (UnityEngine.Object)null || resultForCombination.tileTypeResult != Pelmelio.Core.Types.TileType.NotAssigned))
+                if (resultForCombination != null && (resultForCombination.effectResultPrefab != null || resultForCombination.tileTypeResult != Pelmelio.Core.Types.TileType.NotAssigned))
                 {
                     combinable = true;
                     // This flag is shared state set during the rule check and read later when the
                     // actions are raised.
-                    this.shouldInstanceEffect = (UnityEngine.Object)resultForCombination.effectResultPrefab != (UnityEngine.Object)null;
+                    this.shouldInstanceEffect = resultForCombination.effectResultPrefab != null;
                 }
             }
             return combinable;
@@ -127,7 +127,7 @@ namespace Pelmelio.Core.Finder
         protected virtual Pelmelio.Core.BoardElement.Effect.AbstractDestroyElementEffect GetEffectForCombo(List<DefaultTile> tileList)
         {
             ComboTilesResult resultForCombination = this.GetResultForCombination(tileList[0].TileType, tileList[1].TileType);
-            if ((UnityEngine.Object)resultForCombination.effectResultPrefab != (UnityEngine.Object)null)
+            if (resultForCombination.effectResultPrefab != null)
                 return Pelmelio.Core.Utils.Singleton<Match3BoardGameLogic>.Instance.CurrentBoardData.Provider.GetDestroyEffect(resultForCombination.effectResultPrefab);
             return (Pelmelio.Core.BoardElement.Effect.AbstractDestroyElementEffect)null;
         }
@@ -142,7 +142,7 @@ namespace Pelmelio.Core.Finder
                 if ((tileList[index] as Pelmelio.Core.BoardElement.Match3BoardPiece).Tile.tileMovedByUser)
                     movedPiece = tileList[index] as Pelmelio.Core.BoardElement.Match3BoardPiece;
             }
-            if ((UnityEngine.Object)movedPiece == (UnityEngine.Object)null)
+            if (movedPiece == null)
             {
                 Debug.LogError((object)"not piece moved by user");
             }
