@@ -94,7 +94,7 @@ namespace Pelmelio.Core.Finder
                     return;
                 }
                 Pelmelio.Core.BoardElement.Effect.AbstractDestroyElementEffect effectForCombo = this.GetEffectForCombo(tileList);
-                if (!(effectForCombo != null))
+                if (effectForCombo == null)
                 {
                     this.LockElements(delay, false, comboTilesToCombine);
                     return;
