@@ -24,7 +24,7 @@ namespace Pelmelio.Core.Finder
             foreach (DefaultTile tile in tileList)
             {
                 tile.Retain((object)this, true);
-                tile.Destroy((object)this, true, false, (Action)null);
+                tile.Destroy((object)this, true, false, null);
             }
         }
 
@@ -51,7 +51,7 @@ namespace Pelmelio.Core.Finder
             ComboTilesResult resultForCombination = this.GetResultForCombination(tileList[0].TileType, tileList[1].TileType);
             // When the combination spawns an effect, no new tile is created.
             if (resultForCombination.effectResultPrefab != null)
-                return (DefaultTile)null;
+                return null;
             else
                 return Pelmelio.Core.Utils.Singleton<Match3BoardGameLogic>.Instance.CurrentBoardData.Provider.GetTile<DefaultTile>(resultForCombination.tileTypeResult, Pelmelio.Core.Types.TileColorType.None);
         }
@@ -129,12 +129,12 @@ namespace Pelmelio.Core.Finder
             ComboTilesResult resultForCombination = this.GetResultForCombination(tileList[0].TileType, tileList[1].TileType);
             if (resultForCombination.effectResultPrefab != null)
                 return Pelmelio.Core.Utils.Singleton<Match3BoardGameLogic>.Instance.CurrentBoardData.Provider.GetDestroyEffect(resultForCombination.effectResultPrefab);
-            return (Pelmelio.Core.BoardElement.Effect.AbstractDestroyElementEffect)null;
+            return null;
         }
 
         protected Pelmelio.Core.BoardElement.Match3BoardPiece GetBoardPieceMovedByInput(List<Pelmelio.Core.BoardElement.Match3BoardElement> tileList)
         {
-            Pelmelio.Core.BoardElement.Match3BoardPiece movedPiece = (Pelmelio.Core.BoardElement.Match3BoardPiece)null;
+            Pelmelio.Core.BoardElement.Match3BoardPiece movedPiece = null;
             for (int index = 0; index < tileList.Count; ++index)
             {
                 // The last piece in the list that was moved by the user wins. Each element is
@@ -198,7 +198,7 @@ namespace Pelmelio.Core.Finder
           Pelmelio.Core.Types.TileType type1,
           Pelmelio.Core.Types.TileType type2)
         {
-            ComboTilesResult comboTilesResult = (ComboTilesResult)null;
+            ComboTilesResult comboTilesResult = null;
             foreach (ComboTilesResult resultForCombination in this.listComboTilesCombination)
             {
                 if (type1 == resultForCombination.tilesTypeToCombine[0] && type2 == resultForCombination.tilesTypeToCombine[1] || type2 == resultForCombination.tilesTypeToCombine[0] && type1 == resultForCombination.tilesTypeToCombine[1])
