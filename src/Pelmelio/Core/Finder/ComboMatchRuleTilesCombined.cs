@@ -23,8 +23,8 @@ namespace Pelmelio.Core.Finder
         {
             foreach (DefaultTile tile in tileList)
             {
-                tile.Retain((object)this, true);
-                tile.Destroy((object)this, true, false, null);
+                tile.Retain(this, true);
+                tile.Destroy(this, true, false, null);
             }
         }
 
@@ -66,13 +66,13 @@ namespace Pelmelio.Core.Finder
             // The event is raised before the combination lookup, so listeners hear about it even
             // when no combination is found.
             if (MatchRuleComboBase.OnMatchComboCreated != null)
-                MatchRuleComboBase.OnMatchComboCreated((MatchRuleBase)this);
+                MatchRuleComboBase.OnMatchComboCreated(this);
             ComboTilesResult resultForCombination = this.GetResultForCombination(tileList[0].TileType, tileList[1].TileType);
             if (resultForCombination == null)
                 return;
             List<Pelmelio.Core.BoardElement.Match3BoardElement> comboTilesToCombine = new List<Pelmelio.Core.BoardElement.Match3BoardElement>();
-            comboTilesToCombine.Add((Pelmelio.Core.BoardElement.Match3BoardElement)tileList[0].BoardPiece);
-            comboTilesToCombine.Add((Pelmelio.Core.BoardElement.Match3BoardElement)tileList[1].BoardPiece);
+            comboTilesToCombine.Add(tileList[0].BoardPiece);
+            comboTilesToCombine.Add(tileList[1].BoardPiece);
             // Both source pieces are locked at once and unlocked only after the delay, either on
             // the failure path or when the effect finishes.
             this.LockElements(0.0f, true, comboTilesToCombine);
@@ -80,7 +80,7 @@ namespace Pelmelio.Core.Finder
             Pelmelio.Core.BoardElement.Match3BoardPiece boardPieceMovedByInput = this.GetBoardPieceMovedByInput(comboTilesToCombine);
             if (boardPieceMovedByInput == null)
             {
-                Debug.LogError((object)("trying to combine combos: " + comboTilesToCombine.Count + " failed"));
+                Debug.LogError("trying to combine combos: " + comboTilesToCombine.Count + " failed");
                 this.LockElements(delay, false, comboTilesToCombine);
             }
             else
@@ -144,7 +144,7 @@ namespace Pelmelio.Core.Finder
             }
             if (movedPiece == null)
             {
-                Debug.LogError((object)"not piece moved by user");
+                Debug.LogError("not piece moved by user");
             }
             return movedPiece;
         }
