@@ -103,7 +103,7 @@ namespace Pelmelio.Core.Finder
                 effectForCombo.transform.position = boardPieceMovedByInput.transform.position;
                 effectForCombo.Init(tileList);
                 effectForCombo.affectedRatio = resultForCombination.affectedRatio;
-                effectForCombo.Execute(boardPieceMovedByInput, (Action<Pelmelio.Core.BoardElement.Effect.AbstractDestroyElementEffect>)(effectCallback => this.LockElements(delay, false, comboTilesToCombine)));
+                effectForCombo.Execute(boardPieceMovedByInput, effectCallback => this.LockElements(delay, false, comboTilesToCombine));
             }
         }
 
