@@ -156,7 +156,7 @@ namespace Pelmelio.Core.Finder
         {
             // A zero delay applies the lock state at once; any other delay waits in a coroutine on
             // this component.
-            if ((double)delay == 0.0)
+            if (delay == 0.0)
             {
                 foreach (Pelmelio.Core.BoardElement.Match3BoardElement element in elements)
                 {
