@@ -111,7 +111,7 @@ namespace Pelmelio.Core.Data
         static public Type GetTileTypeFromCustomRuleEntryProperties(Type type)
         {
             // Inherited attributes count, and only the first one found is used.
-            var attributesIterator = ((MemberInfo)type).GetCustomAttributes(typeof(CustomRuleEntryPropertiesAttribute), true).Cast<CustomRuleEntryPropertiesAttribute>();
+            var attributesIterator = type.GetCustomAttributes(typeof(CustomRuleEntryPropertiesAttribute), true).Cast<CustomRuleEntryPropertiesAttribute>();
 
             if (attributesIterator == null ||attributesIterator.Count() == 0)
             {
@@ -238,7 +238,7 @@ namespace Pelmelio.Core.Data
             else if (type == typeof(int) || type == typeof(long))
             {
                 rslt.PropertyType = PropertyType.INTEGER;
-                rslt.IntValue = Convert.ToInt32((object)value);
+                rslt.IntValue = Convert.ToInt32(value);
             }
             else if (type == typeof(string))
             {
@@ -248,7 +248,7 @@ namespace Pelmelio.Core.Data
             else if (type == typeof(float) || type == typeof(double))
             {
                 rslt.PropertyType = PropertyType.FLOAT;
-                rslt.FloatValue = Convert.ToSingle((object)value);
+                rslt.FloatValue = Convert.ToSingle(value);
             }
             else if (type.BaseType == typeof(Enum))
             {
