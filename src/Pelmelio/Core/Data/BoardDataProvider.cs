@@ -398,7 +398,7 @@ namespace Pelmelio.Core.Data {
 
 		public virtual T GetRandomTilePrefabWithNonZeroProbability<T> (List<TileColorType> excluyentColors = null) where T : DefaultTile {
 			int index = UnityEngine.Random.Range (0, tilesAvailablesWithNonProbabilityZero.Count);
-			DefaultTile tile = (DefaultTile) (tilesAvailablesWithNonProbabilityZero [index].tile as T);
+			DefaultTile tile = tilesAvailablesWithNonProbabilityZero [index].tile as T;
 			// Draws again while the colour is excluded, as long as some entry has a colour that is
 			// not excluded.
 			if (excluyentColors != null && excluyentColors.Contains (tile.TileColor) && tilesAvailablesWithNonProbabilityZero.Count >= 2
@@ -416,7 +416,7 @@ namespace Pelmelio.Core.Data {
 			}
 			List<DefaultTile> tilesOfColor = tilePrefabsByColor [color];
 			int index = UnityEngine.Random.Range (0, tilesOfColor.Count);
-			DefaultTile tile = (DefaultTile) (tilesOfColor [index] as T);
+			DefaultTile tile = tilesOfColor [index] as T;
 			// Throws on an empty colour list, and the prefab's typeID is overwritten here as well.
 			tile.typeID = GetIndexForTile (tile.TileType, tile.TileColor);
 			return tile as T;
@@ -428,7 +428,7 @@ namespace Pelmelio.Core.Data {
 			}
 			List<DefaultTile> tilesOfColor = TilePrefabsByType [type];
 			int index = UnityEngine.Random.Range (0, tilesOfColor.Count);
-			DefaultTile tile = (DefaultTile) (tilesOfColor [index] as T);
+			DefaultTile tile = tilesOfColor [index] as T;
 			tile.typeID = GetIndexForTile (tile.TileType, tile.TileColor);
 			return tile as T;
 		}
