@@ -135,8 +135,8 @@ namespace Pelmelio.Core.Data {
 		}
 
 		public virtual T GetFirstTile<T> () where T : DefaultTile {
-			DefaultTile t = tilesAvailables.FirstOrDefault (delegate (DefaultTile t2) {
-				return t2.GetComponent<T> () != null;
+			DefaultTile t = tilesAvailables.FirstOrDefault (delegate (DefaultTile tile) {
+				return tile.GetComponent<T> () != null;
 			});
 			if (t == null) {
 				return null;
