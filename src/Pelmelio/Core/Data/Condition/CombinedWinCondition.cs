@@ -125,8 +125,7 @@ namespace Pelmelio.Core.Data.Condition
 
 		public override string GetWinCondTypeDescription()
 		{
-			var obj = "Combined Conditions";
-			return obj;
+			return "Combined Conditions";
 		}
 
 		public override int GetObjectivesLeft()
