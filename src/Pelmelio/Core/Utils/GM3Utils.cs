@@ -463,8 +463,8 @@ namespace Pelmelio.Core.Utils {
         /// </summary>
         public static bool IsCollection<T> (this Type objectType) {
 
-            bool type1 = IsCollection (objectType);
-            if (!type1)
+            bool isCollection = IsCollection (objectType);
+            if (!isCollection)
                 return false;
             bool isCollectionOfT = false;
             if (objectType.IsArray) {
@@ -496,8 +496,8 @@ namespace Pelmelio.Core.Utils {
         /// argument.
         /// </summary>
         public static Type GetCollectionType (this Type objectType) {
-            bool type1 = IsCollection (objectType);
-            if (!type1)
+            bool isCollection = IsCollection (objectType);
+            if (!isCollection)
                 return null;
             Type collectionType = null;
             if (objectType.IsArray) {
