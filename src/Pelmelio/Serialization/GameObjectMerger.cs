@@ -326,8 +326,7 @@ namespace Pelmelio.Serialization
                             }
                             else
                             {
-                                object value2 = child.ToObject<object>();
-                                list.Add(value2);
+                                list.Add(child.ToObject<object>());
                             }
                         }
                     }
