@@ -151,12 +151,12 @@ namespace Pelmelio.Serialization
 
     private int GetComponentInfoFromPropertyName(string propertyName, out Type type)
     {
-      string[] array = propertyName.Split(new char[]
+      string[] parts = propertyName.Split(new char[]
             {
                 '$'
             });
       // A type name holding '$' gives more than three parts and the entry is skipped.
-      if (array == null || array.Length != 3)
+      if (parts == null || parts.Length != 3)
       {
         type = null;
         return -1;
@@ -164,9 +164,9 @@ namespace Pelmelio.Serialization
 
       // A name found in none of the loaded assemblies gives null; that entry then
       // never matches and is skipped.
-      type = Type.GetType(array[2]) ?? AppDomain.CurrentDomain.GetAssemblies()
-        .Select(a => a.GetType(array[2])).FirstOrDefault(t => t != null);
-      return int.Parse(array[1]);
+      type = Type.GetType(parts[2]) ?? AppDomain.CurrentDomain.GetAssemblies()
+        .Select(a => a.GetType(parts[2])).FirstOrDefault(t => t != null);
+      return int.Parse(parts[1]);
     }
 
     #endregion
