@@ -411,7 +411,7 @@ namespace Pelmelio.Serialization
                 return;
             }
 
-            AbstractBoardController booardController = GameObject.Instantiate (boardControllerPrefab) as AbstractBoardController;
+            AbstractBoardController booardController = GameObject.Instantiate (boardControllerPrefab);
             booardController.transform.SetParent (boardControllerContainer.transform, false);
             // Each instance is moved to the back, so after loading, the controllers keep
             // their saved order.
