@@ -32,7 +32,7 @@ namespace Pelmelio.Serialization
 			base.Deserialize(obj);
 			AbstractLoseCondition originalObject = obj as AbstractLoseCondition;
 
-			BoardData boardData = (originalObject as UnityEngine.Component).GetComponentInParent(typeof(BoardData)) as BoardData;
+			BoardData boardData = originalObject.GetComponentInParent(typeof(BoardData)) as BoardData;
 			if (boardData != null)
 			{
 				originalObject.LoseConditionsSet = boardData.LoseConditionsSet;
