@@ -39,7 +39,7 @@ namespace Pelmelio.Serialization
 
 			// GetComponentInParent also checks the controller's own GameObject before it walks up
 			// the parents.
-			BoardData boardData = (originalObject as UnityEngine.Component).GetComponentInParent(typeof(BoardData)) as BoardData;
+			BoardData boardData = originalObject.GetComponentInParent(typeof(BoardData)) as BoardData;
 			originalObject.boardPieces = LevelGameObjectSerializer.ConvertBoardCoordRefListToBoardPieceList(boardPieces, boardData);
 		}
 		
