@@ -126,7 +126,7 @@ namespace Pelmelio.Core.Data.Condition
                     piece.owner == null && IsCorrectTile(piece.Tile) == true && 
                     !piece.Tile.IsMoving)
                 {
-                    candidates.Add (piece.Tile as Match3BoardElement);
+                    candidates.Add (piece.Tile);
                 }
 
             }, true);
