@@ -103,7 +103,7 @@ namespace Pelmelio.Core.Data.Condition
                     DefaultTile tempTile = GetRandomTileBelow(piece);
                     if (tempTile != null)
                     {
-                        candidates.Add(tempTile as Match3BoardElement);
+                        candidates.Add(tempTile);
                     }
                 }
 
@@ -158,7 +158,7 @@ namespace Pelmelio.Core.Data.Condition
                 
                 if (piece.Tile != null && piece.owner == null && piece.Tile.TileType == TileType.NORMAL)
                 {
-                    candidates.Add (piece.Tile as Match3BoardElement);
+                    candidates.Add (piece.Tile);
                 }
 
             }, true);
