@@ -105,7 +105,7 @@ namespace Pelmelio.Core.Data.Condition
                 // returned element.
                 if (piece.Tile != null && piece.owner == null && IsValidBoardPiece(piece))
                 {
-                    candidates.Add (piece.Tile as Match3BoardElement);
+                    candidates.Add (piece.Tile);
                 }
 
             }, true);
