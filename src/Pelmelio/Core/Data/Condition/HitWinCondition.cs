@@ -94,7 +94,7 @@ namespace Pelmelio.Core.Data.Condition
                 // hint search.
                 if (piece.Tile != null && piece.owner == null && IsCorrectTile(piece.Tile))
                 {
-                    candidates.Add (piece.Tile as Match3BoardElement);
+                    candidates.Add (piece.Tile);
                 }
 
             }, true);
