@@ -85,9 +85,9 @@ namespace Pelmelio.Core.Data.Condition
             base.InitWith(other);
             if (other != null && other is DropTileWinCondition)
             {
-                DropTileWinCondition destroyBoardPiece = (DropTileWinCondition)other;
-                this.MinDrops = destroyBoardPiece.MinDrops;
-                this.CurrentDrops = destroyBoardPiece.CurrentDrops;
+                DropTileWinCondition otherWinCondition = (DropTileWinCondition)other;
+                this.MinDrops = otherWinCondition.MinDrops;
+                this.CurrentDrops = otherWinCondition.CurrentDrops;
             }
         }
         public override Match3BoardElement GetRandomElementTarget()
