@@ -48,10 +48,10 @@ namespace Pelmelio.Core.Data.Condition
             base.InitWith(other);
             if (other != null && other is MoveLoseCondition)
             {
-                MoveLoseCondition destroyBoardPiece = (MoveLoseCondition)other;
+                MoveLoseCondition otherLoseCondition = (MoveLoseCondition)other;
                 // MovesLeft is not copied, so the count only resets on the next InitComponent.
-                this.MaxMoves = destroyBoardPiece.MaxMoves;
-                this.CheckMoves = destroyBoardPiece.CheckMoves;
+                this.MaxMoves = otherLoseCondition.MaxMoves;
+                this.CheckMoves = otherLoseCondition.CheckMoves;
             }
         }
 
