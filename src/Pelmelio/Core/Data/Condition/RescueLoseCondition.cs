@@ -68,10 +68,10 @@ namespace Pelmelio.Core.Data.Condition
             base.InitWith(other);
             if (other != null && other is RescueLoseCondition)
             {
-                RescueLoseCondition destroyBoardPiece = (RescueLoseCondition)other;
+                RescueLoseCondition otherLoseCondition = (RescueLoseCondition)other;
                 // MovesLeft is not copied, so the count only resets on the next InitComponent.
-                this.MaxMoves = destroyBoardPiece.MaxMoves;
-                this.CheckMoves = destroyBoardPiece.CheckMoves;
+                this.MaxMoves = otherLoseCondition.MaxMoves;
+                this.CheckMoves = otherLoseCondition.CheckMoves;
             }
         }
 
