@@ -50,9 +50,9 @@ namespace Pelmelio.Core.Data.Condition
             base.InitWith(other);
             if (other != null && other is RescueWinCondition)
             {
-                RescueWinCondition destroyBoardPiece = (RescueWinCondition)other;
-                this.MinRescues = destroyBoardPiece.MinRescues;
-                this.CurrentRescues = destroyBoardPiece.CurrentRescues;
+                RescueWinCondition otherWinCondition = (RescueWinCondition)other;
+                this.MinRescues = otherWinCondition.MinRescues;
+                this.CurrentRescues = otherWinCondition.CurrentRescues;
             }
         }
     }
