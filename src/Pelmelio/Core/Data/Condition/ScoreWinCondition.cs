@@ -43,10 +43,10 @@ namespace Pelmelio.Core.Data.Condition
             base.InitWith(other);
             if (other != null && other is ScoreWinCondition)
             {
-                ScoreWinCondition destroyBoardPiece = (ScoreWinCondition)other;
-                this.MinScore = destroyBoardPiece.MinScore;
+                ScoreWinCondition otherWinCondition = (ScoreWinCondition)other;
+                this.MinScore = otherWinCondition.MinScore;
                 // The current score is copied as well, so the copy keeps the same progress.
-                this.CurrentScore = destroyBoardPiece.CurrentScore;
+                this.CurrentScore = otherWinCondition.CurrentScore;
             }
         }
     }
