@@ -1948,8 +1948,7 @@ namespace Pelmelio.Core.Utils
                 {
                     continue;
                 }
-                string dic = "Obj = " + entry.Key.name + ":" + entry.Key.GetInstanceID() + ". Locks = " + entry.Value;
-                GUILayout.Label(dic);
+                GUILayout.Label("Obj = " + entry.Key.name + ":" + entry.Key.GetInstanceID() + ". Locks = " + entry.Value);
             }
 
             GUILayout.EndVertical();
