@@ -194,7 +194,7 @@ namespace UnityEngine
                 pendingStart.Clear();
                 foreach (var b in batch)
                 {
-                    if (b.destroyed || b.started || !b.isActiveAndEnabled) { if (!b.destroyed && !b.started && !b.isActiveAndEnabled) { } continue; }
+                    if (b.destroyed || b.started || !b.isActiveAndEnabled) continue;
                     b.started = true;
                     if (b is MonoBehaviour) CallMessage(b, "Start", null, false);
                     else if (b is Animation an) an.AutoPlay();
