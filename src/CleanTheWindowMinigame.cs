@@ -62,9 +62,9 @@ public class CleanTheWindowMinigame : MiniGameActivity
 	{
 		dragEnded = true;
 		int cleanCount = 0;
-		foreach(bool dir in cleanPortion)
+		foreach(bool cleaned in cleanPortion)
 		{
-			cleanCount += dir ? 1 : 0;
+			cleanCount += cleaned ? 1 : 0;
 		}
 		if(cleanCount > 3.9f)
 		{
