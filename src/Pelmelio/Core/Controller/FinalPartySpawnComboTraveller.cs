@@ -44,9 +44,8 @@ namespace Pelmelio.Core.Controller
 
         private void Travel(Vector3 to, Action onFinish)
         {
-            float time = timeTravel;
             // The parameter to is unused; the field toPosition is the target.
-            var pathTween = PelmelioTools.MoveTweenActionWithPath(transform, toPosition, time, 0.5f, 0.5f, () =>
+            var pathTween = PelmelioTools.MoveTweenActionWithPath(transform, toPosition, timeTravel, 0.5f, 0.5f, () =>
             {
                 if (OnBoardpieceReached != null)
                     OnBoardpieceReached(boardPieceToPosition, this);
