@@ -45,15 +45,15 @@ namespace Pelmelio.Core.Controller
                 FilterPossibleForTilesMatches();
                 // After filtering, each tile holds at most one possible match, so the result has
                 // one entry per tile that can start a move.
-                Pelmelio.Core.Utils.Singleton<Match3BoardGameLogic>.Instance.CurrentBoardData.ApplyActionToAll((Action<Pelmelio.Core.BoardElement.Match3BoardPiece>) (piece =>
+                Pelmelio.Core.Utils.Singleton<Match3BoardGameLogic>.Instance.CurrentBoardData.ApplyActionToAll(piece =>
                 {
                     if (piece != null)
                     {
                         Pelmelio.Core.BoardElement.DefaultTile tile = piece.Tile;
                         if (tile != null && tile.matchesFromTile.Count > 0)
-                            matchesData.AddRange((IEnumerable<Pelmelio.Core.Finder.PossibleMatchData>) piece.Tile.matchesFromTile);
+                            matchesData.AddRange(piece.Tile.matchesFromTile);
                     }
-                }), true);
+                }, true);
             }
             // Returns an empty list when no finder is set, and an empty or last-filled list before
             // InitializeController has run is not guaranteed.
@@ -66,7 +66,7 @@ namespace Pelmelio.Core.Controller
         /// </summary>
         protected void FilterPossibleForTilesMatches()
         {
-            Pelmelio.Core.Utils.Singleton<Match3BoardGameLogic>.Instance.CurrentBoardData.ApplyActionToAll((Action<Pelmelio.Core.BoardElement.Match3BoardPiece>) (piece =>
+            Pelmelio.Core.Utils.Singleton<Match3BoardGameLogic>.Instance.CurrentBoardData.ApplyActionToAll(piece =>
             {
                 if (piece != null)
                 {
@@ -89,7 +89,7 @@ namespace Pelmelio.Core.Controller
                         piece.Tile.matchesFromTile = possibleMatchDataList;
                     }
                 }
-            }), true);
+            }, true);
         }
 
         /// <summary>
@@ -120,17 +120,17 @@ namespace Pelmelio.Core.Controller
 
         public virtual Pelmelio.Core.Finder.PossibleMatchData GetFirstPossibleMatch()
         {
-            return this.GetPossibleMatchFromPonderator((PossibleMatchesController.MatchDataPonderator) new PossibleMatchesController.FirstMatchPonderator());
+            return this.GetPossibleMatchFromPonderator(new PossibleMatchesController.FirstMatchPonderator());
         }
 
         public virtual Pelmelio.Core.Finder.PossibleMatchData GetRandomPossibleMatch()
         {
-            return this.GetPossibleMatchFromPonderator((PossibleMatchesController.MatchDataPonderator) new PossibleMatchesController.RandomMatchPonderator());
+            return this.GetPossibleMatchFromPonderator(new PossibleMatchesController.RandomMatchPonderator());
         }
 
         public virtual Pelmelio.Core.Finder.PossibleMatchData GetBestPossibleMatch()
         {
-            return this.GetPossibleMatchFromPonderator((PossibleMatchesController.MatchDataPonderator) new PossibleMatchesController.BestMatchPonderator());
+            return this.GetPossibleMatchFromPonderator(new PossibleMatchesController.BestMatchPonderator());
         }
 
         public virtual Pelmelio.Core.Finder.PossibleMatchData GetPossibleMatchFromPonderator(
@@ -143,7 +143,7 @@ namespace Pelmelio.Core.Controller
           PossibleMatchesController.MatchDataPonderator ponderator,
           List<Pelmelio.Core.Finder.PossibleMatchData> matches)
         {
-            Pelmelio.Core.Finder.PossibleMatchData possibleMatchData = (Pelmelio.Core.Finder.PossibleMatchData) null;
+            Pelmelio.Core.Finder.PossibleMatchData possibleMatchData = null;
             if (ponderator != null)
             {
                 possibleMatchData = ponderator.GetBestMatch(matches);
@@ -181,7 +181,7 @@ namespace Pelmelio.Core.Controller
             public override Pelmelio.Core.Finder.PossibleMatchData GetBestMatch(
               List<Pelmelio.Core.Finder.PossibleMatchData> matches)
             {
-                Pelmelio.Core.Finder.PossibleMatchData possibleMatchData = (Pelmelio.Core.Finder.PossibleMatchData) null;
+                Pelmelio.Core.Finder.PossibleMatchData possibleMatchData = null;
                 List<Pelmelio.Core.Finder.PossibleMatchData> ponderatedMatches = this.GetPonderatedMatches(matches);
                 if (ponderatedMatches != null && ponderatedMatches.Count > 0)
                     possibleMatchData = ponderatedMatches[0];
@@ -200,7 +200,7 @@ namespace Pelmelio.Core.Controller
             public override Pelmelio.Core.Finder.PossibleMatchData GetBestMatch(
               List<Pelmelio.Core.Finder.PossibleMatchData> matches)
             {
-                Pelmelio.Core.Finder.PossibleMatchData possibleMatchData = (Pelmelio.Core.Finder.PossibleMatchData) null;
+                Pelmelio.Core.Finder.PossibleMatchData possibleMatchData = null;
                 List<Pelmelio.Core.Finder.PossibleMatchData> ponderatedMatches = this.GetPonderatedMatches(matches);
                 if (ponderatedMatches != null && ponderatedMatches.Count > 0)
                 {
@@ -220,19 +220,19 @@ namespace Pelmelio.Core.Controller
             {
                 // Sorts the caller's list in place, largest move first. List.Sort is not stable,
                 // so the order among equal sizes is not kept.
-                matches.Sort((Comparison<Pelmelio.Core.Finder.PossibleMatchData>) ((x, y) =>
+                matches.Sort((x, y) =>
                 {
                     if (x.GetBestMatch().tiles.Count == y.GetBestMatch().tiles.Count)
                         return 0;
                     return x.GetBestMatch().tiles.Count < y.GetBestMatch().tiles.Count ? 1 : -1;
-                }));
+                });
                 return matches;
             }
 
             public override Pelmelio.Core.Finder.PossibleMatchData GetBestMatch(
               List<Pelmelio.Core.Finder.PossibleMatchData> matches)
             {
-                Pelmelio.Core.Finder.PossibleMatchData possibleMatchData = (Pelmelio.Core.Finder.PossibleMatchData) null;
+                Pelmelio.Core.Finder.PossibleMatchData possibleMatchData = null;
                 List<Pelmelio.Core.Finder.PossibleMatchData> ponderatedMatches = this.GetPonderatedMatches(matches);
                 if (ponderatedMatches != null && ponderatedMatches.Count > 0)
                     possibleMatchData = ponderatedMatches[0];
