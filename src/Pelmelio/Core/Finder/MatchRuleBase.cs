@@ -128,7 +128,7 @@ namespace Pelmelio.Core.Finder
                 for (int i = 0, count = other.transform.childCount; i < count; i++)
                 {
                     var child = other.transform.GetChild(i);
-                    var newChild = (Transform)Instantiate(other.transform.GetChild(i));
+                    var newChild = Instantiate(other.transform.GetChild(i));
                     newChild.parent = this.transform;
                     newChild.name = child.name;
                     newChild.position = this.transform.position;
