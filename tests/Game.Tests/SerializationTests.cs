@@ -116,6 +116,8 @@ namespace Game.Tests
             Assert.Equal(("Moves", "TC_MoveLoseCondition"), (record.name, record.id));
             Assert.Equal("MaxMoves=20,MovesLeft=20", string.Join(",", record.extraParams.Select(p => p.Key + "=" + p.Value)));
             Assert.Null(Serializer.SerializeComparingWithPrefab<AbstractLoseConditionSO>(prefab, prefab).extraParams);
+            // A tile serialized with its set is compared with its prefab there, so a plain tile holds no extra params.
+            Assert.Null(Serializer.SerializeWithDataSet<DefaultTileSO>(board[3, 3].Tile, board.TileSet).extraParams);
 
             var copy = Object.Instantiate(prefab);
             record.Deserialize(copy);

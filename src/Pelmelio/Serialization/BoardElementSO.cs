@@ -82,9 +82,7 @@ namespace Pelmelio.Serialization
 
         protected override object GetObjectToCompare ()
         {
-            // The lookup runs only when id is null or empty, so GetPrefab is called with that
-            // empty id. Any other id returns the cached or constructor-given object unchanged.
-            if (objectToCompare == null && dataSet != null && string.IsNullOrEmpty (id))
+            if (objectToCompare == null && dataSet != null && !string.IsNullOrEmpty (id))
             {
                 Transform prefab = dataSet.GetPrefab (id);
                 if (prefab != null)
