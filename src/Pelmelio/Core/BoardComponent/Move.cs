@@ -729,11 +729,9 @@ namespace Pelmelio.Core.BoardComponent
             for (int i = row; i >= 0; i--)
             {
                 Match3BoardPiece curPiece = tile.Board[i, col];
-                // curPiece is read here before the null check below, so every slot in the column
-                // must exist.
-                bool tileNotEmpty = curPiece.Tile != null;
+                bool tileNotEmpty = curPiece != null && curPiece.Tile != null;
                 bool hasMoveEnabled = tileNotEmpty && curPiece.Tile.MoveEnabled;
-                bool tileIsSpawner = curPiece.IsTileSpawner;
+                bool tileIsSpawner = curPiece != null && curPiece.IsTileSpawner;
                 // needed for tiles in ethereal matches defined by the gem ball for instance
                 bool tileIsDestroying = tileNotEmpty && curPiece.Tile.IsDestroying;
 
